@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class QualityManager
+{	
+	
+	
+	public QualityManager ()
+	{
+		
+	}
+}

@@ -1,0 +1,13 @@
+using UnityEngine;
+
+[ExecuteInEditMode]
+public class Terrain : MonoBehaviour {
+    // Use this for initialization
+    void Start () {
+	
+	}
+
+    void OnCollisionEnter(Collision collision)
+    {
+    }
+}

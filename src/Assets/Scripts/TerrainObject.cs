@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class TerrainObject : MonoBehaviour {
+    // Use this for initialization
+    void Start () {
+	
+	}
+}

@@ -1,0 +1,19 @@
+namespace LiftOff.Defs
+{
+	public enum GameState
+	{
+		NULL = -1,
+		BASE,
+
+		TITLE,
+		LEVEL_SELECT,
+		SHOP,
+		SOCIAL,
+		LOCAL_RESULTS,
+
+		LOADING,
+		CONTROLS,
+
+		MAX
+	}
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace AndroidInput
+{
+	public enum KeyState
+	{
+		IDLE,
+		DOWN,
+		UP
+	}
+}

@@ -1,0 +1,25 @@
+using UnityEngine;
+
+public enum GUIButtonState
+{
+	Inactive = 0,
+	Normal,
+	Pressed,
+	Hover
+}
+
+public enum GUIButtonSoundType
+{
+	NoSound,
+	Confirm,
+	Back,
+	Purchase,
+	ScoreTally,
+}
+
+// GUIPageButton
+public enum GUIPageButtonSubState
+{
+	Active = 0,
+	Idle
+}

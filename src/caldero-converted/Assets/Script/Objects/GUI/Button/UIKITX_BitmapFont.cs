@@ -1,0 +1,10 @@
+using UnityEngine;
+
+
+using LiftOff.Defs;
+
+struct GroupHolder
+{
+	public Sprite theSprite;
+	public SpriteManager theManager;
+};

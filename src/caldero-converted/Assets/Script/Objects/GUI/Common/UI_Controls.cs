@@ -1,0 +1,6 @@
+public enum CoordOffset
+{
+	TOPLEFT = 0,
+	BOTTOMLEFT,
+	CENTER
+}
