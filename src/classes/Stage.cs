@@ -1,6 +1,8 @@
 using UnityEngine;
 using System;
 using LiftOff;
+using Defs = LiftOff.Defs;
+using Achievements = LiftOff.Achievements;
 
 public class Stage {
 

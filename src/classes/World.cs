@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using LiftOff;
+using Defs = LiftOff.Defs;
 
 public class World {
 
@@ -90,7 +91,7 @@ public class World {
 		return true;
 	}
 
-	public bool CheckUnlocked(bool includeSecret) {
+	public bool CheckUnlocked(bool includeSecret = false) {
 		for (int i = 0; i < m_Stages.Count; i++) {
 			Stage stage = m_Stages[i];
 			if (stage.Status == Defs.StageStatus.LOCKED) {

@@ -15,7 +15,7 @@ public class MortarRocket : Rocket {
 	protected override void Awake() {
 		explosion_sound_string = EXPLOSION_SOUND;
 		rocket_mesh_path = MORTAR_PATH;
-		gameObject.layer = (int)LiftOff.Defs.Layer.Mortar;
+		gameObject.layer = (int)Layer.Mortar;
 		
 		base.Awake();
 	}

@@ -1,6 +1,5 @@
 using LiftOff;
 using LiftOff.Shop;
-using obdetix.Power;
 using System;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
@@ -431,7 +430,7 @@ public sealed class ShopData
 	/// </summary>
 	/// <value>The shirt items.</value>
 	public List<ConsumableData> ShirtItems        { get { return m_ShopManifest.TheAccessoriesItemManifest.shirtItems. FindAll(o => o.UID <= GameManager.instance.GetUnlockedUID(SHOP_TYPE.Shirt) ||  
-																																    (o.UID == GameManager.LanreMex_unlockableUId && GameManager.isLanreMexTShirtAvailable())); } }
+																																    (o.UID == GameManager.BarnesAndNoble_unlockableUId && GameManager.isBarnesAndNobleTShirtAvailable())); } }
 	
 	/// <summary>
 	/// Gets the lower items.
@@ -762,9 +761,9 @@ public sealed class ShopData
 			Util.LoadSetFromIntArray(ref m_SelectedColorIndices,        "LFT_SELECTED_CI", new int[] {0, 1});
 			Util.LoadIntArrayWithSize(ref m_SelectedAccessoriesIndices, "LFT_SELECTED_AI", 5, new int[] { -1, -1, 0, -1, -1});
 			
-			if(GameManager.isLanreMexTShirtAvailable())
+			if(GameManager.isBarnesAndNobleTShirtAvailable())
 			{
-				GameManager.instance.SavePurchasedItemData(SHOP_ACCESSORIES.SHIRT, GameManager.LanreMex_unlockableUId);
+				GameManager.instance.SavePurchasedItemData(SHOP_ACCESSORIES.SHIRT, GameManager.BarnesAndNoble_unlockableUId);
 			}
 			
 			SetupDefaultItemList();

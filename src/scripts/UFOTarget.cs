@@ -3,7 +3,6 @@ using System;
 using System.Collections;
 using LiftOff.Defs;
 using LiftOff.Achievements;
-using LiftOff.Services;
 
 /// <summary>
 /// Enemy UFO target. The small UFO charges and releases an electric ring pulse,

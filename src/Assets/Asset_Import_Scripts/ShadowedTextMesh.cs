@@ -782,7 +782,7 @@ public class ShadowedTextMesh : MonoBehaviour
 	//------------------------------------------------------------
 	//============================================================
 	///static_
-	public static void SetTextToWidth( ShadowedTextMesh stm, string text, float maxWidth, char[] trimChars )
+	public static void SetTextToWidth( ShadowedTextMesh stm, string text, float maxWidth, char[] trimChars = null )
 	//------------------------------------------------------------
 	{
 		if( string.IsNullOrEmpty( text ) ) return;

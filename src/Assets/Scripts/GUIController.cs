@@ -3,10 +3,7 @@ using System.Collections;
 using System.Text.RegularExpressions;
 //-----------------------------
 using UnityEngine;
-using Gamelogic.Extensions;
 using LiftOff.Defs;
-using NativeAndroid;
-using UnityStandardAssets.ImageEffects;
 //-----------------------------
 
 #pragma warning disable 162

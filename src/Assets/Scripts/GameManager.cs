@@ -2,6 +2,8 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using LiftOff;
+using Defs = LiftOff.Defs;
+using Shop = LiftOff.Shop;
 
 public class GameManager
 {
@@ -1268,7 +1270,7 @@ public class GameManager
 		}
 	}
 	
-	public void LoadPrevious(int prevIndex)
+	public void LoadPrevious(int prevIndex = -1)
 	{
 		if( m_Previous >= 0 )
 		{

@@ -1,7 +1,7 @@
-using LiftOff.UI;
 using LiftOff.Defs;
 using System.Collections;
 using UnityEngine;
+using Defs = LiftOff.Defs;
 
 public class InGameHud : MonoBehaviour {
     private const float BOUNCE_TIME = 3.5f;

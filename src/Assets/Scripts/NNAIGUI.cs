@@ -1061,7 +1061,7 @@ public class NNAIGUI
 	public static GUIButton AddTextLessButton(string name, GameObject parent, SpriteManager sm, 
 		GUIButton.LabelStyle labelStyle, GUIButton.PressedStyle pressedStyle,
 		Vector2 scale, Vector2 position, float zLayer,
-		Vector2[] nData, Vector2[] tData, Vector2[] sData, Vector2[] gData)
+		Vector2[] nData, Vector2[] tData, Vector2[] sData = null, Vector2[] gData = null)
 	{
 		return AddTextLessButton(name, parent, sm, labelStyle, pressedStyle, scale, position, zLayer, nData, tData, sData, gData, GUIButtonSoundType.NoSound);
 	}
@@ -1429,7 +1429,7 @@ public class NNAIGUI
 		string label, Color labelColor,
 		int fontIndex, float labelSize,
 		Vector2 worldScale, Vector2 viewportPosition, float zLayer,
-		Vector2 touchPadding, GUITouchButton.Anchor anchor)
+		Vector2 touchPadding, GUITouchButton.Anchor anchor = GUITouchButton.Anchor.Center)
 	{
 		return AddTouchButton(name, parent, label, labelColor, fontIndex, labelSize,
 			worldScale, viewportPosition, zLayer, touchPadding, anchor, GUIButtonSoundType.Confirm);
@@ -1508,7 +1508,7 @@ public class NNAIGUI
 	}
 	
 	public static Sprite AddSprite(string name, SpriteManager sm, GameObject parent,
-		Vector2 texPos, Vector2 texSize, Vector3 screenPos, Vector2 screenSize, bool billboarded)
+		Vector2 texPos, Vector2 texSize, Vector3 screenPos, Vector2 screenSize, bool billboarded = false)
 	{
 		GameObject obj = new GameObject("Sprite OBJ: " + name);
 		obj.layer = Layer.Gui;
@@ -1530,7 +1530,7 @@ public class NNAIGUI
 			screenPos, texSize, billboarded);
 	}
 	public static Sprite AddSprite(string name, SpriteManager sm, GameObject parent, 
-		Vector2[] texData, Vector3 screenPos, bool billboarded)
+		Vector2[] texData, Vector3 screenPos, bool billboarded = false)
 	{		
 		return AddSprite(name, sm, parent, texData[0], texData[1],
 			screenPos, texData[1], billboarded);

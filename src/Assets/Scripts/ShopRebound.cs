@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using LiftOff;
+using Shop = LiftOff.Shop;
 
 public class ShopRebound : MonoBehaviour
 {

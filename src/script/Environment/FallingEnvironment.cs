@@ -49,7 +49,7 @@ public class FallingEnvironment : MonoBehaviour {
 				m_Transform.position.y + m_FallingSpeed * Time.deltaTime, m_Transform.position.z);
 			
 			if (m_Transform.position.y <= m_MaxFallDepth || 
-				GameManager.instance.current_stage.CurrentState > GameState.FINALE_COMPLETE_WIN) {
+				GameManager.instance.current_stage.CurrentState > InGameState.FINALE_COMPLETE_WIN) {
 				m_DoneFalling = true;
 			}
 		}

@@ -29,7 +29,7 @@ public class FallingEnvironmentController : MonoBehaviour {
 	}
 	
 	IEnumerator TriggerFall() {
-		while (CGameStage != null && CGameStage.CurrentState <= GameState.PLAYING) {
+		while (CGameStage != null && CGameStage.CurrentState <= InGameState.PLAYING) {
 			yield return null;
 		}
 		
@@ -42,7 +42,7 @@ public class FallingEnvironmentController : MonoBehaviour {
 			m_ShakeyCam.GoNuts ();
 		}
 		
-		while (CGameStage != null && CGameStage.CurrentState <= GameState.FINALE_COMPLETE_WIN) {
+		while (CGameStage != null && CGameStage.CurrentState <= InGameState.FINALE_COMPLETE_WIN) {
 			yield return null;
 		}
 		

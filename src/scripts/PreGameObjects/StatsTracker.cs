@@ -1,5 +1,7 @@
 using UnityEngine;
 using LiftOff;
+using Defs = LiftOff.Defs;
+using Stats = LiftOff.Stats;
 
 /// <summary>
 /// Statistics tracker

@@ -548,10 +548,10 @@ public class DebugMenu : MonoBehaviour
          {
             NNAIGUI.DrawOSDString(GameManager.instance.ScreenSize.x * 0.5f,
                @"NOTE: Leaving this menu also re-calibrates the accelerometer!",
-               to1: new Vector2(GameManager.instance.ScreenSize.x, 15),
-               color: Color.magenta,
-               halign: BitmapFontHorizontalAlignment.RIGHT,
-               valign: BitmapFontVerticalAlignment.TOP);
+               offset: new Vector2(GameManager.instance.ScreenSize.x, 15),
+               textColor: Color.magenta,
+               hAlign: BitmapFontHorizontalAlignment.RIGHT,
+               vAlign: BitmapFontVerticalAlignment.TOP);
         }
         yield return null;
       }

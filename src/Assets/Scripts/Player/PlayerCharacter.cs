@@ -3,6 +3,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using LiftOff;
+using Stats = LiftOff.Stats;
 
 public class PlayerCharacter : TornadoCanCatchThis {
 	private static PlayerCharacter shared_instance = null;
@@ -105,7 +106,7 @@ public class PlayerCharacter : TornadoCanCatchThis {
 	public bool IgnoreInputZ { get { return m_IgnoreInputZ; } }
 	private bool m_IgnoreInputX = false;
 	private bool m_IgnoreInputZ = false;
-	public void IgnoreInput(bool x, bool z) {
+	public void IgnoreInput(bool x, bool z = false) {
 		m_IgnoreInputX = x;
 		m_IgnoreInputZ = z;
 	}

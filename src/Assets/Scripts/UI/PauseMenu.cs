@@ -1,6 +1,5 @@
 using LiftOff;
 using LiftOff.Defs;
-using LiftOff.GameSettings;
 using UnityEngine;
 
 public class PauseMenu : MonoBehaviour

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using LiftOff.Defs;
-using LiftOff.UI;
 using UnityEngine;
 
 #pragma warning disable 618, 168

@@ -2,6 +2,9 @@ using UnityEngine;
 
 public class MessageReciever : MonoBehaviour
 {
+	// Key states that the Java side answers (0: no key)
+	public enum ButtonState { KEY_DOWN = 1, KEY_HOLD = 2 }
+	public enum BackButtonState { BACK_KEY_DOWN = 1 }
 
 	public bool								should_display_popup	= true;
 	private bool 							show_controls_popup		= false;

@@ -1,5 +1,5 @@
 using LiftOff;
-using LiftOff.DataManagement;
+using LiftOff.Defs;
 using UnityEngine;
 
 public class FinaleFlowerPetalAnimation : MonoBehaviour

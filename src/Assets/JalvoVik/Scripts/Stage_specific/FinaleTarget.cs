@@ -1,5 +1,6 @@
 using UnityEngine;
 using LiftOff;
+using LiftOff.Defs;
 using System.Collections;
 using System.Collections.Generic;
 

@@ -1,6 +1,6 @@
 using UnityEngine;
 using LiftOff;
-using LiftOff.DataManagement;
+using LiftOff.Defs;
 
 public class FlowerRingCollectible : Collectible
 {

@@ -659,7 +659,7 @@ public class SocialMenu : MonoBehaviour {
 					NativeExtern.SuspendAdBar();
 					
 					MessageReciever.LoadedLevelID = worldID;
-					GameManager.instance.Load(GameManager.GameState.OVERWORLD, worldID);
+					GameManager.instance.Load((int)LiftOff.Defs.GameState.LEVEL_SELECT, worldID);
 				}
 				else
 					mogaMenu.Click();

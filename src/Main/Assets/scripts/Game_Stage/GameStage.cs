@@ -7,9 +7,12 @@ using UnityEngine;
 using LiftOff;
 using LiftOff.Stats;
 using WinCondition = LiftOff.Defs.WinCondition;
+using Defs = LiftOff.Defs;
+using Achievements = LiftOff.Achievements;
 
 public class GameStage : MonoBehaviour
 {
+	private enum Font { SMALL = UIKitX.Overlay.Indices.GAMEPLAY }	// the overlay of the cut-scene and results texts (hides UnityEngine.Font here)
 	#region constant-variables
 	
 	public static readonly int DEFAULT_SKYDOME_CULLING_MASK = 1 << Layer.Skydome;
@@ -909,7 +912,7 @@ public class GameStage : MonoBehaviour
 		main_camera.backgroundColor = background_color;
 		switch(GameManager.settings)
 		{
-		  case GameManager.GameSettings.LOW_MEMORY_SETTINGS:
+		  case GameManager.QSettings.LOW:
 			{
 				main_camera.far = 700.0f;
 				main_camera.renderingPath = RenderingPath.VertexLit;
@@ -1357,7 +1360,7 @@ public class GameStage : MonoBehaviour
 			startTimer = true;
 		}
 
-		if (m_BossFight != null && m_BossFight.CurrentPhase == BossEncounter.Phase.INIT) {
+		if (m_BossFight != null && m_BossFight.CurrentPhase == LiftOff.Defs.Phase.Prelude) {
 			m_BossFight.NextPhase();
 		}
 	}

@@ -237,7 +237,7 @@ public class AndroidNative
 		return buttonPressed;
 	}
 	
-	public static bool IsBButtonPressed(bool reset) {
+	public static bool IsBButtonPressed(bool reset = false) {
 		return jc.CallStatic<int>("getBState", reset) == (int) MessageReciever.ButtonState.KEY_DOWN;
 	}
 	

@@ -224,7 +224,7 @@ public class ShopMenu : MonoBehaviour
 
         if(StringDB.instance.IsEFIGS())
         {
-            m_ShopHeaderSTM = ShadowedTextMesh.Create("Shop Header", GlobalDefines.BIG_BIMBO_MESH, string.Empty, transform, NNAIGUI.HeaderCharacterSize);
+            m_ShopHeaderSTM = ShadowedTextMesh.Create("Shop Header", GlobalDefines.BIG_BIMBO_MESH, string.Empty, transform, NNAIGUI.HeaderCharacterSize, Color.white, Color.black, TextAnchor.MiddleCenter);
             m_ShopHeaderSTM.TheTransform.position = new Vector3(NNAIGUI.HeaderTextOffset.x, NNAIGUI.HeaderTextOffset.y, kDepth_Text);
             m_ShopHeaderSTM.Text = StringDB.instance.GetString(m_ShopSections[(int)m_CurrentState]);
         }

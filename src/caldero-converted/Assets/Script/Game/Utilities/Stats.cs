@@ -7,6 +7,8 @@ namespace LiftOff.Stats
 		FOXFIRE			= 1 << 2,
 		FLOWEROCKETS	= 1 << 3,
 
-		ALL				= DIVE | FLOWERINGS | FOXFIRE | FLOWEROCKETS
+		ALL				= DIVE | FLOWERINGS | FOXFIRE | FLOWEROCKETS,
+
+		FOXFIRES		= FOXFIRE
 	}
 }

@@ -14,6 +14,10 @@ namespace LiftOff.Defs
 		LOADING,
 		CONTROLS,
 
-		MAX
+		MAX,
+
+		CUTSCENE = BASE,
+		OPTIONS_MENU = NULL - 1,
+		SHOP_MENU = SHOP
 	}
 }

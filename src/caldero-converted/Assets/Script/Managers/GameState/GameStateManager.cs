@@ -29,6 +29,8 @@ namespace LiftOff.Defs
 		FN	= 8,
 		CH	= 9,
 		BPT = 10,
+
+		ENGLISH = EN,
 	}
 
 	public enum PopupLayout

@@ -51,5 +51,8 @@ namespace LiftOff.Shop
 	{
 		PERMANENT = 0,
 		TEMPORARY,
+
+		AM_PREVIEW = TEMPORARY,
+		AM_PREVIEW_LOCKED = TEMPORARY,
 	}
 }

@@ -4,8 +4,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using LiftOff.Defs;
-using LiftOff.FileIO;
-using LiftOff.Managers;
 using LiftOff.Social;
 
 /// <summary>

@@ -5,7 +5,9 @@ public enum GUIButtonState
 	Inactive = 0,
 	Normal,
 	Pressed,
-	Hover
+	Hover,
+
+	Disabled = Inactive
 }
 
 public enum GUIButtonSoundType

@@ -9,6 +9,8 @@ public enum Direction
 	DOWN,
 
 	COUNT,
+
+	NONE = UNDEFINED,
 }
 
 public static class UIKitX

@@ -8,6 +8,8 @@ namespace LiftOff.Defs
 		HIT_BULLSEYE,
 		HIT_BULLSEYE_2X,
 		HIT_PETAL,
-		HIT_PETAL_2X
+		HIT_PETAL_2X,
+
+		NONE = ALIVE
 	}
 }

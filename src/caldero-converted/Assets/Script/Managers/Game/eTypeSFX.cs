@@ -1,0 +1,7 @@
+namespace LiftOff.Defs
+{
+	public enum eTypeSFX
+	{
+		eTypeSFX_MusicRound,	// The music track of a round (SoundManager.setMusic)
+	}
+}

@@ -1,0 +1,176 @@
+// Stand-in of the Unity engine (UnityEngine): colliders, rigidbodies and physics settings. Bodies fall and move; nothing detects collisions.
+namespace UnityEngine
+{
+    public enum ForceMode { Force = 0, Acceleration = 5, Impulse = 1, VelocityChange = 2 }
+    public enum CollisionDetectionMode { Discrete = 0, Continuous = 1, ContinuousDynamic = 2 }
+    public enum PhysicMaterialCombine { Average = 0, Minimum = 2, Multiply = 1, Maximum = 3 }
+
+    [System.Flags]
+    public enum RigidbodyConstraints
+    {
+        None = 0,
+        FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8,
+        FreezeRotationX = 16, FreezeRotationY = 32, FreezeRotationZ = 64,
+        FreezePosition = 14, FreezeRotation = 112, FreezeAll = 126
+    }
+
+    public class PhysicMaterial : Object
+    {
+        internal PhysicMaterial() { }
+        public PhysicMaterial(string name) { this.name = name; }
+
+        public float dynamicFriction { get; set; } = 0.6f;
+        public float staticFriction { get; set; } = 0.6f;
+        public float bounciness { get; set; }
+        public PhysicMaterialCombine frictionCombine { get; set; }
+        public PhysicMaterialCombine bounceCombine { get; set; }
+    }
+
+    public class Collider : Component
+    {
+        PhysicMaterial mat;
+
+        public bool enabled { get; set; } = true;
+        public bool isTrigger { get; set; }
+
+        // As in Unity, a collider without a material answers one of its own.
+        public PhysicMaterial material
+        {
+            get { return mat ?? (mat = new PhysicMaterial("Default (Instance)")); }
+            set { mat = value; }
+        }
+
+        // The Rigidbody on this object or the nearest parent that has one.
+        public Rigidbody attachedRigidbody
+        {
+            get
+            {
+                for (Transform t = transform; t != null; t = t.parent)
+                {
+                    var rb = t.GetComponent<Rigidbody>();
+                    if (rb != null) return rb;
+                }
+                return null;
+            }
+        }
+    }
+
+    public class BoxCollider : Collider
+    {
+        public Vector3 center { get; set; }
+        public Vector3 size { get; set; } = Vector3.one;
+    }
+
+    public class SphereCollider : Collider
+    {
+        public Vector3 center { get; set; }
+        public float radius { get; set; } = 0.5f;
+    }
+
+    public class CapsuleCollider : Collider
+    {
+        public Vector3 center { get; set; }
+        public float radius { get; set; } = 0.5f;
+        public float height { get; set; } = 2f;
+        public int direction { get; set; } = 1;
+    }
+
+    public class MeshCollider : Collider
+    {
+        public Mesh sharedMesh { get; set; }
+    }
+
+    public class Rigidbody : Component
+    {
+        Vector3 accel;
+        bool sleeping;
+
+        public Vector3 velocity { get; set; }
+        public Vector3 angularVelocity { get; set; }
+        public float mass { get; set; } = 1f;
+        public bool useGravity { get; set; } = true;
+        public bool isKinematic { get; set; }
+        public RigidbodyConstraints constraints { get; set; }
+        public CollisionDetectionMode collisionDetectionMode { get; set; }
+
+        public void AddForce(float x, float y, float z) { AddForce(new Vector3(x, y, z), ForceMode.Force); }
+
+        // Force and Acceleration act over the next step; Impulse and VelocityChange change the velocity at once.
+        public void AddForce(Vector3 force, ForceMode mode)
+        {
+            if (isKinematic) return;
+            sleeping = false;
+            float m = mass > 0f ? mass : 1f;
+            switch (mode)
+            {
+                case ForceMode.Force: accel = accel + force * (1f / m); break;
+                case ForceMode.Acceleration: accel = accel + force; break;
+                case ForceMode.Impulse: velocity = velocity + force * (1f / m); break;
+                case ForceMode.VelocityChange: velocity = velocity + force; break;
+            }
+        }
+
+        public void Sleep() { sleeping = true; velocity = Vector3.zero; angularVelocity = Vector3.zero; accel = Vector3.zero; }
+        public void WakeUp() { sleeping = false; }
+        public bool IsSleeping() { return sleeping; }
+
+        // One physics step, called by the frame loop at each FixedUpdate.
+        internal void Step(float dt)
+        {
+            if (isKinematic || sleeping) { accel = Vector3.zero; return; }
+            Vector3 a = accel;
+            accel = Vector3.zero;
+            if (useGravity) a = a + Physics.gravity;
+            Vector3 v = velocity + a * dt;
+            if ((constraints & RigidbodyConstraints.FreezePositionX) != 0) v.x = 0f;
+            if ((constraints & RigidbodyConstraints.FreezePositionY) != 0) v.y = 0f;
+            if ((constraints & RigidbodyConstraints.FreezePositionZ) != 0) v.z = 0f;
+            velocity = v;
+            Transform t = transform;
+            t.position = t.position + v * dt;
+
+            Vector3 w = angularVelocity;
+            if ((constraints & RigidbodyConstraints.FreezeRotationX) != 0) w.x = 0f;
+            if ((constraints & RigidbodyConstraints.FreezeRotationY) != 0) w.y = 0f;
+            if ((constraints & RigidbodyConstraints.FreezeRotationZ) != 0) w.z = 0f;
+            float speed = w.magnitude;
+            if (speed > 1e-6f)
+            {
+                // Rotation by speed*dt radians about w, as a quaternion.
+                double half = speed * dt * 0.5;
+                float s = (float)System.Math.Sin(half) / speed;
+                Quaternion q = Quaternion.identity;
+                q.x = w.x * s; q.y = w.y * s; q.z = w.z * s; q.w = (float)System.Math.Cos(half);
+                t.rotation = q * t.rotation;
+            }
+        }
+    }
+
+    public struct RaycastHit
+    {
+        public Collider collider { get; set; }
+    }
+
+    public static class Physics
+    {
+        public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
+
+        // Nothing detects collisions: no ray hits anything.
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance, int layerMask)
+        {
+            hitInfo = default(RaycastHit);
+            return false;
+        }
+    }
+
+    // A contact delivered to OnCollisionEnter/Exit; the host or a test builds it.
+    public class Collision
+    {
+        public Collision() { }
+        public Collision(Collider collider) { this.collider = collider; }
+
+        public Collider collider { get; set; }
+        public GameObject gameObject { get { return collider != null ? collider.gameObject : null; } }
+        public Transform transform { get { return collider != null ? collider.transform : null; } }
+    }
+}

@@ -1,0 +1,151 @@
+using System;
+using System.IO;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+using Defs = LiftOff.Defs;
+
+// The saved game and the settings, kept in PlayerPrefs: what one run saves, the next run reads back.
+[Collection("Engine")]
+public class SaveTests : IDisposable
+{
+	readonly string m_OldFolder;
+	readonly string m_Folder;
+
+	public SaveTests()
+	{
+		m_OldFolder = PlayerPrefs.Folder;
+		m_Folder = Path.Combine(Path.GetTempPath(), "liftoff-save-" + Guid.NewGuid().ToString("N"));
+		Engine.Reset();
+		NewRun();
+	}
+
+	public void Dispose()
+	{
+		Engine.Reset();
+		ForgetSingletons();
+		PlayerPrefs.Folder = m_OldFolder;
+		if (Directory.Exists(m_Folder)) Directory.Delete(m_Folder, true);
+	}
+
+	// A fresh start of the game on the same save: the prefs reloaded from their file, the game's singletons not yet made.
+	void NewRun()
+	{
+		PlayerPrefs.Folder = m_Folder;
+		ForgetSingletons();
+	}
+
+	static void ForgetSingletons()
+	{
+		foreach (Type t in new[] { typeof(PlayerData), typeof(OptionSettings), typeof(GameManager) })
+			t.GetField("shared_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+	}
+
+	[Fact]
+	public void FoxfireWalletAndFullVersionOutliveTheRun_OnlyAPurchaseUnlocksTheFullVersion()
+	{
+		Assert.True(PlayerData.instance.modifyFoxfire(300));
+		Assert.True(PlayerData.instance.AddToDebt(120));
+		Assert.True(PlayerData.instance.PayBalance());
+
+		NewRun();
+		Assert.Equal(180, PlayerData.instance.Foxfire);
+		Assert.False(PlayerData.instance.FullVersion);
+
+		// The store answers through ShopRebound: a failed purchase leaves the game as it was.
+		var store = new GameObject("ShopRebound").AddComponent<ShopRebound>();
+		store.SendMessage("PurchaseFullVersionResponse", ShopRebound.CBPURCHASE_FAILED.ToString());
+		Assert.False(PlayerData.instance.FullVersion);
+		store.SendMessage("PurchaseFullVersionResponse", ShopRebound.CBPURCHASE_PURCHASED.ToString());
+		Assert.Empty(Engine.Errors);
+
+		NewRun();
+		Assert.True(PlayerData.instance.FullVersion);
+		Assert.Equal(180, PlayerData.instance.Foxfire);
+	}
+
+	[Fact]
+	public void StageProgressOfAWorldOutlivesTheRun()
+	{
+		GameData data = new GameData();
+		Assert.Equal(Defs.StageStatus.UNLOCKED, data.GetStage("1a").Status);
+		Assert.True(data.GetStage("1b").Locked);
+
+		Stage first = data.GetStage("1a"), second = data.GetStage("1b");
+		first.Status = Defs.StageStatus.GOLD;
+		first.HighScore = 900;
+		second.Status = Defs.StageStatus.SILVER;
+		second.HighScore = 1234;
+		data.FirstWorld.SaveAll();
+
+		NewRun();
+		GameData next = new GameData();
+		Assert.Equal(Defs.StageStatus.GOLD, next.GetStage("1a").Status);
+		Assert.Equal(900, next.GetStage("1a").HighScore);
+		Assert.Equal(Defs.StageStatus.SILVER, next.GetStage("1b").Status);
+		Assert.Equal(1234, next.GetStage("1b").HighScore);
+		Assert.True(next.GetStage("1c").Locked);
+		Assert.True(next.Worlds[1].FirstStage.Locked);
+	}
+
+	[Fact]
+	public void OptionsAreSavedReadBackAndErased()
+	{
+		Assert.Equal(1.0f, OptionSettings.instance.SFXVolume);
+		Assert.Equal("ID_OPT_CTRL1", OptionSettings.instance.GameControls);
+
+		OptionSettings.instance.SFXVolume = 0.25f;
+		OptionSettings.instance.MusicVolume = 0.5f;
+		OptionSettings.instance.NextControls();
+		OptionSettings.instance.Save();
+		Assert.Equal(new Vector2(-1, 1), GameManager.instance.ControlSet);
+
+		NewRun();
+		Assert.Equal(0.25f, OptionSettings.instance.SFXVolume);
+		Assert.Equal(0.5f, OptionSettings.instance.MusicVolume);
+		Assert.Equal("ID_OPT_CTRL2", OptionSettings.instance.GameControls);
+
+		Stage stage = GameManager.instance.GlobalGameData.GetStage("1b");
+		stage.Status = Defs.StageStatus.BRONZE;
+		stage.HighScore = 500;
+		stage.WorldRef.SaveAll();
+
+		OptionSettings.instance.EraseData();
+		Assert.Equal(1.0f, OptionSettings.instance.SFXVolume);
+		Assert.Equal(1.0f, OptionSettings.instance.MusicVolume);
+		Assert.Equal("ID_OPT_CTRL1", OptionSettings.instance.GameControls);
+		Assert.Equal(Vector2.one, GameManager.instance.ControlSet);
+
+		NewRun();
+		Assert.Equal(1.0f, OptionSettings.instance.SFXVolume);
+		Assert.Equal("ID_OPT_CTRL1", OptionSettings.instance.GameControls);
+		GameData erased = new GameData();
+		Assert.Equal(Defs.StageStatus.UNLOCKED, erased.GetStage("1a").Status);
+		Assert.True(erased.GetStage("1b").Locked);
+		Assert.True(erased.GetStage("1b").HighScore <= 0);
+		Assert.Empty(Engine.Errors);
+	}
+
+	// The touch schemes go round without the controller's; the controller's is not kept over its disconnection or the next run.
+	[Fact]
+	public void ControllerSchemeIsLeftOutOfTheRoundAndOfTheSave()
+	{
+		for (int i = 0; i < 3; i++) OptionSettings.instance.NextControls();
+		Assert.Equal("ID_OPT_CTRL4", OptionSettings.instance.GameControls);
+		OptionSettings.instance.NextControls();
+		Assert.Equal("ID_OPT_CTRL1", OptionSettings.instance.GameControls);
+		OptionSettings.instance.NextControls();
+
+		OptionSettings.instance.setGameControls(Defs.Controls.CONTROLLER);
+		Assert.Equal("ID_OPT_CTRL5", OptionSettings.instance.GameControls);
+		Assert.Equal(Defs.Controls.X_FLIP, OptionSettings.instance.PreviousControls);
+		OptionSettings.instance.Save();
+
+		OptionSettings.instance.setGameControls(OptionSettings.instance.PreviousControls);
+		Assert.Equal("ID_OPT_CTRL2", OptionSettings.instance.GameControls);
+		Assert.Equal(new Vector2(-1, 1), GameManager.instance.ControlSet);
+
+		NewRun();
+		Assert.Equal("ID_OPT_CTRL2", OptionSettings.instance.GameControls);
+	}
+}
