@@ -174,9 +174,16 @@ namespace UnityEngine
         {
             foreach (var cv in c.curves)
             {
-                if (cv.type != typeof(Transform)) continue;
                 Transform target = cv.path.Length == 0 ? transform : transform.Find(cv.path);
                 if (target == null) continue;
+                if (cv.type != typeof(Transform))
+                {
+                    // a float field of a script, as Unity animates them
+                    Component script = target.GetComponent(cv.type);
+                    var field = script == null ? null : cv.type.GetField(cv.property, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
+                    if (field != null) field.SetValue(script, System.Convert.ChangeType(cv.curve.Evaluate(t), field.FieldType));
+                    continue;
+                }
                 int dot = cv.property.LastIndexOf('.');
                 if (dot < 0) continue;
                 string prop = cv.property.Substring(0, dot), axis = cv.property.Substring(dot + 1);
@@ -186,6 +193,10 @@ namespace UnityEngine
                     case "localPosition": target.localPosition = With(target.localPosition, axis, value); break;
                     case "localScale": target.localScale = With(target.localScale, axis, value); break;
                     case "localEulerAngles": target.localEulerAngles = With(target.localEulerAngles, axis, value); break;
+                    case "localRotation":
+                        Quaternion q = target.localRotation;
+                        switch (axis) { case "x": q.x = value; break; case "y": q.y = value; break; case "z": q.z = value; break; case "w": q.w = value; break; }
+                        target.localRotation = q; break;
                 }
             }
         }

@@ -30,6 +30,8 @@ namespace UnityEngine
         /// <summary>Set by the host: creates the root objects of the level that is loaded (scenes are not written).</summary>
         public static Action<int> LevelLoader;
         public static int LevelCount = 1;
+        /// <summary>Set by the host: the name of the level of that index (scenes are not written).</summary>
+        public static Func<int, string> LevelName = i => "Level" + i;
         public static bool QuitRequested;
         /// <summary>Exceptions thrown by the game's scripts; like Unity, the loop logs them and goes on.</summary>
         public static readonly List<Exception> Errors = new List<Exception>();
@@ -430,7 +432,7 @@ namespace UnityEngine
     {
         public static int levelCount { get { return Engine.LevelCount; } }
         public static int loadedLevel { get; internal set; }
-        public static string loadedLevelName { get { return "Level" + loadedLevel; } }
+        public static string loadedLevelName { get { return Engine.LevelName(loadedLevel); } }
         public static RuntimePlatform platform { get; set; } = RuntimePlatform.Android;
         public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
 

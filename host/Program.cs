@@ -1,0 +1,118 @@
+// The start: plays Unity's part for LiftOff on the engine stand-in. It loads scene 0, creates each scene's
+// root classes (scenes are not written), runs the frame loop at a fixed step and feeds the device's input
+// from standard input, one command a line: frames N | touch X Y | back | tilt X Y | quit.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+
+public static class Scenes
+{
+	// The game's own root classes that each scene carries, by scene index; 8 and up are the stages.
+	static readonly Type[][] Roots = {
+		new[] { typeof(BaseSceneData), typeof(SoundModManager) },
+		new[] { typeof(Title3D) },
+		new[] { typeof(LevelSelectMenu) },
+		new[] { typeof(ShopMenu) },
+		new[] { typeof(SocialMenu) },
+		new[] { typeof(ResultsMenu) },
+		new[] { typeof(Loading) },
+		new[] { typeof(ControllerCalloutsMenu) },
+	};
+	static readonly string[] Names = { "Base", "Title", "LevelSelect", "Shop", "Social", "LocalResults", "Loading", "Controls" };
+
+	/// <summary>Hooks the scene table into the engine stand-in: 8 scenes and the stages of six worlds.</summary>
+	public static void Install()
+	{
+		Engine.LevelCount = 8 + 78;
+		Engine.LevelName = i => i < Names.Length ? Names[i] : "Stage" + i;
+		Engine.LevelLoader = Load;
+	}
+
+	static void Load(int level)
+	{
+		foreach (Type root in level < Roots.Length ? Roots[level] : new[] { typeof(GameStage) })
+		{
+			var go = new GameObject(root.Name);
+			if (root == typeof(BaseSceneData)) go.tag = Tag.BaseSceneData;
+			go.SetActive(false);
+			Component script = go.AddComponent(root);
+			Place(script);
+			go.SetActive(true);
+		}
+	}
+
+	// A public field that must hold a scene object gets a blank placeholder object of its type (art stays blank).
+	static void Place(Component script)
+	{
+		foreach (FieldInfo f in script.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
+		{
+			if (f.GetValue(script) != null) continue;
+			Type t = f.FieldType;
+			if (t.IsArray && typeof(UnityEngine.Object).IsAssignableFrom(t.GetElementType())) f.SetValue(script, Array.CreateInstance(t.GetElementType(), 0));
+			else if (t == typeof(GameObject)) f.SetValue(script, Child(script, f.Name).gameObject);
+			else if (typeof(Component).IsAssignableFrom(t) && !t.IsAbstract) f.SetValue(script, Child(script, f.Name).gameObject.AddComponent(t));
+		}
+	}
+
+	static Transform Child(Component script, string name)
+	{
+		var child = new GameObject(name);
+		child.transform.parent = script.transform;
+		return child.transform;
+	}
+}
+
+public static class Program
+{
+	public static void Main()
+	{
+		Scenes.Install();
+		Application.LoadLevel(0);
+		Engine.Step();
+		Show();
+		string line;
+		while (!Engine.QuitRequested && (line = Console.ReadLine()) != null)
+		{
+			string[] p = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+			if (p.Length == 0) continue;
+			switch (p[0])
+			{
+				case "frames": Engine.Run(int.Parse(p[1])); break;
+				case "touch": Tap(float.Parse(p[1]), float.Parse(p[2])); break;
+				case "back": Input.SetKey(KeyCode.Escape, true); Engine.Step(); Input.SetKey(KeyCode.Escape, false); Engine.Step(); break;
+				case "tilt": Input.acceleration = new Vector3(float.Parse(p[1]), float.Parse(p[2]), -1f); Engine.Step(); break;
+				case "quit": return;
+				default: Console.WriteLine("commands: frames N | touch X Y | back | tilt X Y | quit"); continue;
+			}
+			Show();
+		}
+	}
+
+	/// <summary>A tap at that screen pixel (from the bottom left, as Unity counts): a touch that begins, then ends a frame later.</summary>
+	public static void Tap(float x, float y)
+	{
+		var at = new Vector2(x, y);
+		Input.mousePosition = at;
+		Input.SetTouches(new Touch(0, at, TouchPhase.Began));
+		Input.SetMouseButton(0, true);
+		Engine.Step();
+		Input.SetTouches(new Touch(0, at, TouchPhase.Ended));
+		Input.SetMouseButton(0, false);
+		Engine.Step();
+	}
+
+	/// <summary>The loaded level and the texts that the screen shows, with where they stand on the screen.</summary>
+	public static void Show()
+	{
+		Console.WriteLine("== level " + Application.loadedLevel + " (" + Application.loadedLevelName + ")");
+		foreach (TextMesh text in UnityEngine.Object.FindObjectsOfType(typeof(TextMesh)).Cast<TextMesh>())
+		{
+			if (string.IsNullOrEmpty(text.text) || (text.renderer != null && !text.renderer.enabled)) continue;
+			Camera cam = Camera.allCameras.Where(c => (c.cullingMask & (1 << text.gameObject.layer)) != 0).LastOrDefault();
+			Vector3 at = cam != null ? cam.WorldToScreenPoint(text.transform.position) : Vector3.zero;
+			Console.WriteLine("  \"" + text.text.Replace("\n", " / ") + "\" at " + (int)at.x + " " + (int)at.y);
+		}
+	}
+}
