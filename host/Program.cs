@@ -32,6 +32,11 @@ public static class Scenes
 
 	static void Load(int level)
 	{
+		if (level > 0)
+		{
+			var cam = new GameObject("Main Camera", typeof(Camera), typeof(AudioListener));
+			cam.tag = "MainCamera";
+		}
 		foreach (Type root in level < Roots.Length ? Roots[level] : new[] { typeof(GameStage) })
 		{
 			var go = new GameObject(root.Name);

@@ -105,6 +105,8 @@ namespace UnityEngine
             {
                 var o = (Object)Activator.CreateInstance(made, true);
                 o.name = name;
+                // a blank placeholder texture still has a plain size, so that sums over its pixels stay finite
+                if (o is Texture t) t.width = t.height = 2048;
                 return o;
             });
         }
