@@ -10,15 +10,24 @@ using UnityEngine;
 public static class Scenes
 {
 	// The game's own root classes that each scene carries, by scene index; 8 and up are the stages.
-	static readonly Type[][] Roots = {
-		new[] { typeof(BaseSceneData), typeof(SoundModManager) },
-		new[] { typeof(Title3D) },
-		new[] { typeof(LevelSelectMenu) },
-		new[] { typeof(ShopMenu) },
-		new[] { typeof(SocialMenu) },
-		new[] { typeof(ResultsMenu) },
-		new[] { typeof(Loading) },
-		new[] { typeof(ControllerCalloutsMenu) },
+	// A name stands for a camera object of that name; "Main Camera" is tagged so and has the AudioListener.
+	const string Main = "Main Camera";
+	static readonly object[][] Roots = {
+		new object[] { typeof(BaseSceneData), typeof(SoundModManager) },
+		new object[] { Main, typeof(Title3D) },
+		new object[] { Main, "LEVEL SELECT", typeof(LevelSelectMenu) },
+		new object[] { typeof(ShopMenu) },
+		new object[] { typeof(SocialMenu) },
+		new object[] { typeof(ResultsMenu) },
+		new object[] { typeof(Loading) },
+		new object[] { typeof(ControllerCalloutsMenu) },
+	};
+	// Placeholders that must carry more than their own type: "Class.field" -> components.
+	static readonly Dictionary<string, Type[]> Extras = new Dictionary<string, Type[]> {
+		{ "Title3D.m_TitleModel", new[] { typeof(Animation) } },
+		{ "Loading.m_RocketModel", new[] { typeof(Rigidbody) } },
+		{ "Loading.m_LoadingBG", new[] { typeof(MeshRenderer) } },
+		{ "Loading.m_TextMesh", new[] { typeof(MeshRenderer) } },
 	};
 	static readonly string[] Names = { "Base", "Title", "LevelSelect", "Shop", "Social", "LocalResults", "Loading", "Controls" };
 
@@ -32,13 +41,15 @@ public static class Scenes
 
 	static void Load(int level)
 	{
-		if (level > 0)
+		foreach (object entry in level < Roots.Length ? Roots[level] : new object[] { typeof(GameStage) })
 		{
-			var cam = new GameObject("Main Camera", typeof(Camera), typeof(AudioListener));
-			cam.tag = "MainCamera";
-		}
-		foreach (Type root in level < Roots.Length ? Roots[level] : new[] { typeof(GameStage) })
-		{
+			if (entry is string name)
+			{
+				var cam = new GameObject(name, typeof(Camera));
+				if (name == Main) { cam.tag = "MainCamera"; cam.AddComponent<AudioListener>(); }
+				continue;
+			}
+			Type root = (Type)entry;
 			var go = new GameObject(root.Name);
 			if (root == typeof(BaseSceneData)) go.tag = Tag.BaseSceneData;
 			go.SetActive(false);
@@ -63,7 +74,9 @@ public static class Scenes
 
 	static Transform Child(Component script, string name)
 	{
-		var child = new GameObject(name);
+		Type[] extras;
+		Extras.TryGetValue(script.GetType().Name + "." + name, out extras);
+		var child = new GameObject(name, extras ?? Type.EmptyTypes);
 		child.transform.parent = script.transform;
 		return child.transform;
 	}

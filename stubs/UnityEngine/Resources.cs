@@ -146,12 +146,49 @@ namespace UnityEngine
                 int hash = line.IndexOf('#');
                 if (hash >= 0) line = line.Substring(0, hash).Trim();
                 if (line.Length == 0) continue;
-                Type t = Engine.FindType(line);
-                if (t == null || !typeof(Component).IsAssignableFrom(t)) { Debug.LogWarning("Resources: unknown component type '" + line + "' in " + file); continue; }
-                if (t == typeof(Transform) || go.GetComponent(t) != null) continue;
-                go.AddComponent(t);
+                // "Type" puts a component on the prefab; "clips: A, B" gives its Animation blank clips of those names;
+                // "child/path: Type, Type" makes a child object at that path carrying those components.
+                GameObject target = go;
+                string[] types = { line };
+                int colon = line.IndexOf(':');
+                if (colon >= 0)
+                {
+                    string head = line.Substring(0, colon).Trim();
+                    types = line.Substring(colon + 1).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+                    if (head == "clips")
+                    {
+                        Animation anim = go.GetComponent<Animation>() ?? go.AddComponent<Animation>();
+                        foreach (string clip in types) anim.AddClip(new AnimationClip(), clip.Trim());
+                        continue;
+                    }
+                    target = Child(go.transform, head);
+                }
+                foreach (string type in types)
+                {
+                    Type t = Engine.FindType(type.Trim());
+                    if (t == null || !typeof(Component).IsAssignableFrom(t)) { Debug.LogWarning("Resources: unknown component type '" + type.Trim() + "' in " + file); continue; }
+                    if (t == typeof(Transform) || target.GetComponent(t) != null) continue;
+                    target.AddComponent(t);
+                }
             }
             return go;
+        }
+
+        static GameObject Child(Transform parent, string path)
+        {
+            foreach (string part in path.Split('/'))
+            {
+                Transform next = parent.Find(part);
+                if (next == null)
+                {
+                    var child = new GameObject(part);
+                    Engine.MarkAsAsset(child);
+                    child.transform.parent = parent;
+                    next = child.transform;
+                }
+                parent = next;
+            }
+            return parent.gameObject;
         }
     }
 }
