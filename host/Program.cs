@@ -22,9 +22,11 @@ public static class Scenes
 		new object[] { typeof(Loading) },
 		new object[] { typeof(ControllerCalloutsMenu) },
 	};
-	// Placeholders that must carry more than their own type: "Class.field" -> components.
+	// Placeholders that must carry more than their own type, and the game's own scripts that the scene holds
+	// in a field: "Class.field" -> components (other fields of the game's types are set by the game).
 	static readonly Dictionary<string, Type[]> Extras = new Dictionary<string, Type[]> {
 		{ "Title3D.m_TitleModel", new[] { typeof(Animation) } },
+		{ "Title3D.pc", Type.EmptyTypes },
 		{ "Loading.m_RocketModel", new[] { typeof(Rigidbody) } },
 		{ "Loading.m_LoadingBG", new[] { typeof(MeshRenderer) } },
 		{ "Loading.m_TextMesh", new[] { typeof(MeshRenderer) } },
@@ -68,7 +70,8 @@ public static class Scenes
 			Type t = f.FieldType;
 			if (t.IsArray && typeof(UnityEngine.Object).IsAssignableFrom(t.GetElementType())) f.SetValue(script, Array.CreateInstance(t.GetElementType(), 0));
 			else if (t == typeof(GameObject)) f.SetValue(script, Child(script, f.Name).gameObject);
-			else if (typeof(Component).IsAssignableFrom(t) && !t.IsAbstract) f.SetValue(script, Child(script, f.Name).gameObject.AddComponent(t));
+			else if (typeof(Component).IsAssignableFrom(t) && !t.IsAbstract && (t.Namespace == "UnityEngine" || Extras.ContainsKey(script.GetType().Name + "." + f.Name)))
+				f.SetValue(script, Child(script, f.Name).gameObject.AddComponent(t));
 		}
 	}
 
@@ -132,5 +135,9 @@ public static class Program
 			Vector3 at = cam != null ? cam.WorldToScreenPoint(text.transform.position) : Vector3.zero;
 			Console.WriteLine("  \"" + text.text.Replace("\n", " / ") + "\" at " + (int)at.x + " " + (int)at.y);
 		}
+		// the buttons, where a tap reaches them (their touch area is kept in viewport coordinates)
+		foreach (GUIButton button in UnityEngine.Object.FindObjectsOfType(typeof(GUIButton)).Cast<GUIButton>())
+			if (!button.IsHidden())
+				Console.WriteLine("  [" + button.name + "] at " + (int)(button.m_TouchBounds.center.x * Screen.width) + " " + (int)(button.m_TouchBounds.center.y * Screen.height));
 	}
 }

@@ -1,5 +1,6 @@
 // Stand-in of the Unity engine (UnityEngine): Resources.Load from the project's Resources folder on disk, and TextAsset.
 using System;
+using System.Reflection;
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
@@ -147,9 +148,25 @@ namespace UnityEngine
                 if (hash >= 0) line = line.Substring(0, hash).Trim();
                 if (line.Length == 0) continue;
                 // "Type" puts a component on the prefab; "clips: A, B" gives its Animation blank clips of those names;
-                // "child/path: Type, Type" makes a child object at that path carrying those components.
+                // "child/path: Type, Type" makes a child object at that path carrying those components;
+                // "Type.field = child/path" sets a field of the prefab's component to that child.
                 GameObject target = go;
                 string[] types = { line };
+                int equals = line.IndexOf('=');
+                if (equals >= 0)
+                {
+                    // "Type.field = child/path": the prefab's serialized reference to one of its children
+                    string left = line.Substring(0, equals).Trim();
+                    int dot = left.LastIndexOf('.');
+                    Component owner = go.GetComponent(left.Substring(0, dot));
+                    FieldInfo field = owner == null ? null : owner.GetType().GetField(left.Substring(dot + 1), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+                    if (field == null) { Debug.LogWarning("Resources: no field '" + left + "' in " + file); continue; }
+                    GameObject child = Child(go.transform, line.Substring(equals + 1).Trim());
+                    field.SetValue(owner, field.FieldType == typeof(GameObject) ? (object)child
+                        : field.FieldType == typeof(Transform) ? child.transform
+                        : child.GetComponent(field.FieldType) ?? child.AddComponent(field.FieldType));
+                    continue;
+                }
                 int colon = line.IndexOf(':');
                 if (colon >= 0)
                 {
