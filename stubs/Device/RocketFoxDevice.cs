@@ -26,8 +26,10 @@ namespace UnityEngine
         // RF_GetQuality: a name of GameManager.QSettings (LOW, MEDIUM, HIGH).
         public static string Quality { get; set; } = "HIGH";
 
-        // No button or back key is ever down: the state methods answer -1, which is none of the game's key states.
+        // No gamepad button is ever down: the state methods answer -1, which is none of the game's key states.
+        // The back key is the device's (Unity's KeyCode.Escape): down on the frame it goes down.
         const int NoKeyState = -1;
+        const int BackKeyDown = 1;
 
         static readonly HashSet<string> facade = new HashSet<string>
         {
@@ -44,7 +46,7 @@ namespace UnityEngine
         {
             "getX", "getY", "getX1", "getY1", "getAState", "getBState", "getYState", "getL1State", "getR1State", "getL2State", "getR2State",
             "getStartState", "getSelectState", "getBackButtonState", "getMogaConnectionState", "getMogaControllerType", "resetAllMogaButtons",
-            "ScreenOnFlag", "GetLanguageIndex", "SetAttachView", "SetDetachView", "SetLabelHidden", "SetLabelText", "SetLabelTextFormat",
+            "ScreenOnFlag", "SetFullVersion", "GetLanguageIndex", "SetAttachView", "SetDetachView", "SetLabelHidden", "SetLabelText", "SetLabelTextFormat",
             "SetLabelTextSubstr", "GetLocalizedTextLength", "GetLocalizedText", "LaunchMNG",
             "JF_AdManager_LaunchInterstitial", "JF_AdManager_LaunchChartboostAd", "JF_AdManager_LaunchFlurryAd", "JF_AdManager_LaunchMoreGames",
         };
@@ -60,6 +62,7 @@ namespace UnityEngine
             {
                 case "RF_IsFreemium": answer = Freemium ? 1 : 0; break;
                 case "RF_GetQuality": answer = Quality; break;
+                case "getBackButtonState": answer = Input.GetKeyDown(KeyCode.Escape) ? BackKeyDown : NoKeyState; break;
                 default:
                     if (methodName.StartsWith("get") && methodName.EndsWith("State") && methodName != "getMogaConnectionState") answer = NoKeyState;
                     break;

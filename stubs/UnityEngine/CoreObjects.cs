@@ -132,6 +132,9 @@ namespace UnityEngine
         }
         public Component AddComponent(Type type)
         {
+            // the components a script requires come first, as Unity adds them
+            foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
+                if (GetComponent(req.m_Type0) == null) AddComponent(req.m_Type0);
             var c = (Component)Activator.CreateInstance(type, true);
             c.m_GameObject = this;
             m_Components.Add(c);
