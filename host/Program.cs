@@ -57,6 +57,19 @@ public static class Scenes
 			go.SetActive(false);
 			Component script = go.AddComponent(root);
 			Place(script);
+			if (root == typeof(GameStage))
+			{
+				// a stage's level content, at its plainest: the lift-off flower and one flower above it to reach
+				var flowers = new GameObject("FLOWEROCKETS");
+				flowers.transform.parent = go.transform;
+				foreach (float y in new[] { 0f, 60f })
+				{
+					var flower = new GameObject("Flower");
+					flower.transform.parent = flowers.transform;
+					flower.transform.position = new Vector3(0f, y, 0f);
+					flower.AddComponent<BasicTarget>();
+				}
+			}
 			go.SetActive(true);
 		}
 	}

@@ -16,7 +16,6 @@ public class PlatformTests : IDisposable
 
 	public void Dispose()
 	{
-		RocketFoxDevice.Freemium = true;
 		GameManager.Purchasing = false;
 		Engine.Reset();
 		Input.Reset();

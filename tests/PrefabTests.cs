@@ -32,7 +32,7 @@ namespace LiftOff.Tests
             Engine.Run(2);
 
             LandSkyController sky = display.GetComponentInChildren<LandSkyController>();
-            Assert.Equal("Island Camera", sky.HemisphereNode.transform.parent.parent.name);
+            Assert.Equal("island_w1(Clone)", sky.HemisphereNode.transform.parent.name);
             Assert.Same(display.transform, sky.HazardPlaneNode.transform.parent);
             Assert.True(sky.m_tHemisphere.activeSelf);
             Assert.Equal("skybox01", sky.m_bHemisphere.renderer.sharedMaterial.name);

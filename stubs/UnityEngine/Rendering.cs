@@ -147,6 +147,16 @@ namespace UnityEngine
             }
         }
 
+        // A renderer with no mesh, text or particles draws nothing, so no camera sees it.
+        bool DrawsSomething()
+        {
+            var tm = GetComponent<TextMesh>();
+            var mf = GetComponent<MeshFilter>();
+            var pe = GetComponent<ParticleEmitter>();
+            return (tm != null && !string.IsNullOrEmpty(tm.text)) || (mf != null && mf.sharedMesh != null && mf.sharedMesh.vertexCount > 0)
+                || (pe != null && pe.particleCount > 0);
+        }
+
         internal static Bounds BoxOf(Transform t, IList<Vector3> localPoints)
         {
             Vector3 min = new Vector3(float.MaxValue, float.MaxValue, float.MaxValue), max = -min;
@@ -164,7 +174,7 @@ namespace UnityEngine
         {
             get
             {
-                if (!enabled || !gameObject.activeInHierarchy) return false;
+                if (!enabled || !gameObject.activeInHierarchy || !DrawsSomething()) return false;
                 Vector3 c = bounds.center;
                 foreach (var cam in Camera.allCameras)
                 {

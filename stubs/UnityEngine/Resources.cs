@@ -167,7 +167,7 @@ namespace UnityEngine
                         : child.GetComponent(field.FieldType) ?? child.AddComponent(field.FieldType));
                     continue;
                 }
-                int colon = line.IndexOf(':');
+                int colon = line.LastIndexOf(':');
                 if (colon >= 0)
                 {
                     string head = line.Substring(0, colon).Trim();
