@@ -10,7 +10,8 @@ using UnityEngine;
 public static class Scenes
 {
 	// The game's own root classes that each scene carries, by scene index; 8 and up are the stages.
-	// A name stands for a camera object of that name; "Main Camera" is tagged so and has the AudioListener.
+	// A name stands for a camera object of that name: "Main Camera" is tagged so and has the AudioListener,
+	// the others are the scene's orthographic GUI cameras.
 	const string Main = "Main Camera";
 	static readonly object[][] Roots = {
 		new object[] { typeof(BaseSceneData), typeof(SoundModManager) },
@@ -22,14 +23,17 @@ public static class Scenes
 		new object[] { typeof(Loading) },
 		new object[] { typeof(ControllerCalloutsMenu) },
 	};
-	// Placeholders that must carry more than their own type, and the game's own scripts that the scene holds
-	// in a field: "Class.field" -> components (other fields of the game's types are set by the game).
-	static readonly Dictionary<string, Type[]> Extras = new Dictionary<string, Type[]> {
-		{ "Title3D.m_TitleModel", new[] { typeof(Animation) } },
-		{ "Title3D.pc", Type.EmptyTypes },
-		{ "Loading.m_RocketModel", new[] { typeof(Rigidbody) } },
-		{ "Loading.m_LoadingBG", new[] { typeof(MeshRenderer) } },
-		{ "Loading.m_TextMesh", new[] { typeof(MeshRenderer) } },
+	// Placeholders that must carry more than their own type (components, animation clips, the name the game
+	// finds them by), and the game's own scripts that the scene holds in a field: "Class.field" -> placeholder.
+	// Other fields of the game's types are set by the game.
+	sealed class Placeholder { public string Name; public Type[] Types = Type.EmptyTypes; public string[] Clips = { }; }
+	static readonly Dictionary<string, Placeholder> Extras = new Dictionary<string, Placeholder> {
+		{ "Title3D.m_TitleModel", new Placeholder { Types = new[] { typeof(Animation) }, Clips = new[] { "Main Intro" } } },
+		{ "Title3D.m_Rocket", new Placeholder { Name = "rocket" } },
+		{ "Title3D.pc", new Placeholder() },
+		{ "Loading.m_RocketModel", new Placeholder { Types = new[] { typeof(Rigidbody) } } },
+		{ "Loading.m_LoadingBG", new Placeholder { Types = new[] { typeof(MeshRenderer) } } },
+		{ "Loading.m_TextMesh", new Placeholder { Types = new[] { typeof(MeshRenderer) } } },
 	};
 	static readonly string[] Names = { "Base", "Title", "LevelSelect", "Shop", "Social", "LocalResults", "Loading", "Controls" };
 
@@ -49,6 +53,7 @@ public static class Scenes
 			{
 				var cam = new GameObject(name, typeof(Camera));
 				if (name == Main) { cam.tag = "MainCamera"; cam.AddComponent<AudioListener>(); }
+				else cam.camera.orthographic = true;
 				continue;
 			}
 			Type root = (Type)entry;
@@ -90,9 +95,10 @@ public static class Scenes
 
 	static Transform Child(Component script, string name)
 	{
-		Type[] extras;
-		Extras.TryGetValue(script.GetType().Name + "." + name, out extras);
-		var child = new GameObject(name, extras ?? Type.EmptyTypes);
+		Placeholder p;
+		if (!Extras.TryGetValue(script.GetType().Name + "." + name, out p)) p = new Placeholder();
+		var child = new GameObject(p.Name ?? name, p.Types);
+		foreach (string clip in p.Clips) child.animation.AddClip(new AnimationClip(), clip);
 		child.transform.parent = script.transform;
 		return child.transform;
 	}
@@ -140,7 +146,7 @@ public static class Program
 	/// <summary>The loaded level and the texts that the screen shows, with where they stand on the screen.</summary>
 	public static void Show()
 	{
-		Console.WriteLine("== level " + Application.loadedLevel + " (" + Application.loadedLevelName + ")");
+		Console.WriteLine("== level " + string.Join(" + ", Engine.LoadedLevels.Select(i => i + " (" + Engine.LevelName(i) + ")")));
 		foreach (TextMesh text in UnityEngine.Object.FindObjectsOfType(typeof(TextMesh)).Cast<TextMesh>())
 		{
 			if (string.IsNullOrEmpty(text.text) || (text.renderer != null && !text.renderer.enabled)) continue;
@@ -149,8 +155,12 @@ public static class Program
 			Console.WriteLine("  \"" + text.text.Replace("\n", " / ") + "\" at " + (int)at.x + " " + (int)at.y);
 		}
 		// the buttons, where a tap reaches them (their touch area is kept in viewport coordinates)
-		foreach (GUIButton button in UnityEngine.Object.FindObjectsOfType(typeof(GUIButton)).Cast<GUIButton>())
-			if (!button.IsHidden())
-				Console.WriteLine("  [" + button.name + "] at " + (int)(button.m_TouchBounds.center.x * Screen.width) + " " + (int)(button.m_TouchBounds.center.y * Screen.height));
+		foreach (GUIBaseClass button in UnityEngine.Object.FindObjectsOfType(typeof(GUIBaseClass)).Cast<GUIBaseClass>())
+		{
+			FieldInfo touch = button.GetType().GetField("m_TouchBounds", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+			if (button.IsHidden() || touch == null) continue;
+			Vector3 at = ((Bounds)touch.GetValue(button)).center;
+			Console.WriteLine("  [" + button.name + "] at " + (int)(at.x * Screen.width) + " " + (int)(at.y * Screen.height));
+		}
 	}
 }

@@ -46,6 +46,35 @@ namespace LiftOff.Tests
             Assert.Empty(Engine.Errors);
         }
 
+        // The fox in a stage: its model plays every animation the fox has, carries the ice cube on its cube node,
+        // and wears a hat from the shop: the hat's object shows with the hat's texture, the other accessories stay hidden.
+        [Fact]
+        public void FoxModelPlaysItsAnimationsAndWearsAShopHat()
+        {
+            GameObject stageObject = new GameObject("Stage");
+            stageObject.SetActive(false);
+            GameStage stage = stageObject.AddComponent<GameStage>();
+            stage.main_camera = new GameObject("Main Camera").AddComponent<Camera>();
+            GameManager.instance.current_stage = stage;
+            PlayerCharacter fox = new GameObject("Fox").AddComponent<PlayerCharacter>();
+            stage.pc = fox;
+            Engine.Step();
+
+            foreach (PlayerCharacter.Animations anim in Enum.GetValues(typeof(PlayerCharacter.Animations)))
+            {
+                fox.PlayAnimation(anim, true);
+                Assert.True(fox.FoxModel.animation.isPlaying);
+            }
+            Assert.NotNull(fox.FoxModel.transform.Find("guyFox_master:root2/guyFox_master:spineLow/guyFox_master:spineMid/guyFox_master:fox_cubeNode/iceCube(Clone)"));
+
+            Assert.True(fox.ApplyAccessory(ConsumableData.Create(0, "acc_party_hat", "acc_head_party_hat", 2), 0, LiftOff.Shop.AccMode.PERMANENT));
+            Transform hat = fox.Accessories["guyFox_master:acc_party_hat"];
+            Assert.True(hat.gameObject.activeSelf);
+            Assert.Equal("acc_head_party_hat", hat.renderer.material.mainTexture.name);
+            Assert.False(fox.Accessories["guyFox_master:acc_top_hat"].gameObject.activeSelf);
+            Assert.Empty(Engine.Errors);
+        }
+
         // A flower with rockets at its top and bottom takes the up-down model and flashes its shooter petals:
         // each petal and its _OFF twin take turns every quarter second.
         [Fact]

@@ -33,6 +33,8 @@ namespace UnityEngine
         /// <summary>Set by the host: the name of the level of that index (scenes are not written).</summary>
         public static Func<int, string> LevelName = i => "Level" + i;
         public static bool QuitRequested;
+        /// <summary>The level loaded last and those loaded additively over it.</summary>
+        public static readonly List<int> LoadedLevels = new List<int>();
         /// <summary>Exceptions thrown by the game's scripts; like Unity, the loop logs them and goes on.</summary>
         public static readonly List<Exception> Errors = new List<Exception>();
 
@@ -46,8 +48,10 @@ namespace UnityEngine
             foreach (GameObject go in s_Objects.ToArray()) if (go.transform.parent == null) DestroyNow(go);
             s_Objects.Clear(); s_Behaviours.Clear(); s_DestroyQueue.Clear(); s_PendingLevels.Clear(); Errors.Clear();
             QuitRequested = false; s_FixedAccumulator = 0f;
+            Random.Reseed(1); ParticleEmitter.Reseed(12345); Physics.gravity = new Vector3(0f, -9.81f, 0f);
             Time.time = 0f; Time.deltaTime = 0f; Time.timeScale = 1f; Time.realtimeSinceStartup = 0f;
             Application.loadedLevel = 0;
+            LoadedLevels.Clear();
         }
 
         /// <summary>Runs one frame.</summary>
@@ -84,7 +88,9 @@ namespace UnityEngine
                     foreach (GameObject go in s_Objects.ToArray())
                         if (!go.m_Destroyed && go.transform.parent == null && !go.m_DontDestroy) DestroyNow(go);
                     Application.loadedLevel = level;
+                    LoadedLevels.Clear();
                 }
+                LoadedLevels.Add(level);
                 LevelLoader?.Invoke(level);
                 if (op != null) op.isDone = true;
             }
@@ -409,6 +415,7 @@ namespace UnityEngine
                 {
                     object v = f.GetValue(c);
                     if (v is Object o && map.TryGetValue(o, out Object mapped)) f.SetValue(c, mapped);
+                    else if (v is Array multi && multi.Rank > 1) f.SetValue(c, multi.Clone());
                     else if (v is Array arr && !f.FieldType.GetElementType().IsValueType)
                     {
                         var copy = (Array)arr.Clone();

@@ -16,7 +16,8 @@ namespace UnityEngine
         public virtual string name { get { return m_Name; } set { m_Name = value; } }
         public int GetInstanceID() { return m_Id; }
 
-        public static implicit operator bool(Object o) { return !ReferenceEquals(o, null) && !o.m_Destroyed; }
+        // a component made with 'new' (on no GameObject) has no engine side: Unity counts it as null
+        public static implicit operator bool(Object o) { return !ReferenceEquals(o, null) && !o.m_Destroyed && !(o is Component c && ReferenceEquals(c.m_GameObject, null)); }
         public static bool operator ==(Object a, Object b)
         {
             bool aNull = !a, bNull = !b;

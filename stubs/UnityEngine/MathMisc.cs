@@ -119,7 +119,8 @@ namespace UnityEngine
 
     public static class Random
     {
-        static readonly System.Random generator = new System.Random();
+        static System.Random generator = new System.Random();
+        internal static void Reseed(int seed) { generator = new System.Random(seed); }
 
         // In [0, 1], both ends included.
         public static float value => generator.Next(0, 0x1000001) / (float)0x1000000;

@@ -18,7 +18,8 @@ namespace UnityEngine
     public class ParticleEmitter : Component
     {
         // Its own generator, so that emission does not disturb the game's UnityEngine.Random sequence.
-        static readonly System.Random rng = new System.Random(12345);
+        static System.Random rng = new System.Random(12345);
+        internal static void Reseed(int seed) { rng = new System.Random(seed); }
         readonly List<Particle> list = new List<Particle>();
         float pending;
         bool hadParticles;

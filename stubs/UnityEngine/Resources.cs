@@ -89,6 +89,7 @@ namespace UnityEngine
             string name = Path.GetFileNameWithoutExtension(file);
             if (ext == ".prefab")
             {
+                if (!asked.IsAssignableFrom(typeof(GameObject)) && !typeof(Component).IsAssignableFrom(asked)) return null;
                 var go = Cached(file, typeof(GameObject), () => MakePrefab(file, name)) as GameObject;
                 if (asked.IsAssignableFrom(typeof(GameObject))) return go;
                 if (typeof(Component).IsAssignableFrom(asked)) return go.GetComponent(asked);
@@ -100,12 +101,16 @@ namespace UnityEngine
                 return Cached(file, typeof(TextAsset), () => new TextAsset { name = name, data = File.ReadAllBytes(file) });
             }
             Type implied = ImpliedType(ext);
-            Type made = asked.IsAssignableFrom(implied) || asked.IsAbstract ? implied : asked;
+            Type made = implied ?? asked;
             if (!typeof(Object).IsAssignableFrom(made) || typeof(Component).IsAssignableFrom(made) || made == typeof(GameObject) || !asked.IsAssignableFrom(made)) return null;
             return Cached(file, made, () =>
             {
                 var o = (Object)Activator.CreateInstance(made, true);
                 o.name = name;
+                // a material file may name its texture and other values: "member = value" lines
+                if (ext == ".mat")
+                    foreach (string line in File.ReadAllLines(file))
+                        if (line.Contains("=")) Assign(o, line.Substring(0, line.IndexOf('=')).Trim(), line.Substring(line.IndexOf('=') + 1).Trim(), null, file);
                 // a blank placeholder texture still has a plain size, so that sums over its pixels stay finite
                 if (o is Texture t) t.width = t.height = 2048;
                 return o;
@@ -123,7 +128,7 @@ namespace UnityEngine
                 case ".shader": return typeof(Shader);
                 case ".asset": case ".mesh": return typeof(Mesh);
                 case ".physicmaterial": return typeof(PhysicMaterial);
-                default: return typeof(TextAsset);
+                default: return null;
             }
         }
 
@@ -149,22 +154,15 @@ namespace UnityEngine
                 if (line.Length == 0) continue;
                 // "Type" puts a component on the prefab; "clips: A, B" gives its Animation blank clips of those names;
                 // "child/path: Type, Type" makes a child object at that path carrying those components;
-                // "Type.field = child/path" sets a field of the prefab's component to that child.
+                // "Type.field = value" sets a field of the prefab's component (see Assign).
                 GameObject target = go;
                 string[] types = { line };
                 int equals = line.IndexOf('=');
                 if (equals >= 0)
                 {
-                    // "Type.field = child/path": the prefab's serialized reference to one of its children
                     string left = line.Substring(0, equals).Trim();
                     int dot = left.LastIndexOf('.');
-                    Component owner = go.GetComponent(left.Substring(0, dot));
-                    FieldInfo field = owner == null ? null : owner.GetType().GetField(left.Substring(dot + 1), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-                    if (field == null) { Debug.LogWarning("Resources: no field '" + left + "' in " + file); continue; }
-                    GameObject child = Child(go.transform, line.Substring(equals + 1).Trim());
-                    field.SetValue(owner, field.FieldType == typeof(GameObject) ? (object)child
-                        : field.FieldType == typeof(Transform) ? child.transform
-                        : child.GetComponent(field.FieldType) ?? child.AddComponent(field.FieldType));
+                    Assign(go.GetComponent(left.Substring(0, dot)), left.Substring(dot + 1), line.Substring(equals + 1).Trim(), go, file);
                     continue;
                 }
                 int colon = line.LastIndexOf(':');
@@ -189,6 +187,28 @@ namespace UnityEngine
                 }
             }
             return go;
+        }
+
+        // The serialized value of a field (or property): "@path" is an asset loaded from Resources, a plain value
+        // is read as the member's type, and anything else is the path of one of the prefab's children.
+        static void Assign(object owner, string member, string value, GameObject root, string file)
+        {
+            const BindingFlags all = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+            FieldInfo field = owner == null ? null : owner.GetType().GetField(member, all);
+            PropertyInfo prop = owner == null || field != null ? null : owner.GetType().GetProperty(member, all);
+            Type type = field != null ? field.FieldType : prop != null ? prop.PropertyType : null;
+            if (type == null) { Debug.LogWarning("Resources: no member '" + member + "' to set in " + file); return; }
+            object v;
+            if (value.StartsWith("@")) v = Load(value.Substring(1).Trim(), type);
+            else if (type.IsEnum) v = Enum.Parse(type, value);
+            else if (type.IsPrimitive || type == typeof(string)) v = Convert.ChangeType(value, type, System.Globalization.CultureInfo.InvariantCulture);
+            else
+            {
+                GameObject child = Child(root.transform, value);
+                v = type == typeof(GameObject) ? (object)child : type == typeof(Transform) ? child.transform
+                    : child.GetComponent(type) ?? child.AddComponent(type);
+            }
+            if (field != null) field.SetValue(owner, v); else prop.SetValue(owner, v);
         }
 
         static GameObject Child(Transform parent, string path)

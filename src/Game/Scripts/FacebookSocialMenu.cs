@@ -450,7 +450,7 @@ public class FacebookSocialMenu : GenericSocialTemplate
 			break;
 		}
 		SocialData.instance.SaveData();
-		SocialMenu.instance.mogaMenu.SetCurrentControllAt(3, 0);
+		if (GameManager.UseMogaMenus()) SocialMenu.instance.mogaMenu.SetCurrentControllAt(3, 0);
 		needsReInit = true;
 	}
 

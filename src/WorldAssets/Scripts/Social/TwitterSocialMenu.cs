@@ -515,7 +515,7 @@ public class TwitterSocialMenu : GenericSocialTemplate
 			break;
 		}
 		SocialData.instance.SaveData();
-		SocialMenu.instance.mogaMenu.SetCurrentControllAt(3, 0);
+		if (GameManager.UseMogaMenus()) SocialMenu.instance.mogaMenu.SetCurrentControllAt(3, 0);
 		needsReInit = true;
 	}
 

@@ -1,0 +1,39 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// The start: the game run as the host program runs it, from scene 0.
+public class HostTests
+{
+	static void Boot()
+	{
+		GameReset.NewSave();
+		Scenes.Install();
+		Application.LoadLevel(0);
+		Engine.Run(150);
+	}
+
+	[Fact]
+	public void BootLoadsTheBaseSceneThenTheTitleScreen()
+	{
+		Boot();
+		Assert.Equal(new[] { 0, 1 }, Engine.LoadedLevels);
+		Assert.True(Title3D.instance);
+		Assert.True(GameObject.Find("Button: Localized Play"));
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
+	public void PlayGoesThroughTheLoadingSceneToTheLevelSelect()
+	{
+		Boot();
+		GUIButton play = GameObject.Find("Button: Localized Play").GetComponent<GUIButton>();
+		Program.Tap(play.m_TouchBounds.center.x * Screen.width, play.m_TouchBounds.center.y * Screen.height);
+		Assert.Equal(new[] { 6 }, Engine.LoadedLevels);
+		Engine.Run(200);
+		Assert.Equal(new[] { 6, 2 }, Engine.LoadedLevels);
+		Assert.True(LevelSelectMenu.instance);
+		Assert.Null(Loading.instance);
+		Assert.Empty(Engine.Errors);
+	}
+}
