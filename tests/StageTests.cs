@@ -86,6 +86,52 @@ public class StageTests : IDisposable
 		Assert.DoesNotContain(Engine.Errors, e => e.StackTrace != null && (e.StackTrace.Contains("GameStage.") || e.StackTrace.Contains("PlayerCharacter.") || e.StackTrace.Contains("StatsTracker.")));
 	}
 
+	static void Tap(string button)
+	{
+		GUIButton b = GameObject.Find(button).GetComponent<GUIButton>();
+		Program.Tap(b.m_TouchBounds.center.x * Screen.width, b.m_TouchBounds.center.y * Screen.height);
+	}
+
+	static ShadowedTextMesh WinText(GameStage stage, string name)
+	{
+		return stage.winMenu ? stage.winMenu.GetComponentsInChildren<ShadowedTextMesh>(true).FirstOrDefault(t => t.name == "STM: " + name) : null;
+	}
+
+	// Plays "1a" with the given gold mark, rides both flowers and waits while the results menu counts the total up.
+	static GameStage WinStage1a(int goldScore)
+	{
+		GameStage stage = PlayStage1a();
+		stage.MinimumScoreForGold = goldScore;
+		BasicTarget[] flowers = UnityEngine.Object.FindObjectsOfType(typeof(BasicTarget)).Cast<BasicTarget>().OrderBy(f => f.transform.position.y).ToArray();
+		flowers[0].SendMessage("OnCollisionEnter", new Collision(stage.pc.collider));
+		Engine.Run(15);
+		flowers[1].SendMessage("OnCollisionEnter", new Collision(stage.pc.collider));
+		for (int i = 0; i < 900 && (WinText(stage, "Total Score Text") == null || WinText(stage, "Total Score Text").Hidden); i++)
+			Engine.Step();
+		Assert.True(int.Parse(WinText(stage, "Total Score Text").Text) < stage.Totals.Score);
+		for (int i = 0; i < 900 && WinText(stage, "Results Text").Hidden; i++)
+			Engine.Step();
+		Assert.Equal(stage.Totals.Score.ToString(), WinText(stage, "Total Score Text").Text);
+		return stage;
+	}
+
+	static string Results(GameStage stage)
+	{
+		return WinText(stage, "Results Text").Text.Replace("\n", " ");
+	}
+
+	// Plays "1a" until the fox falls and the fail menu is up, past the first fail's cut-scene.
+	static GameStage FailStage1a()
+	{
+		GameStage stage = PlayStage1a();
+		for (int i = 0; i < 600 && stage.failMenu == null; i++)
+			Engine.Step();
+		for (int i = 0; i < 600 && GameObject.Find("Cutscene: Fail (First Time)"); i++)
+			Engine.Step();
+		Engine.Step();
+		return stage;
+	}
+
 	// The countdown ends in the lift-off; landing on the lift-off flower sends the fox up on its rocket, the second
 	// flower is the last objective: the stage is complete, scores, and the results menu comes up.
 	[Fact]
@@ -122,9 +168,7 @@ public class StageTests : IDisposable
 	[Fact]
 	public void FoxFallsAndTheStageIsFailed()
 	{
-		GameStage stage = PlayStage1a();
-		for (int i = 0; i < 600 && stage.failMenu == null; i++)
-			Engine.Step();
+		GameStage stage = FailStage1a();
 		Assert.False(stage.pc.alive);
 		Assert.False(stage.stage_complete);
 		Assert.NotNull(stage.failMenu);
@@ -159,5 +203,79 @@ public class StageTests : IDisposable
 		Assert.False(stage.Paused);
 		Assert.Null(UnityEngine.Object.FindObjectOfType(typeof(PauseMenu)));
 		AssertNoStageErrors();
+	}
+
+	// Job 16: the results menu tallies the score, awards gold at the stage's gold mark with a new high score, saves the
+	// medal, unlocks 1b and pays the foxfire collected (once on the freemium build); Next starts 1b.
+	[Fact]
+	public void WinMenuTalliesAwardsGoldPaysTheFoxfireAndNextStartsTheNextStage()
+	{
+		GameStage stage = WinStage1a(200);
+		Assert.True(stage.Totals.Score >= 200 && stage.Totals.FoxfireCollected > 0);
+		Assert.Equal("Gold and a new high score!", Results(stage));
+		Assert.Equal(LiftOff.Defs.StageStatus.GOLD, GameManager.instance.LastPlayedStage.Status);
+		Assert.Equal(stage.Totals.Score, GameManager.instance.LastPlayedStage.HighScore);
+		Assert.True(GameManager.instance.GlobalGameData.GetStage("1b").Unlocked);
+		Assert.Equal(stage.Totals.FoxfireCollected, PlayerData.instance.Foxfire);
+		Tap("Button: Next Level");
+		Engine.Run(120);
+		Assert.Equal(new[] { 6, 9 }, Engine.LoadedLevels);
+		Assert.Equal("1b", GameManager.instance.LastPlayedStage.Id);
+		AssertNoStageErrors();
+	}
+
+	// Below the gold mark the medal is silver and the menu says how far gold is; Retry plays the stage again.
+	[Fact]
+	public void WinBelowTheGoldMarkIsSilverAndRetryReplaysTheStage()
+	{
+		GameStage stage = WinStage1a(1000);
+		Assert.Equal(LiftOff.Defs.StageStatus.SILVER, GameManager.instance.LastPlayedStage.Status);
+		Assert.Equal(string.Format("Silver! {0} more points for gold.", 1000 - stage.Totals.Score), Results(stage));
+		Tap("Button: Retry");
+		Engine.Run(120);
+		Assert.Equal(new[] { 6, 8 }, Engine.LoadedLevels);
+		Assert.NotSame(stage, GameManager.instance.current_stage);
+		Assert.Equal("1a", GameManager.instance.LastPlayedStage.Id);
+	}
+
+	// Job 17: the fail menu sells retry boosts for foxfire: one too dear doesn't open, a bought one is owed until Retry
+	// pays it, and the replayed stage applies it (the lighter fox: less gravity).
+	[Fact]
+	public void FailMenuBoostBoughtWithFoxfireIsPaidAndAppliedOnRetry()
+	{
+		GameStage stage = FailStage1a();
+		PlayerData.instance.modifyFoxfire(60);
+		Tap("Button: Pity Item #2");
+		Engine.Step();
+		Assert.Null(GameObject.Find("Button: Yes"));
+		Tap("Button: Pity Item #1");
+		Tap("Button: Yes");
+		Assert.Equal(60, PlayerData.instance.Foxfire);
+		Assert.Equal(10, PlayerData.instance.PendingBalance);
+		Tap("Button: Retry");
+		for (int i = 0; i < 600 && (GameManager.instance.current_stage == stage || GameManager.instance.current_stage.CurrentState != InGameState.INGAME); i++)
+			Engine.Step();
+		Assert.Equal(new[] { 6, 8 }, Engine.LoadedLevels);
+		Assert.Equal(10, PlayerData.instance.Foxfire);
+		Assert.Equal(-25f, Physics.gravity.y);
+		Assert.Equal(1, GameManager.instance.current_stage.Totals.TotalConsumables);
+	}
+
+	// Level select from the fail menu drops the boost bought and its debt.
+	[Fact]
+	public void FailMenuLevelSelectDropsTheBoughtBoost()
+	{
+		FailStage1a();
+		PlayerData.instance.modifyFoxfire(60);
+		Tap("Button: Pity Item #0");
+		Tap("Button: Yes");
+		Assert.Equal(35, PlayerData.instance.PendingBalance);
+		Tap("Button: Level Select");
+		Engine.Run(200);
+		Assert.Equal(new[] { 6, 2 }, Engine.LoadedLevels);
+		Assert.True(LevelSelectMenu.instance);
+		Assert.Equal(60, PlayerData.instance.PendingBalance);
+		Assert.Equal(60, PlayerData.instance.Foxfire);
+		Assert.DoesNotContain(true, GameManager.instance.difficulty_reduction_effects);
 	}
 }

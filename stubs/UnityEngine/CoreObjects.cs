@@ -359,12 +359,12 @@ namespace UnityEngine
         public void Rotate(Vector3 axis, float angle) { Rotate(axis, angle, Space.Self); }
         public void Rotate(Vector3 axis, float angle, Space relativeTo)
         {
-            rotation = AxisAngle(relativeTo == Space.Self ? TransformDirection(axis) : axis, angle) * rotation;
+            rotation = Quaternion.AngleAxis(angle, relativeTo == Space.Self ? TransformDirection(axis) : axis) * rotation;
         }
-        public void RotateAround(Vector3 axis, float angle) { rotation = AxisAngle(axis, angle) * rotation; }
+        public void RotateAround(Vector3 axis, float angle) { rotation = Quaternion.AngleAxis(angle, axis) * rotation; }
         public void RotateAround(Vector3 point, Vector3 axis, float angle)
         {
-            Quaternion q = AxisAngle(axis, angle);
+            Quaternion q = Quaternion.AngleAxis(angle, axis);
             position = point + q * (position - point);
             rotation = q * rotation;
         }
@@ -378,14 +378,6 @@ namespace UnityEngine
             if (dir.sqrMagnitude > 1e-12f) rotation = Quaternion.LookRotation(dir, worldUp);
         }
 
-        static Quaternion AxisAngle(Vector3 axis, float degrees)
-        {
-            axis = axis.normalized;
-            float half = degrees * Mathf.Deg2Rad * 0.5f, s = (float)Math.Sin(half);
-            Quaternion q = Quaternion.identity;
-            q.x = axis.x * s; q.y = axis.y * s; q.z = axis.z * s; q.w = (float)Math.Cos(half);
-            return q;
-        }
         static float Div(float a, float b) { return b == 0f ? 0f : a / b; }
     }
 }
