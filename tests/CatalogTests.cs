@@ -1,38 +1,14 @@
-using System;
-using System.IO;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 using Shop = LiftOff.Shop;
 
 // The shop catalogue (Resources/ShopData.xml) as the game reads it, on a fresh save of its own.
 [Collection("Engine")]
-public class CatalogTests : IDisposable
+public class CatalogTests
 {
-	readonly string m_OldFolder;
-	readonly string m_Folder;
-
 	public CatalogTests()
 	{
-		m_OldFolder = PlayerPrefs.Folder;
-		m_Folder = Path.Combine(Path.GetTempPath(), "liftoff-catalog-" + Guid.NewGuid().ToString("N"));
-		Engine.Reset();
-		ForgetSingletons();
-		PlayerPrefs.Folder = m_Folder;
-	}
-
-	public void Dispose()
-	{
-		Engine.Reset();
-		ForgetSingletons();
-		PlayerPrefs.Folder = m_OldFolder;
-		if (Directory.Exists(m_Folder)) Directory.Delete(m_Folder, true);
-	}
-
-	static void ForgetSingletons()
-	{
-		foreach (Type t in new[] { typeof(PlayerData), typeof(OptionSettings), typeof(GameManager), typeof(ShopData), typeof(SocialData) })
-			t.GetField("shared_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		GameReset.NewSave();
 	}
 
 	[Fact]

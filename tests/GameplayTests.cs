@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -11,63 +9,22 @@ namespace LiftOff.Tests
     // In a stage: a flower target launching the rocket it carries, and the mega tank boss leaving its first phase.
     // The engine and the saved game are global: these run in the same collection as the other tests that use them.
     [Collection("Saved game")]
-    public class GameplayTests : IDisposable
+    public class GameplayTests
     {
-        readonly string m_Folder;
-        readonly string m_OldRoot;
         readonly GameStage m_Stage;
         readonly PlayerCharacter m_Fox;
 
         public GameplayTests()
         {
-            m_Folder = Path.Combine(Path.GetTempPath(), "liftoff-gameplay-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(m_Folder);
-            Engine.Reset();
-            ForgetSingletons();
-            PlayerPrefs.Folder = Path.Combine(m_Folder, "prefs");
-            GameManager manager = GameManager.instance;
-
-            // The assets the code below loads by name: the flower's mesh, the rocket's trail, the burst, the fox's material.
-            m_OldRoot = Resources.Root;
-            string res = Path.Combine(m_Folder, "Resources");
-            Write(res, "flower_default.prefab", "Animation");
-            Write(res, "Rocket Trail.prefab", "ParticleEmitter");
-            Write(res, "Default burst.prefab", "ParticleEmitter\nParticleAnimator");
-            Write(res, "Guy/Materials/guyFox_body_mat.mat", "");
-            Write(res, "Boss/intermission1.xml", "<Cutscene></Cutscene>");
-            Resources.Root = res;
-
-            // The stage's own set-up (cameras, HUD, level) is not run: only its bookkeeping is used.
-            GameObject stageObject = new GameObject("Stage");
-            stageObject.SetActive(false);
-            m_Stage = stageObject.AddComponent<GameStage>();
-            manager.current_stage = m_Stage;
+            GameReset.NewSave();
+            // The shipped assets, and the boss's intermission cut-scene, which they don't hold.
+            GameReset.OwnResources(("Boss/intermission1.xml", "<Cutscene></Cutscene>"));
+            m_Stage = GameReset.BareStage();
 
             // The fox stands by: awake, but not playing.
             m_Fox = new GameObject("Fox").AddComponent<PlayerCharacter>();
             m_Fox.enabled = false;
             m_Stage.pc = m_Fox;
-        }
-
-        public void Dispose()
-        {
-            Engine.Reset();
-            ForgetSingletons();
-            Resources.Root = m_OldRoot;
-            if (Directory.Exists(m_Folder)) Directory.Delete(m_Folder, true);
-        }
-
-        static void Write(string root, string path, string text)
-        {
-            string file = Path.Combine(root, path);
-            Directory.CreateDirectory(Path.GetDirectoryName(file));
-            File.WriteAllText(file, text);
-        }
-
-        static void ForgetSingletons()
-        {
-            foreach (Type t in new[] { typeof(PlayerData), typeof(OptionSettings), typeof(GameManager) })
-                t.GetField("shared_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         }
 
         // A rocket from another flower hits this one: the flower launches the rocket it carries, which rises

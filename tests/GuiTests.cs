@@ -1,58 +1,33 @@
-using System;
 using System.Collections.Generic;
-using System.IO;
 using UnityEngine;
 using Xunit;
 
-// The game's own GUI pieces: gamepad navigation of a menu (ControllerMenu, GridItem), the dimming quad (DimBlock),
-// the cut-scene typewriter (TextWriter) and the colour ranges of the bitmap font (IntPair).
+// The game's own GUI pieces: gamepad navigation of a menu (ControllerMenu, GridItem), the dimming quad (DimBlock)
+// and the colour ranges of the bitmap font (IntPair).
 [Collection("Engine")]
-public class GuiTests : IDisposable
+public class GuiTests
 {
-	readonly string oldRoot;
-	readonly string oldPrefs;
-	readonly string folder;
-	readonly string root;
-
-	// The game's resources, with the text mesh prefab and the scene a test adds, and a saved game of its own.
 	public GuiTests()
 	{
-		Engine.Reset();
-		oldRoot = Resources.Root;
-		oldPrefs = PlayerPrefs.Folder;
-		folder = Path.Combine(Path.GetTempPath(), "liftoff_gui_" + Guid.NewGuid().ToString("N"));
-		root = Path.Combine(folder, "Resources");
-		foreach (string file in Directory.GetFiles(oldRoot, "*", SearchOption.AllDirectories))
-		{
-			Write(Path.GetRelativePath(oldRoot, file), File.ReadAllText(file));
-		}
-		Resources.Root = root;
-		PlayerPrefs.Folder = Path.Combine(folder, "prefs");
-	}
-
-	public void Dispose()
-	{
-		Resources.Root = oldRoot;
-		PlayerPrefs.Folder = oldPrefs;
-		Engine.Reset();
-		Directory.Delete(folder, true);
-	}
-
-	void Write(string path, string text)
-	{
-		string file = Path.Combine(root, path);
-		Directory.CreateDirectory(Path.GetDirectoryName(file));
-		File.WriteAllText(file, text);
+		GameReset.NewSave();
 	}
 
 	static readonly Vector2[] UpData = { new Vector2(0f, 0f), new Vector2(64f, 64f) };
 	static readonly Vector2[] DownData = { new Vector2(64f, 0f), new Vector2(64f, 64f) };
 
-	// A paw button of a menu, as the menus make them.
-	static GUIButton Button(string name, GameObject menu, SpriteManager sm, float x, float y)
+	// A menu's paw buttons (name, place on the screen), as the menus make them, on a sprite manager of the menu's own.
+	static GUIButton[] Buttons(string menuName, params (string name, float x, float y)[] buttons)
 	{
-		return NNAIGUI.AddTextLessButton(name, menu, sm, GUIButton.LabelStyle.NONE, GUIButton.PressedStyle.DEFAULT_PRESSED,
-			Vector2.one, new Vector2(x, y), -10f, UpData, DownData, null, null, GUIButtonSoundType.NoSound);
+		GameObject menu = new GameObject(menuName);
+		SpriteManager sm = NNAIGUI.CreateSpriteManager("SM: " + menuName, "lo_ui_menus_sprite", menu, "LiftOff/Sprite/VertexColorBlend", 3003);
+		GUIButton[] made = new GUIButton[buttons.Length];
+		for (int i = 0; i < buttons.Length; i++)
+		{
+			made[i] = NNAIGUI.AddTextLessButton(buttons[i].name, menu, sm, GUIButton.LabelStyle.NONE, GUIButton.PressedStyle.DEFAULT_PRESSED,
+				Vector2.one, new Vector2(buttons[i].x, buttons[i].y), -10f, UpData, DownData, null, null, GUIButtonSoundType.NoSound);
+		}
+		Engine.Step();
+		return made;
 	}
 
 	// The pause menu's grid: unpause alone on the top row (the rest of it leads down, then left), retry, options
@@ -61,13 +36,9 @@ public class GuiTests : IDisposable
 	[Fact]
 	public void PadMovesBetweenThePauseMenusButtonsAndClicksOne()
 	{
-		GameObject menu = new GameObject("Pause Menu");
-		SpriteManager sm = NNAIGUI.CreateSpriteManager("SM: Pause SM", "lo_ui_menus_sprite", menu, "LiftOff/Sprite/VertexColorBlend", 3003);
-		GUIButton unpause = Button("Button: Pause", menu, sm, 0.05f, 0.95f);
-		GUIButton retry = Button("Button: Retry", menu, sm, 0.33f, 0.64f);
-		GUIButton options = Button("Button: Options", menu, sm, 0.5f, 0.64f);
-		GUIButton levelSelect = Button("Button: Level Select", menu, sm, 0.67f, 0.64f);
-		Engine.Step();
+		GUIButton[] buttons = Buttons("Pause Menu", ("Button: Pause", 0.05f, 0.95f), ("Button: Retry", 0.33f, 0.64f),
+			("Button: Options", 0.5f, 0.64f), ("Button: Level Select", 0.67f, 0.64f));
+		GUIButton unpause = buttons[0], retry = buttons[1], options = buttons[2], levelSelect = buttons[3];
 
 		ControllerMenu mogaMenu = new ControllerMenu(2, 3);
 		mogaMenu.SetObject(0, 0, unpause);
@@ -108,14 +79,9 @@ public class GuiTests : IDisposable
 	[Fact]
 	public void MovePassesHiddenButtonsAndStopsWhereTheWayIsClosed()
 	{
-		GameObject menu = new GameObject("Fail Menu");
-		SpriteManager sm = NNAIGUI.CreateSpriteManager("SM: Fail SM", "lo_ui_menus_sprite", menu, "LiftOff/Sprite/VertexColorBlend", 3003);
-		GUIButton shop = Button("Shop", menu, sm, 0.8f, 0.8f);
-		GUIButton facebook = Button("Facebook", menu, sm, 0.8f, 0.6f);
-		GUIButton twitter = Button("Twitter", menu, sm, 0.8f, 0.4f);
-		GUIButton retry = Button("Retry", menu, sm, 0.2f, 0.2f);
-		GUIButton levelSelect = Button("Level Select", menu, sm, 0.8f, 0.2f);
-		Engine.Step();
+		GUIButton[] buttons = Buttons("Fail Menu", ("Shop", 0.8f, 0.8f), ("Facebook", 0.8f, 0.6f), ("Twitter", 0.8f, 0.4f),
+			("Retry", 0.2f, 0.2f), ("Level Select", 0.8f, 0.2f));
+		GUIButton shop = buttons[0], facebook = buttons[1], twitter = buttons[2], retry = buttons[3], levelSelect = buttons[4];
 		facebook.SetHidden(true);
 
 		ControllerMenu mogaMenu = new ControllerMenu(4, 3);
@@ -173,46 +139,6 @@ public class GuiTests : IDisposable
 		Engine.Step();
 		Assert.Null(blockObject.GetComponent<MeshRenderer>());
 		Assert.Null(blockObject.GetComponent<MeshFilter>());
-	}
-
-	// A cut-scene line is written a letter at a time: the player's write animation moves the writer on over the frames
-	// and the writer's text mesh shows the letters so far, then the whole line.
-	[Fact]
-	public void CutSceneWritesItsLineALetterAtATime()
-	{
-		const string line = "Welcome to the shop!";
-		Write("Prefabs/Text/SingleSleeveMesh.prefab", "TextMesh\nMeshRenderer");
-		Write("Scenes/TestLine.xml", "<Scene><Write object=\"textDisplay\" size=\"5\" halign=\"center\" valign=\"center\" unit=\"letter\" speed=\"0.1\">"
-			+ line + "</Write><WaitForAnimation object=\"textDisplay\"/></Scene>");
-		TextAsset scene = (TextAsset)Resources.Load("Scenes/TestLine", typeof(TextAsset));
-
-		CutScenePlayer player = new GameObject("Cutscene").AddComponent<CutScenePlayer>();
-		player.StartCoroutine(player.PlayScene(scene));
-		Engine.Step();
-		TextWriter writer = player.GetComponentInChildren<TextWriter>();
-		Assert.NotNull(writer);
-		Assert.Equal(line, writer.text);
-
-		List<int> shown = new List<int>();
-		for (int frame = 0; frame < 120 && player.isPlaying; frame++)
-		{
-			Engine.Step();
-			if (writer.CutsceneSTM != null)
-			{
-				string text = writer.CutsceneSTM.Text;
-				Assert.StartsWith(text, line);
-				shown.Add(text.Length);
-			}
-		}
-		Assert.False(player.isPlaying);
-		Assert.Equal(line, writer.CutsceneSTM.Text);
-		Assert.Equal(TextAnchor.MiddleCenter, writer.CutsceneSTM.Anchor);
-		Assert.Contains(shown, n => n > 0 && n < line.Length);
-		for (int i = 1; i < shown.Count; i++)
-		{
-			Assert.True(shown[i] >= shown[i - 1]);
-		}
-		Assert.Empty(Engine.Errors);
 	}
 
 	// A colour range of a string (IntPair x..y, both ends in) colours its letters; the others keep the backup colour.

@@ -6,28 +6,11 @@ using Xunit;
 // The screens' layouts and sprite sheets (src/Assets/Resources, read by UIData): the elements the menus look up,
 // and buttons that a tap can reach.
 [Collection("Engine")]
-public class LayoutTests : IDisposable
+public class LayoutTests
 {
-	readonly string oldPrefs;
-	readonly string prefs;
-
-	// A saved game of its own.
 	public LayoutTests()
 	{
-		Engine.Reset();
-		oldPrefs = PlayerPrefs.Folder;
-		prefs = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "liftoff_layout_" + Guid.NewGuid().ToString("N"));
-		PlayerPrefs.Folder = prefs;
-	}
-
-	public void Dispose()
-	{
-		PlayerPrefs.Folder = oldPrefs;
-		Engine.Reset();
-		if (System.IO.Directory.Exists(prefs))
-		{
-			System.IO.Directory.Delete(prefs, true);
-		}
+		GameReset.NewSave();
 	}
 
 	// The fail screen's coordinate file, as NNAIGUI reads it on a tablet-shaped screen (the host's 1280x720):

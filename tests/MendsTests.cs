@@ -1,29 +1,14 @@
-using System;
-using System.IO;
 using UnityEngine;
 using Xunit;
 using Defs = LiftOff.Defs;
 
 // Rules that work once the names the game's files use meet the names that are written.
 [Collection("Engine")]
-public class MendsTests : IDisposable
+public class MendsTests
 {
-	readonly string m_OldFolder;
-	readonly string m_Folder;
-
 	public MendsTests()
 	{
-		m_OldFolder = PlayerPrefs.Folder;
-		m_Folder = Path.Combine(Path.GetTempPath(), "liftoff-mends-" + Guid.NewGuid().ToString("N"));
-		Engine.Reset();
-		PlayerPrefs.Folder = m_Folder;
-	}
-
-	public void Dispose()
-	{
-		Engine.Reset();
-		PlayerPrefs.Folder = m_OldFolder;
-		if (Directory.Exists(m_Folder)) Directory.Delete(m_Folder, true);
+		GameReset.NewSave();
 	}
 
 	// World.CheckUnlocked() (GameData.TryUnlockSpecial's call, without includeSecret): read back from the save,

@@ -8,20 +8,11 @@ using Xunit;
 // The title screen and the menus it opens (options, credits, controller callouts, debug menu) and the game's popup,
 // run as the host runs them: scene 0 loads the title, a tap at a button's place on the screen presses it.
 [Collection("Engine")]
-public class MenusTests : IDisposable
+public class MenusTests
 {
 	public MenusTests()
 	{
 		GameReset.NewSave();
-		RocketFoxDevice.Calls.Clear();
-	}
-
-	public void Dispose()
-	{
-		GameManager.mogaConnected = false;
-		GameManager.Purchasing = false;
-		Engine.Reset();
-		Input.Reset();
 	}
 
 	// Boots as the host does, until the title's buttons have come in.

@@ -1,4 +1,4 @@
-using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -7,18 +7,11 @@ using Xunit;
 // Cut-scenes played by CutScenePlayer from the scripts the game ships, and the platform layer: the device's callbacks
 // (UnitySendMessage to an object by name), the store's purchase answers and the app being paused.
 [Collection("Engine")]
-public class PlatformTests : IDisposable
+public class PlatformTests
 {
 	public PlatformTests()
 	{
 		GameReset.NewSave();
-	}
-
-	public void Dispose()
-	{
-		GameManager.Purchasing = false;
-		Engine.Reset();
-		Input.Reset();
 	}
 
 	// A script of src/Assets/Resources played as the game plays it: a player of its own, run from another script.
@@ -41,24 +34,44 @@ public class PlatformTests : IDisposable
 		Engine.Step();
 	}
 
-	// The fail scene writes its line, keeps it up for its 1.5 s wait, then ends.
+	// The fail scene writes its line a letter at a time (the player's write animation moves the writer on over the
+	// frames, its text mesh shows the letters so far, then the whole line), keeps it up for its 1.5 s wait, then ends.
 	[Fact]
-	public void CutScene_PlaysItsScriptToTheEnd()
+	public void CutScene_WritesItsLineALetterAtATime_ThenPlaysItsScriptToTheEnd()
 	{
+		const string line = "Oh no! Better luck next time.";
 		CutScenePlayer player = Play("failure_scene", "Cutscene: Failure");
+		Engine.Step();
+		TextWriter writer = player.GetComponentInChildren<TextWriter>();
+		Assert.NotNull(writer);
+		Assert.Equal(line, writer.text);
+
+		List<int> shown = new List<int>();
 		int written = -1, frames = 0;
 		for (; frames < 300 && player.isPlaying; frames++)
 		{
 			Engine.Step();
-			TextWriter writer = player.GetComponentInChildren<TextWriter>();
-			if (written < 0 && writer != null && writer.CutsceneSTM != null && writer.CutsceneSTM.Text == "Oh no! Better luck next time.")
+			if (writer.CutsceneSTM != null)
 			{
-				written = frames;
+				string text = writer.CutsceneSTM.Text;
+				Assert.StartsWith(text, line);
+				shown.Add(text.Length);
+				if (written < 0 && text == line)
+				{
+					written = frames;
+				}
 			}
 		}
 		Assert.False(player.isPlaying);
 		Assert.True(written > 0);
 		Assert.InRange((frames - written) * Engine.FrameTime, 1.4f, 1.7f);
+		Assert.Equal(line, writer.CutsceneSTM.Text);
+		Assert.Equal(TextAnchor.MiddleCenter, writer.CutsceneSTM.Anchor);
+		Assert.Contains(shown, n => n > 0 && n < line.Length);
+		for (int i = 1; i < shown.Count; i++)
+		{
+			Assert.True(shown[i] >= shown[i - 1]);
+		}
 		Assert.Empty(Engine.Errors);
 	}
 
@@ -96,7 +109,7 @@ public class PlatformTests : IDisposable
 	[Fact]
 	public void FullVersion_CountsOnlyWhenTheStoreReportsThePurchase()
 	{
-		string save = GameReset.NewSave();
+		string save = PlayerPrefs.Folder;
 		new GameObject("Shop Rebound").AddComponent<ShopRebound>();
 		Assert.False(PlayerData.instance.FullVersion);
 
@@ -136,10 +149,7 @@ public class PlatformTests : IDisposable
 	// A stage whose play has run for a while (its own timer), as GameStage keeps it.
 	static GameStage StageInPlay(float playedFor)
 	{
-		GameObject stageObject = new GameObject("Stage");
-		stageObject.SetActive(false);
-		GameStage stage = stageObject.AddComponent<GameStage>();
-		GameManager.instance.current_stage = stage;
+		GameStage stage = GameReset.BareStage();
 		stage.FinishedSecondChance();
 		typeof(GameStage).GetField("timer", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(stage, playedFor);
 		return stage;

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -7,20 +6,12 @@ namespace LiftOff.Tests
 {
     // The shipped prefabs (src/Assets/Resources) carry the children, references and clips their scripts reach.
     [Collection("Saved game")]
-    public class PrefabTests : IDisposable
+    public class PrefabTests
     {
-        readonly string m_Save;
-
         public PrefabTests()
         {
-            m_Save = GameReset.NewSave();
+            GameReset.NewSave();
             new GameObject("Sound Mod Manager").AddComponent<SoundModManager>();
-        }
-
-        public void Dispose()
-        {
-            Engine.Reset();
-            if (Directory.Exists(m_Save)) Directory.Delete(m_Save, true);
         }
 
         // The islands of the menus: LandSky's sky dome goes with the first island and shows world 1's sky over
@@ -51,11 +42,8 @@ namespace LiftOff.Tests
         [Fact]
         public void FoxModelPlaysItsAnimationsAndWearsAShopHat()
         {
-            GameObject stageObject = new GameObject("Stage");
-            stageObject.SetActive(false);
-            GameStage stage = stageObject.AddComponent<GameStage>();
+            GameStage stage = GameReset.BareStage();
             stage.main_camera = new GameObject("Main Camera").AddComponent<Camera>();
-            GameManager.instance.current_stage = stage;
             PlayerCharacter fox = new GameObject("Fox").AddComponent<PlayerCharacter>();
             stage.pc = fox;
             Engine.Step();
@@ -80,9 +68,7 @@ namespace LiftOff.Tests
         [Fact]
         public void UpDownFlowerFlashesItsShooterPetals()
         {
-            GameObject stageObject = new GameObject("Stage");
-            stageObject.SetActive(false);
-            GameManager.instance.current_stage = stageObject.AddComponent<GameStage>();
+            GameReset.BareStage();
             GameObject flowerObject = new GameObject("Flower");
             flowerObject.SetActive(false);
             BasicTarget flower = flowerObject.AddComponent<BasicTarget>();

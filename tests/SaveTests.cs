@@ -1,68 +1,12 @@
-using System;
-using System.IO;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 using Defs = LiftOff.Defs;
 
 // The saved game and the settings, kept in PlayerPrefs: what one run saves, the next run reads back.
 [Collection("Engine")]
-public class SaveTests : IDisposable
+public class SaveTests
 {
-	readonly string m_OldFolder;
-	readonly string m_Folder;
-
-	public SaveTests()
-	{
-		m_OldFolder = PlayerPrefs.Folder;
-		m_Folder = Path.Combine(Path.GetTempPath(), "liftoff-save-" + Guid.NewGuid().ToString("N"));
-		Engine.Reset();
-		NewRun();
-	}
-
-	public void Dispose()
-	{
-		Engine.Reset();
-		ForgetSingletons();
-		PlayerPrefs.Folder = m_OldFolder;
-		if (Directory.Exists(m_Folder)) Directory.Delete(m_Folder, true);
-	}
-
-	// A fresh start of the game on the same save: the prefs reloaded from their file, the game's singletons not yet made.
-	void NewRun()
-	{
-		PlayerPrefs.Folder = m_Folder;
-		ForgetSingletons();
-	}
-
-	static void ForgetSingletons()
-	{
-		foreach (Type t in new[] { typeof(PlayerData), typeof(OptionSettings), typeof(GameManager) })
-			t.GetField("shared_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-	}
-
-	[Fact]
-	public void FoxfireWalletAndFullVersionOutliveTheRun_OnlyAPurchaseUnlocksTheFullVersion()
-	{
-		Assert.True(PlayerData.instance.modifyFoxfire(300));
-		Assert.True(PlayerData.instance.AddToDebt(120));
-		Assert.True(PlayerData.instance.PayBalance());
-
-		NewRun();
-		Assert.Equal(180, PlayerData.instance.Foxfire);
-		Assert.False(PlayerData.instance.FullVersion);
-
-		// The store answers through ShopRebound: a failed purchase leaves the game as it was.
-		var store = new GameObject("ShopRebound").AddComponent<ShopRebound>();
-		store.SendMessage("PurchaseFullVersionResponse", ShopRebound.CBPURCHASE_FAILED.ToString());
-		Assert.False(PlayerData.instance.FullVersion);
-		store.SendMessage("PurchaseFullVersionResponse", ShopRebound.CBPURCHASE_PURCHASED.ToString());
-		Assert.Empty(Engine.Errors);
-
-		NewRun();
-		Assert.True(PlayerData.instance.FullVersion);
-		Assert.Equal(180, PlayerData.instance.Foxfire);
-	}
+	readonly string m_Save = GameReset.NewSave();
 
 	[Fact]
 	public void StageProgressOfAWorldOutlivesTheRun()
@@ -78,7 +22,7 @@ public class SaveTests : IDisposable
 		second.HighScore = 1234;
 		data.FirstWorld.SaveAll();
 
-		NewRun();
+		GameReset.NewRun(m_Save);
 		GameData next = new GameData();
 		Assert.Equal(Defs.StageStatus.GOLD, next.GetStage("1a").Status);
 		Assert.Equal(900, next.GetStage("1a").HighScore);
@@ -100,7 +44,7 @@ public class SaveTests : IDisposable
 		OptionSettings.instance.Save();
 		Assert.Equal(new Vector2(-1, 1), GameManager.instance.ControlSet);
 
-		NewRun();
+		GameReset.NewRun(m_Save);
 		Assert.Equal(0.25f, OptionSettings.instance.SFXVolume);
 		Assert.Equal(0.5f, OptionSettings.instance.MusicVolume);
 		Assert.Equal("ID_OPT_CTRL2", OptionSettings.instance.GameControls);
@@ -116,7 +60,7 @@ public class SaveTests : IDisposable
 		Assert.Equal("ID_OPT_CTRL1", OptionSettings.instance.GameControls);
 		Assert.Equal(Vector2.one, GameManager.instance.ControlSet);
 
-		NewRun();
+		GameReset.NewRun(m_Save);
 		Assert.Equal(1.0f, OptionSettings.instance.SFXVolume);
 		Assert.Equal("ID_OPT_CTRL1", OptionSettings.instance.GameControls);
 		GameData erased = new GameData();
@@ -145,7 +89,7 @@ public class SaveTests : IDisposable
 		Assert.Equal("ID_OPT_CTRL2", OptionSettings.instance.GameControls);
 		Assert.Equal(new Vector2(-1, 1), GameManager.instance.ControlSet);
 
-		NewRun();
+		GameReset.NewRun(m_Save);
 		Assert.Equal("ID_OPT_CTRL2", OptionSettings.instance.GameControls);
 	}
 }

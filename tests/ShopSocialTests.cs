@@ -8,30 +8,20 @@ using Xunit;
 // The shop (scene 3), the social screen (scene 4) and the local results (scene 5), each opened from the level
 // select as the game does it (GameManager.Load through the loading scene), and used by taps on their buttons.
 [Collection("Saved game")]
-public class ShopSocialTests : IDisposable
+public class ShopSocialTests
 {
 	readonly string m_Folder;
 
-	// The host's scene table, with the loading scene's rocket renderers on the rocket as in the scene, and the
-	// menus' sprite managers and fox left empty as their scenes leave them (the menus make their own).
+	// The host's scene table, with the menus' sprite managers and fox left empty as their scenes leave them
+	// (the menus make their own).
 	public ShopSocialTests()
 	{
 		m_Folder = GameReset.NewSave();
-		ShopMenu.pcInstance = null;
-		FoxfireShopMenu.purchasing = false;
 		Scenes.Install();
 		Action<int> host = Engine.LevelLoader;
 		Engine.LevelLoader = level =>
 		{
 			host(level);
-			if (level == 6)
-			{
-				Loading l = (Loading)UnityEngine.Object.FindObjectOfType(typeof(Loading));
-				l.m_RocketRenderer = l.m_RocketModel.AddComponent<MeshRenderer>();
-				l.m_RocketSmoke.transform.parent = l.m_RocketSparkle.transform.parent = l.m_RocketModel.transform;
-				l.m_RocketSmokeRenderer = l.m_RocketSmoke.AddComponent<MeshRenderer>();
-				l.m_RocketSparkleRenderer = l.m_RocketSparkle.AddComponent<MeshRenderer>();
-			}
 			foreach (Type menu in new[] { typeof(ShopMenu), typeof(SocialMenu), typeof(ResultsMenu) })
 			{
 				Component root = UnityEngine.Object.FindObjectOfType(menu) as Component;
@@ -45,14 +35,6 @@ public class ShopSocialTests : IDisposable
 				}
 			}
 		};
-	}
-
-	public void Dispose()
-	{
-		RocketFoxDevice.Freemium = true;
-		FoxfireShopMenu.purchasing = false;
-		ShopMenu.pcInstance = null;
-		Engine.Reset();
 	}
 
 	static T Get<T>(object o, string name)
@@ -133,8 +115,6 @@ public class ShopSocialTests : IDisposable
 		Assert.DoesNotContain(Engine.Errors, e => e.StackTrace.Contains("Shop"));
 
 		GameReset.NewRun(m_Folder);
-		ShopMenu.pcInstance = null;
-		Scenes.Install();
 		Assert.Equal(new[] { 1, 2 }, ShopData.instance.SelectedParticleIndices.OrderBy(i => i));
 		Assert.Equal(430, PlayerData.instance.Foxfire);
 		Open(3);

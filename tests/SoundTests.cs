@@ -1,26 +1,17 @@
-using System;
-using System.IO;
 using UnityEngine;
 using Xunit;
 using LiftOff.Defs;
 
 // The sound system: the sounds that scene 0's "Sound Mod Manager" describes, played by name through SoundManager.
 [Collection("Engine")]
-public class SoundTests : IDisposable
+public class SoundTests
 {
-	readonly string oldRoot;
-	readonly string root;
 	readonly AudioClip beep;
 
 	public SoundTests()
 	{
-		Engine.Reset();
-		oldRoot = Resources.Root;
-		root = Path.Combine(Path.GetTempPath(), "liftoff_sound_" + Guid.NewGuid().ToString("N"));
-		Directory.CreateDirectory(Path.Combine(root, "Sounds"));
-		File.WriteAllText(Path.Combine(root, "Sounds", "beep.wav"), "");
-		File.WriteAllText(Path.Combine(root, "Sounds", "tune.wav"), "");
-		Resources.Root = root;
+		GameReset.NewSave();
+		GameReset.OwnResources(("Sounds/beep.wav", ""), ("Sounds/tune.wav", ""));
 		beep = (AudioClip)Resources.Load("Sounds/beep", typeof(AudioClip));
 		beep.length = 0.5f;
 
@@ -30,13 +21,6 @@ public class SoundTests : IDisposable
 		AddEntry(mod, "bgm_test", SoundModEntry.sfx_type.LEVEL_MUSIC, "Sounds/tune", true);
 		mod.AddComponent<SoundModManager>();
 		Engine.Step();
-	}
-
-	public void Dispose()
-	{
-		Resources.Root = oldRoot;
-		Engine.Reset();
-		Directory.Delete(root, true);
 	}
 
 	static void AddEntry(GameObject mod, string name, SoundModEntry.sfx_type type, string clip, bool looping)
@@ -111,30 +95,25 @@ public class SoundTests : IDisposable
 		SoundManager.instance.playMusic();
 		Assert.True(SoundManager.instance.isMusicPlaying());
 
-		float old_volume = OptionSettings.instance.MusicVolume;
-		try {
-			OptionSettings.instance.MusicVolume = 0.25f;
-			Engine.Step();
-			AudioSource music = SoundManager.instance.sound_manager.GetComponentInChildren<SFX>().GetComponent<AudioSource>();
-			Assert.Equal(0.5f * 0.25f, music.volume, 4);
+		OptionSettings.instance.MusicVolume = 0.25f;
+		Engine.Step();
+		AudioSource music = SoundManager.instance.sound_manager.GetComponentInChildren<SFX>().GetComponent<AudioSource>();
+		Assert.Equal(0.5f * 0.25f, music.volume, 4);
 
-			SoundManager.instance.PauseAudio(eTypeSFX.eTypeSFX_MusicRound);
-			Assert.False(music.isPlaying);
-			SoundManager.instance.ResumeAudio(eTypeSFX.eTypeSFX_MusicRound);
-			Assert.True(music.isPlaying);
+		SoundManager.instance.PauseAudio(eTypeSFX.eTypeSFX_MusicRound);
+		Assert.False(music.isPlaying);
+		SoundManager.instance.ResumeAudio(eTypeSFX.eTypeSFX_MusicRound);
+		Assert.True(music.isPlaying);
 
-			SFX beep_sfx = SoundManager.instance.createNewSFX("snd_beep", false);
-			beep_sfx.playSFX();
-			SoundManager.instance.stopAllAudio(true, false);
-			Assert.True(beep_sfx.finished);
-			Assert.True(SoundManager.instance.isMusicPlaying());
+		SFX beep_sfx = SoundManager.instance.createNewSFX("snd_beep", false);
+		beep_sfx.playSFX();
+		SoundManager.instance.stopAllAudio(true, false);
+		Assert.True(beep_sfx.finished);
+		Assert.True(SoundManager.instance.isMusicPlaying());
 
-			SoundManager.instance.stopMusic(false);
-			Assert.False(SoundManager.instance.isMusicPlaying());
-			SoundManager.instance.checkMusicPlaying();
-			Assert.True(music.isPlaying);
-		} finally {
-			OptionSettings.instance.MusicVolume = old_volume;
-		}
+		SoundManager.instance.stopMusic(false);
+		Assert.False(SoundManager.instance.isMusicPlaying());
+		SoundManager.instance.checkMusicPlaying();
+		Assert.True(music.isPlaying);
 	}
 }

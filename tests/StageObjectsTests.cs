@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -11,42 +9,16 @@ namespace LiftOff.Tests
     // The pieces a stage scene carries (targets, enemies, boosters and pickups, scenery), each made on a GameObject
     // in a stage as the scene has it: the stage, its camera, the base scene's sound mod manager, and the fox.
     [Collection("Saved game")]
-    public class StageObjectsTests : IDisposable
+    public class StageObjectsTests
     {
-        readonly string m_Save;
-        readonly string m_OldRoot;
         readonly GameStage m_Stage;
 
         public StageObjectsTests()
         {
-            m_Save = GameReset.NewSave();
-            m_OldRoot = Resources.Root;
-            // The shipped assets, and a medium tank model with the parts TankTarget looks for.
-            string res = Path.Combine(m_Save, "Resources");
-            foreach (string file in Directory.GetFiles(m_OldRoot, "*", SearchOption.AllDirectories))
-            {
-                string to = Path.Combine(res, Path.GetRelativePath(m_OldRoot, file));
-                Directory.CreateDirectory(Path.GetDirectoryName(to));
-                File.Copy(file, to);
-            }
-            File.WriteAllText(Path.Combine(res, "Tanks", "lo_obj_tank_m_binary.prefab"), "clips: Move, Fire, Damaged, Move Damaged\n"
-                + "MediumTank/GRP_turret_all/MT_turret_anim/grp_cannon/Barrel_Model_MT/cannon_end: Transform\n"
-                + "MediumTank/MT_body_group/MT_body_model: MeshFilter, MeshRenderer\n");
-            Resources.Root = res;
-
+            GameReset.NewSave();
             new GameObject("Sound Mod Manager").AddComponent<SoundModManager>();
-            GameObject stageObject = new GameObject("Stage");
-            stageObject.SetActive(false);
-            m_Stage = stageObject.AddComponent<GameStage>();
+            m_Stage = GameReset.BareStage();
             m_Stage.main_camera = new GameObject("Main Camera").AddComponent<Camera>();
-            GameManager.instance.current_stage = m_Stage;
-        }
-
-        public void Dispose()
-        {
-            Engine.Reset();
-            Resources.Root = m_OldRoot;
-            if (Directory.Exists(m_Save)) Directory.Delete(m_Save, true);
         }
 
         void SetState(Defs.InGameState state)

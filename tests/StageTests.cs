@@ -132,6 +132,16 @@ public class StageTests : IDisposable
 		return stage;
 	}
 
+	// Rides the lift-off flower, and the app goes to the background while the fox rides up: the pause menu comes up.
+	static void RideAndPause(GameStage stage)
+	{
+		UnityEngine.Object.FindObjectsOfType(typeof(BasicTarget)).Cast<BasicTarget>().OrderBy(f => f.transform.position.y).First()
+			.SendMessage("OnCollisionEnter", new Collision(stage.pc.collider));
+		Engine.Run(20);
+		Engine.ApplicationPause(true);
+		Engine.Run(10);
+	}
+
 	// The countdown ends in the lift-off; landing on the lift-off flower sends the fox up on its rocket, the second
 	// flower is the last objective: the stage is complete, scores, and the results menu comes up.
 	[Fact]
@@ -183,11 +193,7 @@ public class StageTests : IDisposable
 	public void AppPauseOpensThePauseMenuAndBackResumes()
 	{
 		GameStage stage = PlayStage1a();
-		UnityEngine.Object.FindObjectsOfType(typeof(BasicTarget)).Cast<BasicTarget>().OrderBy(f => f.transform.position.y).First()
-			.SendMessage("OnCollisionEnter", new Collision(stage.pc.collider));
-		Engine.Run(20);
-		Engine.ApplicationPause(true);
-		Engine.Run(10);
+		RideAndPause(stage);
 		Assert.True(stage.PauseMenuActive);
 		Assert.True(stage.Paused);
 		Assert.NotNull(UnityEngine.Object.FindObjectOfType(typeof(PauseMenu)));
@@ -277,5 +283,71 @@ public class StageTests : IDisposable
 		Assert.Equal(60, PlayerData.instance.PendingBalance);
 		Assert.Equal(60, PlayerData.instance.Foxfire);
 		Assert.DoesNotContain(true, GameManager.instance.difficulty_reduction_effects);
+	}
+
+	// Job 15: Options opens the options menu over the pause menu (Controls takes the next scheme) and Back returns to it;
+	// Retry plays the stage again; Level Select goes to the level select while the fox's rocket flies on and bursts:
+	// the fox lets go of it, as the fox outlives the stage.
+	[Fact]
+	public void PauseMenuOptionsRetryAndLevelSelect()
+	{
+		GameStage stage = PlayStage1a();
+		RideAndPause(stage);
+		Tap("Button: Options");
+		Engine.Run(5);
+		Assert.True(GameObject.Find("Options Menu"));
+		Assert.True(GameObject.Find("Button: Retry").GetComponent<GUIButton>().Hidden);
+		Tap("Button: Controls");
+		Assert.Equal(new Vector2(-1f, 1f), GameManager.instance.ControlSet);
+		Tap("Button: Back");
+		Engine.Run(5);
+		Assert.False(GameObject.Find("Options Menu"));
+		Assert.False(GameObject.Find("Button: Retry").GetComponent<GUIButton>().Hidden);
+		Assert.True(stage.Paused);
+
+		Tap("Button: Retry");
+		for (int i = 0; i < 600 && (GameManager.instance.current_stage == stage || GameManager.instance.current_stage.CurrentState != InGameState.INGAME); i++)
+			Engine.Step();
+		Assert.Equal(new[] { 6, 8 }, Engine.LoadedLevels);
+		stage = GameManager.instance.current_stage;
+		RideAndPause(stage);
+		Tap("Button: Level Select");
+		Engine.Run(250);
+		Assert.Equal(new[] { 6, 2 }, Engine.LoadedLevels);
+		Assert.True(LevelSelectMenu.instance);
+		Assert.Null(stage.pc.players_rocket);
+		AssertNoStageErrors();
+	}
+
+	// Job 14: tilting the device steers the fox as it rides up (tilted towards the player: left, to the right: away),
+	// and the next control scheme (X flipped) turns the left-right steering round.
+	[Fact]
+	public void TiltSteersTheFoxAndTheControlSchemeFlipsIt()
+	{
+		GameStage stage = PlayStage1a();
+		PlayerCharacter fox = stage.pc;
+		UnityEngine.Object.FindObjectsOfType(typeof(BasicTarget)).Cast<BasicTarget>().OrderBy(f => f.transform.position.y).First()
+			.SendMessage("OnCollisionEnter", new Collision(fox.collider));
+		Engine.Run(5);
+		Input.acceleration = new Vector3(0.2f, 0.3f, -1f);
+		Vector3 at = fox.transform.position;
+		Engine.Run(10);
+		Assert.True(fox.transform.position.x < at.x - 1f && fox.transform.position.z > at.z + 1f);
+		OptionSettings.instance.NextControls();
+		at = fox.transform.position;
+		Engine.Run(10);
+		Assert.True(fox.transform.position.x > at.x + 1f && fox.transform.position.z > at.z + 1f);
+		AssertNoStageErrors();
+	}
+
+	// The control scheme chosen is saved and steers on the next run of the game.
+	[Fact]
+	public void SavedControlSchemeSteersOnTheNextRun()
+	{
+		string save = PlayerPrefs.Folder;
+		OptionSettings.instance.NextControls();
+		OptionSettings.instance.Save();
+		GameReset.NewRun(save);
+		Assert.Equal(new Vector2(-1f, 1f), GameManager.instance.ControlSet);
 	}
 }

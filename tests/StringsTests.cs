@@ -1,6 +1,3 @@
-using System;
-using System.IO;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -8,29 +5,11 @@ namespace LiftOff.Tests
 {
     // The string tables that StringDB reads from Resources (StringsEN, CreditsEN, GlobalStrings), as the screens ask for their texts.
     [Collection("Saved game")]
-    public class StringsTests : IDisposable
+    public class StringsTests
     {
-        readonly string m_Folder;
-
         public StringsTests()
         {
-            m_Folder = Path.Combine(Path.GetTempPath(), "liftoff-strings-" + Guid.NewGuid().ToString("N"));
-            Engine.Reset();
-            PlayerPrefs.Folder = m_Folder;
-            ForgetSingletons();
-        }
-
-        public void Dispose()
-        {
-            Engine.Reset();
-            ForgetSingletons();
-            if (Directory.Exists(m_Folder)) Directory.Delete(m_Folder, true);
-        }
-
-        static void ForgetSingletons()
-        {
-            foreach (Type t in new[] { typeof(StringDB), typeof(PlayerData), typeof(OptionSettings), typeof(GameManager) })
-                t.GetField("shared_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            GameReset.NewSave();
         }
 
         [Fact]

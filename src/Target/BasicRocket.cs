@@ -70,9 +70,9 @@ public class BasicRocket : Rocket
 	protected override void doDetonate(SFX burstSFX)
 	{
 		// the fox lets go of the rocket before it bursts
-		if (GameManager.instance.current_stage != null)
+		if (m_Transform.parent != null)
 		{
-			PlayerCharacter pc = GameManager.instance.current_stage.pc;
+			PlayerCharacter pc = m_Transform.parent.GetComponent<PlayerCharacter>();
 			if (pc != null && pc.players_rocket == this)
 			{
 				pc.FoxRideOn(null, false, true);

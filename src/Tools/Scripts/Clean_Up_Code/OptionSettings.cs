@@ -81,7 +81,7 @@ public class OptionSettings
         setGameControls( (Controls)( ( (int)m_Controls + 1 ) % (int)Controls.CONTROLLER ) );
     }
 
-    // Reads the settings back. The scheme is not handed to GameManager here: OptionSettings is first made inside GameManager's constructor.
+    // Reads the settings back. The scheme is not handed to GameManager here: OptionSettings is first made inside GameManager's constructor (GameManager.instance hands it on once made).
     private void Load()
     {
         m_SFXVolume = PlayerPrefs.GetFloat( kSFXVolume, DEFAULT_SFX_VOLUME );

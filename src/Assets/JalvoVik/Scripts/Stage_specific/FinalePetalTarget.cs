@@ -254,6 +254,7 @@ public class FinalePetalTarget : Target {
         doOnCollisionEnter(collision);
 
         score_ *= 2;
+        m_ParentFinaleTarget.Score = score_;
     }
 	
 	protected override void doDetonate()
