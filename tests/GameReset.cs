@@ -26,6 +26,7 @@ public static class GameReset
 	public static void NewRun(string folder)
 	{
 		Engine.Reset();
+		Engine.LevelLoader = null;
 		Input.Reset();
 		RocketFoxDevice.Calls.Clear();
 		RocketFoxDevice.Freemium = true;

@@ -6,16 +6,11 @@ using StageStatus = LiftOff.Defs.StageStatus;
 
 // The level select (scene 2), opened from the title as Play does it, run as the host runs it: a tap at a button's place.
 [Collection("Saved game")]
-public class LevelSelectTests : IDisposable
+public class LevelSelectTests
 {
 	public LevelSelectTests()
 	{
 		GameReset.NewSave();
-	}
-
-	public void Dispose()
-	{
-		Engine.Reset();
 	}
 
 	// Boots, goes to the level select and waits past its first second, when its buttons don't answer yet.

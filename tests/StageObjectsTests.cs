@@ -246,5 +246,228 @@ namespace LiftOff.Tests
             Assert.Equal(10f, lift.transform.position.y, 3);
             Assert.Empty(Engine.Errors);
         }
+
+        static T Child<T>(Component parent, string name) where T : Component
+        {
+            GameObject go = new GameObject(name);
+            go.transform.parent = parent.transform;
+            go.transform.localPosition = Vector3.zero;
+            return typeof(T) == typeof(Transform) ? (T)(Component)go.transform : go.AddComponent<T>();
+        }
+
+        static GameObject Clips(GameObject go, params string[] clips)
+        {
+            Animation a = go.GetComponent<Animation>() ?? go.AddComponent<Animation>();
+            foreach (string c in clips) a.AddClip(new AnimationClip(), c);
+            return go;
+        }
+
+        // A finale as its scene sets it: the bullseye (mesh, direct hit, bull's rocket), two side rockets, four petals
+        // (their mesh, flap animation and 2x spot), petal i launching at 80 + 25 i (a colour rank each).
+        static FinaleTarget Finale(out FinalePetalTarget[] petals)
+        {
+            FinaleTarget finale = Make<FinaleTarget>("Finale", new Vector3(0f, 300f, 0f));
+            FinaleBullseyeTarget bulls = finale.m_Bullseye = Child<FinaleBullseyeTarget>(finale, "Bullseye");
+            bulls.launch_vector = new Vector3(0f, 130f, 0f);
+            bulls.m_BullseyeMesh = Clips(Child<MeshRenderer>(bulls, "bulls").gameObject, "Take 001");
+            bulls.m_DirectHit = Child<FinaleDirectHit>(bulls, "DirectHit");
+            bulls.m_DirectHit.m_ParentFinaleBullseye = bulls;
+            Clips(bulls.m_DirectHit.gameObject, "Take 001");
+            bulls.m_BullsRocket = Child<BasicRocket>(bulls, "Bull's Rocket");
+            finale.m_AdjacentLeftRocket = Child<BasicRocket>(finale, "Left");
+            finale.m_AdjacentRightRocket = Child<BasicRocket>(finale, "Right");
+            finale.m_Petals = new Transform[4];
+            petals = new FinalePetalTarget[4];
+            for (int i = 0; i < 4; i++)
+            {
+                FinalePetalTarget p = petals[i] = Child<FinalePetalTarget>(finale.m_Petals[i] = Child<Transform>(finale, "Petal " + i), "Target");
+                p.launch_vector = new Vector3(0f, 80f + 25f * i, 0f);
+                p.m_PetalMesh = Child<MeshRenderer>(p, "Mesh").gameObject;
+                p.m_ColliderMesh = p.gameObject.AddComponent<MeshCollider>();
+                p.m_FinaleFlowerPetalAnimation = Child<FinaleFlowerPetalAnimation>(p, "Flap");
+                Clips(p.m_FinaleFlowerPetalAnimation.gameObject, "Hit", "Flap", "Direct");
+                p.m_FinalePetalTarget2x = Child<FinalePetalTarget2x>(p, "2x");
+                p.m_FinalePetalTarget2x.m_Parent = p;
+                p.m_PetalRenderers = new Renderer[] { p.m_PetalMesh.renderer };
+                p.m_2XRenderers = new Renderer[0];
+                p.m_ParticleFxParentNodes = new Transform[] { Child<Transform>(p, "Fx") };
+            }
+            return finale;
+        }
+
+        // 18, the finale: where the fox lands decides its score: a petal by its colour rank (its launch strength), a
+        // petal's 2x spot twice that, the bullseye's direct hit twice the bullseye's, which carries the fox up on the
+        // bull's rocket. Each finale then goes off, petals and all.
+        [Fact]
+        public void FinaleScoresByWhereTheFoxLands()
+        {
+            PlayerCharacter fox = FlyingFox();
+            FinaleTarget first = Finale(out FinalePetalTarget[] petals), second = Finale(out FinalePetalTarget[] petals2), third = Finale(out _);
+            Engine.Step();
+
+            petals[2].SendMessage("OnCollisionEnter", new Collision(fox.collider));
+            Engine.Run(3);
+            Assert.Equal(400, m_Stage.Totals.FinalesScore);
+            petals2[1].m_FinalePetalTarget2x.SendMessage("OnCollisionEnter", new Collision(fox.collider));
+            Engine.Run(3);
+            Assert.Equal(400 + 2 * 300, m_Stage.Totals.FinalesScore);
+            BasicRocket bullsRocket = third.m_Bullseye.m_BullsRocket;
+            third.m_Bullseye.m_DirectHit.SendMessage("OnCollisionEnter", new Collision(fox.collider));
+            Assert.Same(bullsRocket, fox.players_rocket);
+            Engine.Run(10);
+            Assert.Equal(400 + 2 * 300 + 2 * 400, m_Stage.Totals.FinalesScore);
+            Assert.False(first || second || third);
+            Assert.All(petals.Concat(petals2), p => Assert.False(p));
+            Assert.Empty(Engine.Errors);
+        }
+
+        // 19: a small UFO seen by a camera charges and sends out its electric pulse; one rocket brings it down: it scores
+        // as an enemy. Its wreck, and a tank's, go once their explosions' flames have died down.
+        [Fact]
+        public void UfoPulsesAndItsWreckBurnsOut()
+        {
+            FlyingFox().rigidbody.isKinematic = true;
+            UFOTarget ufo = Make<UFOTarget>("UFO", new Vector3(0f, 0f, 100f));
+            ufo.gameObject.AddComponent<SphereCollider>();
+            GameObject model = ufo.target_model = Clips(Child<MeshRenderer>(ufo, "Model").gameObject, "Death", "Idle");
+            Mesh mesh = new Mesh();
+            mesh.vertices = new[] { Vector3.zero, Vector3.up };
+            model.AddComponent<MeshFilter>().sharedMesh = mesh;
+            ufo.m_VisibilityRef = model.GetComponent<MeshRenderer>();
+            ufo.m_TankRenderers = ufo.m_MegatankRenderers = new MeshRenderer[0];
+            ufo.m_ElectroSphere = Child<SphereCollider>(ufo, "Electro Sphere").transform;
+            ufo.m_Electrowave = Child<Pulsewave>(ufo, "Electrowave");
+            Make<Camera>("Camera", new Vector3(0f, 0f, 50f));
+            bool pulsed = false;
+            for (int i = 0; i < 300 && !pulsed; i++, Engine.Step())
+                pulsed = ufo.m_Electrowave.Finished;
+            Assert.True(pulsed);
+            Assert.Same(ufo.transform, ufo.m_Electrowave.transform.parent);
+
+            BasicRocket rocket = Make<BasicRocket>("Rocket", new Vector3(0f, -10f, 100f));
+            Engine.Step();
+            ufo.SendMessage("OnCollisionEnter", new Collision(rocket.collider));
+            Engine.Step();
+            Assert.False(ufo);
+            Assert.Equal(250, m_Stage.Totals.EnemiesScore);
+            // A tank's wreck burns out as well.
+            TankTarget tank = Make<TankTarget>("Tank", new Vector3(0f, 0f, 40f));
+            BasicRocket second = Make<BasicRocket>("Rocket 2", new Vector3(0f, -10f, 40f));
+            Engine.Step();
+            tank.SendMessage("OnCollisionEnter", new Collision(second.collider));
+            Engine.Step();
+            Assert.Equal(2, UnityEngine.Object.FindObjectsOfType(typeof(ExpiringTankObject)).Length);
+            Engine.Run(12 * 30);
+            Assert.Empty(UnityEngine.Object.FindObjectsOfType(typeof(ExpiringTankObject)));
+            Assert.Empty(Engine.Errors);
+        }
+
+        // 19: the boss fight end to end: the mega tank's three hits in phase 1, a cut-scene, three in phase 2, after which
+        // the Grand Marshal stands where it fell; the ground of phase 1 breaks and falls, that of phase 2 is absorbed;
+        // three hits on the Marshal, a cut-scene, and the fox's rocket finishes it off.
+        [Fact]
+        public void BossFightRunsThroughItsPhases()
+        {
+            const string scene = "<Scene>\n\t<WaitForTime time=\"1\"/>\n</Scene>\n";
+            GameReset.OwnResources(("Boss/1.xml", scene), ("Boss/2.xml", scene), ("Boss/3.xml", scene));
+            PlayerCharacter fox = FlyingFox();
+            fox.rigidbody.isKinematic = true;
+            Transform bossParent = new GameObject("Boss Path").transform;
+            MegaTank tank = Make<MegaTank>("Mega Tank", new Vector3(0f, 0f, 100f));
+            tank.transform.parent = bossParent;
+            // The fight runs its coroutines on an active object (the stage here is kept inactive).
+            BossEncounter fight = new GameObject("Boss Fight").AddComponent<BossEncounter>();
+            fight.GetComponent<GameStage>().enabled = false;
+            GameManager.instance.current_stage = m_Stage;
+            fight.m_Phase1BossNavi = new MotionNavi[3];
+            fight.m_Phase2BossNavi = new MotionNavi[3];
+            fight.m_Phase3BossNavi = new MotionNavi[3];
+            fight.m_Phase1Turrets = fight.m_Phase2Turrets = fight.m_Phase3Turrets = new FortTurret[0];
+            fight.m_Phase1ChangeExplosives = new GameObject("Explosives 1");
+            fight.m_Phase2ChangeExplosives = new GameObject("Explosives 2");
+            fight.m_IntermissionCutscenes = new[] { "1", "2", "3" }.Select(n => (TextAsset)Resources.Load("Boss/" + n, typeof(TextAsset))).ToArray();
+            fight.m_EnvironmentNode = new GameObject("Environment");
+            Transform[] ground = new Transform[3];
+            for (int i = 0; i < 3; i++)
+                ground[i] = Child<Transform>(Child<Transform>(fight.m_EnvironmentNode.transform, "Group " + i), "Piece " + i);
+            fight.BossMegaTank = tank;
+            fight.TheBoss = tank.gameObject;
+            fight.BossParent = bossParent;
+            m_Stage.BossFight = fight;
+            GameObject hud = new GameObject("Hud");
+            hud.SetActive(false);
+            typeof(GameStage).GetField("m_Hud", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(m_Stage, hud.AddComponent<InGameHud>());
+            Engine.Step();
+            fight.Init();
+            fight.NextPhase();
+            Engine.Run(3);
+            Assert.NotNull(tank.meshObject);
+
+            System.Action<int, Defs.Phase> hits = (n, next) =>
+            {
+                for (int i = 0; i < n; i++, Engine.Run(3)) fight.DoDamage();
+                for (int i = 0; i < 90 && fight.CurrentPhase != next; i++) Engine.Step();
+                Assert.Equal(next, fight.CurrentPhase);
+            };
+            hits(3, Defs.Phase.P2);
+            Assert.True(tank.Phase2.enabled);
+            hits(3, Defs.Phase.P3);
+            Assert.False(tank);
+            UltimateTank marshal = fight.BossUltimaTank;
+            Assert.Same(marshal.gameObject, fight.TheBoss);
+            Assert.Equal(new Vector3(0f, 0f, 100f), marshal.transform.position);
+            Engine.Run(70);
+            Assert.NotNull(ground[0].rigidbody);
+            Assert.False(ground[2]);
+            hits(3, Defs.Phase.P4);
+
+            BasicRocket ride = Make<BasicRocket>("Ride", fox.transform.position);
+            Engine.Step();
+            fox.players_rocket = ride;
+            marshal.SendMessage("OnCollisionEnter", new Collision(ride.collider));
+            Assert.Equal(Defs.Phase.Defeated, fight.CurrentPhase);
+            Assert.False(fight.Alive);
+            Assert.Empty(Engine.Errors);
+        }
+
+        // 20: a tornado catches the fox in its funnel and flings it out when it leaves; a black hole sends the fox that
+        // enters one portal out of its pair, along that portal's up at the pair's least force; leaves the fox passes
+        // through blow about it.
+        [Fact]
+        public void TornadoAndBlackHoleCarryTheFox_LeavesBlowAboutIt()
+        {
+            PlayerCharacter fox = FlyingFox();
+            TornadoBooster tornado = Make<TornadoBooster>("Tornado", fox.transform.position);
+            Engine.Step();
+            tornado.tcInner.SendMessage("OnTriggerEnter", fox.collider);
+            Assert.True(fox.CheckDebuffActive(PlayerCharacter.Status.SPINNING));
+            tornado.SendMessage("OnTriggerExit", fox.collider);
+            Engine.Run(30);
+            Assert.False(fox.CheckDebuffActive(PlayerCharacter.Status.SPINNING));
+            Assert.True(fox.rigidbody.velocity.y > 50f);
+
+            GameObject hole = new GameObject("Black Hole");
+            hole.SetActive(false);
+            BlackHoleController pair = hole.AddComponent<BlackHoleController>();
+            pair.m_PortalA = Child<BlackHolePortal>(pair, "A");
+            pair.m_PortalB = Make<BlackHolePortal>("B", new Vector3(200f, 100f, 0f));
+            pair.m_PortalB.transform.rotation = Quaternion.Euler(0f, 0f, -90f);
+            pair.m_PortalA.m_Parent = pair.m_PortalB.m_Parent = pair;
+            hole.SetActive(true);
+            fox.rigidbody.velocity = new Vector3(0f, -5f, 0f);
+            pair.m_PortalA.SendMessage("OnTriggerEnter", fox.collider);
+            Assert.Equal(new Vector3(200f, 100f, 0f), fox.transform.position);
+            pair.m_PortalA.SendMessage("OnTriggerExit", fox.collider);
+            Assert.Equal(20f, fox.rigidbody.velocity.x, 2);
+            Assert.Equal(0f, fox.rigidbody.velocity.y, 2);
+
+            ParticleEmitter leaves = fox.GetComponentsInChildren<ParticleEmitter>().Single(e => e.name.StartsWith("LeafEmitter"));
+            GameObject leaf = new GameObject("Leaves");
+            leaf.layer = Layer.Leaf;
+            fox.SendMessage("OnTriggerEnter", leaf.AddComponent<BoxCollider>());
+            Engine.Step();
+            Assert.True(leaves.gameObject.activeInHierarchy && leaves.particleCount > 0);
+            Assert.Empty(Engine.Errors);
+        }
     }
 }

@@ -8,58 +8,14 @@ using InGameState = LiftOff.Defs.InGameState;
 // In a stage: stage "1a" loaded from the level select as the game does it, then the countdown, the lift-off,
 // the flowers that the fox rides (win and the results menu), a fall (fail and the fail menu), and the pause menu.
 [Collection("Saved game")]
-public class StageTests : IDisposable
+public class StageTests
 {
-	readonly Action<int> m_HostLoader;
-
-	// The host's scene table, with a stage as it would build one: GameStage with its placeholders, and the level
-	// content that a stage scene carries: FLOWEROCKETS holding the lift-off flower at the origin and a second
-	// flower above it. The loading scene's rocket renderers sit on the rocket and its trail, as in the scene.
+	// The host's scene table: a stage is GameStage with its placeholders and its plainest level content,
+	// the lift-off flower at the origin and a second flower above it.
 	public StageTests()
 	{
 		GameReset.NewSave();
-		GameStage.pcInstance = null;
 		Scenes.Install();
-		m_HostLoader = Engine.LevelLoader;
-		Engine.LevelLoader = level =>
-		{
-			if (level < 8)
-			{
-				m_HostLoader(level);
-				if (level == 6)
-				{
-					Loading l = (Loading)UnityEngine.Object.FindObjectOfType(typeof(Loading));
-					l.m_RocketRenderer = l.m_RocketModel.AddComponent<MeshRenderer>();
-					l.m_RocketSmoke.transform.parent = l.m_RocketSparkle.transform.parent = l.m_RocketModel.transform;
-					l.m_RocketSmokeRenderer = l.m_RocketSmoke.AddComponent<MeshRenderer>();
-					l.m_RocketSparkleRenderer = l.m_RocketSparkle.AddComponent<MeshRenderer>();
-				}
-				return;
-			}
-			GameObject stage = new GameObject("GameStage");
-			stage.SetActive(false);
-			GameStage script = stage.AddComponent<GameStage>();
-			typeof(Scenes).GetMethod("Place", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { script });
-			GameObject flowers = new GameObject("FLOWEROCKETS");
-			flowers.transform.parent = stage.transform;
-			Flower(flowers, "Liftoff Flower", 0f);
-			Flower(flowers, "Flower", 60f);
-			stage.SetActive(true);
-		};
-	}
-
-	public void Dispose()
-	{
-		Engine.Reset();
-		GameStage.pcInstance = null;
-	}
-
-	static void Flower(GameObject parent, string name, float height)
-	{
-		GameObject flower = new GameObject(name);
-		flower.transform.parent = parent.transform;
-		flower.transform.position = new Vector3(0f, height, 0f);
-		flower.AddComponent<BasicTarget>();
 	}
 
 	// Boots, goes to the level select, starts "1a" from there and runs until the countdown is over.
