@@ -1,13 +1,13 @@
 using UnityEngine;
 
 /// <summary>
-/// Interpolation helpers (t is clamped to 0..1).
+/// Interpolation helpers (t is clamped to 0..1), as Mathf has them.
 /// </summary>
 public static class MathS
 {
 	public static float Lerp(float from, float to, float t)
 	{
-		return from + (to - from) * Mathf.Clamp01(t);
+		return Mathf.Lerp(from, to, t);
 	}
 
 	/// <summary>
@@ -15,8 +15,6 @@ public static class MathS
 	/// </summary>
 	public static float SmoothStep(float from, float to, float t)
 	{
-		t = Mathf.Clamp01(t);
-		t = t * t * (3f - 2f * t);
-		return from + (to - from) * t;
+		return Mathf.SmoothStep(from, to, t);
 	}
 }
