@@ -28,7 +28,7 @@ public class HostTests
 	{
 		Boot();
 		GUIButton play = GameObject.Find("Button: Localized Play").GetComponent<GUIButton>();
-		Program.Tap(play.m_TouchBounds.center.x * Screen.width, play.m_TouchBounds.center.y * Screen.height);
+		Taps.On(play);
 		Assert.Equal(new[] { 6 }, Engine.LoadedLevels);
 		Engine.Run(200);
 		Assert.Equal(new[] { 6, 2 }, Engine.LoadedLevels);

@@ -30,14 +30,9 @@ public class LevelSelectTests
 		return UnityEngine.Object.FindObjectsOfType(typeof(GUILevelButton)).Cast<GUILevelButton>().First(b => b.m_Label == label);
 	}
 
-	static void Tap(Vector2 viewport)
-	{
-		Program.Tap(viewport.x * Screen.width, viewport.y * Screen.height);
-	}
-
 	static void Tap(string button)
 	{
-		Tap((Vector2)GameObject.Find(button).GetComponent<GUIButton>().m_TouchBounds.center);
+		Taps.On(GameObject.Find(button).GetComponent<GUIButton>());
 	}
 
 	// Job 7: the saved medal shows on its stage's button; a locked stage refuses the tap; an unlocked one starts its
@@ -50,10 +45,10 @@ public class LevelSelectTests
 		Assert.Equal((int)StageStatus.SILVER, Stage("1-1").StatusState);
 		Assert.True(Stage("1-2").Locked);
 		Assert.False(Stage("1-2").Enabled);
-		Tap(Stage("1-2").ViewportPosition);
+		Taps.At(Stage("1-2").ViewportPosition);
 		Engine.Run(5);
 		Assert.Equal(new[] { 6, 2 }, Engine.LoadedLevels);
-		Tap(Stage("1-1").ViewportPosition);
+		Taps.At(Stage("1-1").ViewportPosition);
 		Engine.Run(120);
 		Assert.Equal(new[] { 6, 8 }, Engine.LoadedLevels);
 		Assert.Equal("1a", GameManager.instance.LastPlayedStage.Id);

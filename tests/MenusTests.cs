@@ -34,13 +34,12 @@ public class MenusTests
 
 	static void Tap(Component owner, string button)
 	{
-		GUIButton b = Child<GUIButton>(owner, button);
-		Program.Tap(b.m_TouchBounds.center.x * Screen.width, b.m_TouchBounds.center.y * Screen.height);
+		Taps.On(Child<GUIButton>(owner, button));
 	}
 
 	static void TapTouch(GUITouchButton b)
 	{
-		Program.Tap(b.ViewportPosition.x * Screen.width, b.ViewportPosition.y * Screen.height);
+		Taps.At(b.ViewportPosition);
 	}
 
 	static T Field<T>(object o, string name)

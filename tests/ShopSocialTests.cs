@@ -49,20 +49,19 @@ public class ShopSocialTests
 
 	static void Tap(GUIButton b)
 	{
-		Program.Tap(b.m_TouchBounds.center.x * Screen.width, b.m_TouchBounds.center.y * Screen.height);
+		Taps.On(b);
 		Engine.Run(2);
 	}
 
 	static void TapTab(TabbedPanel panel, int tab)
 	{
-		Vector2 at = panel.TabButtons[tab].ViewportPosition;
-		Program.Tap(at.x * Screen.width, at.y * Screen.height);
+		Taps.At(panel.TabButtons[tab].ViewportPosition);
 		Engine.Run(2);
 	}
 
 	static void Back()
 	{
-		Program.Tap(NNAIGUI.BackBtnPos.x * Screen.width, NNAIGUI.BackBtnPos.y * Screen.height);
+		Taps.At(NNAIGUI.BackBtnPos);
 		Engine.Run(240);
 	}
 

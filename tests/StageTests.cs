@@ -44,8 +44,7 @@ public class StageTests
 
 	static void Tap(string button)
 	{
-		GUIButton b = GameObject.Find(button).GetComponent<GUIButton>();
-		Program.Tap(b.m_TouchBounds.center.x * Screen.width, b.m_TouchBounds.center.y * Screen.height);
+		Taps.On(GameObject.Find(button).GetComponent<GUIButton>());
 	}
 
 	static ShadowedTextMesh WinText(GameStage stage, string name)
