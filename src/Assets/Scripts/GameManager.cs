@@ -245,7 +245,7 @@ public class GameManager
 			{
 				shared_instance = new GameManager ();
 				shared_instance.LoadData();
-				shared_instance.UpdateControls( (Defs.Controls)System.Array.IndexOf( OptionSettings.instance.m_ControlString, OptionSettings.instance.GameControls ) ); // the saved scheme: OptionSettings is made inside the constructor
+				shared_instance.UpdateControls( OptionSettings.instance.CurrentControls ); // the saved scheme: OptionSettings is made inside the constructor
 				string device = NativeExtern.DeviceType();
 				device = device.ToUpper();
 				Debug.Log( string.Format("device={0}", device) );

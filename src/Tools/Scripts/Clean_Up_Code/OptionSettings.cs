@@ -59,6 +59,12 @@ public class OptionSettings
         get { return m_ControlString[(int)m_Controls]; }
     }
 
+    // The scheme in use (GameManager.instance hands the saved one on to UpdateControls).
+    public Controls CurrentControls
+    {
+        get { return m_Controls; }
+    }
+
     // The scheme in use before the last change (restored when the controller is disconnected).
     public Controls PreviousControls
     {
