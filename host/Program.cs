@@ -1,6 +1,6 @@
 // The start: plays Unity's part for LiftOff on the engine stand-in. It loads scene 0, creates each scene's
 // root classes (scenes are not written), runs the frame loop at a fixed step and feeds the device's input
-// from standard input, one command a line: frames N | touch X Y | back | tilt X Y | quit.
+// from standard input, one command a line: frames N | touch X Y | hold X Y N | back | tilt X Y | pause | resume | quit.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -64,14 +64,15 @@ public static class Scenes
 			Place(script);
 			if (root == typeof(GameStage))
 			{
-				// a stage's level content, at its plainest: the lift-off flower and one flower above it to reach
+				// a stage's level content, at its plainest: the lift-off flower, and one flower off to one side that its
+				// rocket's ride reaches with steering; both on the Target layer, as a scene sets them
 				var flowers = new GameObject("FLOWEROCKETS");
 				flowers.transform.parent = go.transform;
-				foreach (float y in new[] { 0f, 60f })
+				foreach (Vector3 at in new[] { Vector3.zero, new Vector3(10f, 25f, 0f) })
 				{
-					var flower = new GameObject("Flower");
+					var flower = new GameObject("Flower") { layer = Layer.Target };
 					flower.transform.parent = flowers.transform;
-					flower.transform.position = new Vector3(0f, y, 0f);
+					flower.transform.position = at;
 					flower.AddComponent<BasicTarget>();
 				}
 			}
@@ -121,23 +122,30 @@ public static class Program
 			{
 				case "frames": Engine.Run(int.Parse(p[1])); break;
 				case "touch": Tap(float.Parse(p[1]), float.Parse(p[2])); break;
+				case "hold": Hold(float.Parse(p[1]), float.Parse(p[2]), int.Parse(p[3])); break;
 				case "back": Input.SetKey(KeyCode.Escape, true); Engine.Step(); Input.SetKey(KeyCode.Escape, false); Engine.Step(); break;
 				case "tilt": Input.acceleration = new Vector3(float.Parse(p[1]), float.Parse(p[2]), -1f); Engine.Step(); break;
+				case "pause": Engine.ApplicationPause(true); break;
+				case "resume": Engine.ApplicationPause(false); Engine.Step(); break;
 				case "quit": return;
-				default: Console.WriteLine("commands: frames N | touch X Y | back | tilt X Y | quit"); continue;
+				default: Console.WriteLine("commands: frames N | touch X Y | hold X Y N | back | tilt X Y | pause | resume | quit"); continue;
 			}
 			Show();
 		}
 	}
 
 	/// <summary>A tap at that screen pixel (from the bottom left, as Unity counts): a touch that begins, then ends a frame later.</summary>
-	public static void Tap(float x, float y)
+	public static void Tap(float x, float y) { Hold(x, y, 1); }
+
+	/// <summary>A touch at that screen pixel held for that many frames, then lifted.</summary>
+	public static void Hold(float x, float y, int frames)
 	{
 		var at = new Vector2(x, y);
 		Input.mousePosition = at;
 		Input.SetTouches(new Touch(0, at, TouchPhase.Began));
 		Input.SetMouseButton(0, true);
 		Engine.Step();
+		Engine.Run(frames - 1);
 		Input.SetTouches(new Touch(0, at, TouchPhase.Ended));
 		Input.SetMouseButton(0, false);
 		Engine.Step();
@@ -161,6 +169,13 @@ public static class Program
 			if (button.IsHidden() || touch == null) continue;
 			Vector3 at = ((Bounds)touch.GetValue(button)).center;
 			Console.WriteLine("  [" + button.name + "] at " + (int)(at.x * Screen.width) + " " + (int)(at.y * Screen.height));
+		}
+		// the pickups on screen (foxfire among them), where the main camera shows them
+		foreach (Collectible pickup in UnityEngine.Object.FindObjectsOfType(typeof(Collectible)).Cast<Collectible>())
+		{
+			Vector3 at = Camera.main != null ? Camera.main.WorldToScreenPoint(pickup.transform.position) : -Vector3.one;
+			if (at.z > 0f && at.x >= 0f && at.x < Screen.width && at.y >= 0f && at.y < Screen.height)
+				Console.WriteLine("  (" + pickup.name + ") at " + (int)at.x + " " + (int)at.y);
 		}
 	}
 }

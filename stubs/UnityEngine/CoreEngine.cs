@@ -48,7 +48,7 @@ namespace UnityEngine
             foreach (GameObject go in s_Objects.ToArray()) if (go.transform.parent == null) DestroyNow(go);
             s_Objects.Clear(); s_Behaviours.Clear(); s_DestroyQueue.Clear(); s_PendingLevels.Clear(); Errors.Clear();
             QuitRequested = false; s_FixedAccumulator = 0f;
-            Random.Reseed(1); ParticleEmitter.Reseed(12345); Physics.gravity = new Vector3(0f, -9.81f, 0f);
+            Random.Reseed(1); ParticleEmitter.Reseed(12345); Physics.Reset();
             Time.time = 0f; Time.deltaTime = 0f; Time.timeScale = 1f; Time.realtimeSinceStartup = 0f;
             Application.loadedLevel = 0;
             LoadedLevels.Clear();
@@ -69,6 +69,7 @@ namespace UnityEngine
                 Time.deltaTime = FixedTime;
                 CallAll("FixedUpdate");
                 foreach (Object o in Object.FindObjectsOfType(typeof(Rigidbody))) ((Rigidbody)o).Step(FixedTime);
+                Physics.Contacts();
             }
             Time.deltaTime = frameDelta;
             RunStarts();

@@ -1,4 +1,8 @@
-// Stand-in of the Unity engine (UnityEngine): colliders, rigidbodies and physics settings. Bodies fall and move; nothing detects collisions.
+// Stand-in of the Unity engine (UnityEngine): colliders, rigidbodies and physics settings. Bodies fall and move;
+// contacts are found between the colliders' enclosing spheres, without any collision response.
+using System.Collections.Generic;
+using System.Linq;
+
 namespace UnityEngine
 {
     public enum ForceMode { Force = 0, Acceleration = 5, Impulse = 1, VelocityChange = 2 }
@@ -153,17 +157,98 @@ namespace UnityEngine
 
     public static class Physics
     {
+        static List<(Collider, Collider)> s_Touching = new List<(Collider, Collider)>();
+
         public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
 
-        // Nothing detects collisions: no ray hits anything.
+        // The nearest collider on the layer mask whose enclosing sphere the ray meets within the distance.
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance, int layerMask)
         {
             hitInfo = default(RaycastHit);
-            return false;
+            float nearest = distance;
+            foreach (Collider c in Live().Where(c => (layerMask & (1 << c.gameObject.layer)) != 0))
+            {
+                Vector3 to = Centre(c) - ray.origin;
+                float along = Vector3.Dot(to, ray.direction), r = Radius(c);
+                float d2 = to.sqrMagnitude - along * along;
+                if (d2 > r * r) continue;
+                float at = along - Mathf.Sqrt(r * r - d2);
+                if (at < 0f) at = along + Mathf.Sqrt(r * r - d2);
+                if (at < 0f || at > nearest) continue;
+                nearest = at;
+                hitInfo.collider = c;
+            }
+            return hitInfo.collider != null;
+        }
+
+        // Each fixed step, after the bodies move: the pairs that begin or stop touching get their enter and exit messages,
+        // each pair as it is found (a message may reparent, move or destroy what the next pairs hold).
+        internal static void Contacts()
+        {
+            Collider[] live = Live();
+            var touching = new List<(Collider, Collider)>();
+            for (int i = 0; i < live.Length; i++)
+                for (int j = i + 1; j < live.Length; j++)
+                {
+                    if (!live[i] || !live[j] || !Meet(live[i], live[j])) continue;
+                    touching.Add((live[i], live[j]));
+                    if (!s_Touching.Contains((live[i], live[j]))) Send(live[i], live[j], "Enter");
+                }
+            live = Live();
+            foreach (var (a, b) in s_Touching.Except(touching).Where(p => live.Contains(p.Item1) && live.Contains(p.Item2)).ToArray()) Send(a, b, "Exit");
+            s_Touching = touching;
+        }
+
+        internal static void Reset() { s_Touching.Clear(); gravity = new Vector3(0f, -9.81f, 0f); }
+
+        static Collider[] Live()
+        {
+            return Object.FindObjectsOfType(typeof(Collider)).Cast<Collider>().Where(c => c.enabled && Radius(c) > 0f).ToArray();
+        }
+
+        // Colliders of one body don't meet: the same Rigidbody, or one object inside the other's hierarchy.
+        static bool Meet(Collider a, Collider b)
+        {
+            Rigidbody ra = a.attachedRigidbody, rb = b.attachedRigidbody;
+            if ((ra != null && ra == rb) || a.transform.IsChildOf(b.transform) || b.transform.IsChildOf(a.transform)) return false;
+            if (a.isTrigger || b.isTrigger ? ra == null && rb == null
+                : (ra == null || ra.isKinematic) && (rb == null || rb.isKinematic)) return false;
+            float r = Radius(a) + Radius(b);
+            return (Centre(a) - Centre(b)).sqrMagnitude <= r * r;
+        }
+
+        static void Send(Collider a, Collider b, string phase)
+        {
+            bool trigger = a.isTrigger || b.isTrigger;
+            foreach (var (to, other) in new[] { (a, b), (b, a) })
+            {
+                string message = (trigger ? "OnTrigger" : "OnCollision") + phase;
+                object arg = trigger ? (object)other : new Collision(other);
+                to.gameObject.SendMessage(message, arg, SendMessageOptions.DontRequireReceiver);
+                Rigidbody body = to.attachedRigidbody;
+                if (body != null && body.gameObject != to.gameObject) body.gameObject.SendMessage(message, arg, SendMessageOptions.DontRequireReceiver);
+            }
+        }
+
+        static Vector3 Centre(Collider c)
+        {
+            Vector3 centre = c is SphereCollider s ? s.center : c is BoxCollider b ? b.center : c is CapsuleCollider k ? k.center : Vector3.zero;
+            return c.transform.TransformPoint(centre);
+        }
+
+        // The radius of the sphere that encloses the collider's shape (a mesh collider has none here).
+        static float Radius(Collider c)
+        {
+            Vector3 s = c.transform.lossyScale;
+            float scale = Mathf.Max(Mathf.Abs(s.x), Mathf.Max(Mathf.Abs(s.y), Mathf.Abs(s.z)));
+            if (c is SphereCollider sphere) return sphere.radius * scale;
+            if (c is BoxCollider box) return box.size.magnitude * 0.5f * scale;
+            if (c is CapsuleCollider capsule) return Mathf.Max(capsule.radius, capsule.height * 0.5f) * scale;
+            return 0f;
         }
     }
 
-    // A contact delivered to OnCollisionEnter/Exit; the host or a test builds it.
+    // A contact delivered to OnCollisionEnter/Exit.
     public class Collision
     {
         public Collision() { }
