@@ -38,6 +38,9 @@ namespace LiftOff.Tests
             return fox;
         }
 
+        // Off the fox's path, where the engine finds no contact: the test brings the touch itself.
+        static readonly Vector3 Aside = new Vector3(0f, 0f, 50f);
+
         static T Make<T>(string name, Vector3 at) where T : Component
         {
             GameObject go = new GameObject(name);
@@ -45,25 +48,27 @@ namespace LiftOff.Tests
             return go.AddComponent<T>();
         }
 
-        // 18: the fox lands on a flower and rides its rocket up; that rocket carries it into a second flower,
+        // 18: the fox falls onto a flower and rides its rocket up; that rocket carries it into a second flower,
         // which it hops onto in turn: each flower scores, and the fox keeps climbing on the newest rocket.
         [Fact]
         public void FoxChainsFromFlowerToFlower_EachScoring()
         {
             PlayerCharacter fox = FlyingFox();
-            BasicTarget first = Make<BasicTarget>("Flower 1", new Vector3(0f, 300f, 0f));
-            BasicTarget second = Make<BasicTarget>("Flower 2", new Vector3(0f, 360f, 0f));
+            BasicTarget first = Make<BasicTarget>("Flower 1", new Vector3(0f, 290f, 0f));
+            BasicTarget second = Make<BasicTarget>("Flower 2", new Vector3(0f, 330f, 0f));
             Engine.Step();
             BasicRocket firstRocket = first.pc_rocket, secondRocket = second.pc_rocket;
 
-            first.SendMessage("OnCollisionEnter", new Collision(fox.collider));
+            for (int i = 0; i < 60 && fox.players_rocket == null; i++)
+                Engine.Step();
             Assert.Same(firstRocket, fox.players_rocket);
             Assert.True(fox.LiftedOff);
             Assert.Equal(100, m_Stage.Totals.FlowerocketsScore);
             Engine.Step();
             Assert.False(first);
 
-            second.SendMessage("OnCollisionEnter", new Collision(firstRocket.collider));
+            for (int i = 0; i < 60 && fox.players_rocket == firstRocket; i++)
+                Engine.Step();
             Assert.Same(secondRocket, fox.players_rocket);
             Assert.Same(fox.transform, secondRocket.transform.parent);
             Assert.Equal(2, m_Stage.Totals.FlowerocketsDetonated);
@@ -142,7 +147,7 @@ namespace LiftOff.Tests
         public void DeadlyCloudTakesTheFoxsControl()
         {
             PlayerCharacter fox = FlyingFox();
-            DeadlyCloud cloud = Make<DeadlyCloud>("Cloud", fox.transform.position);
+            DeadlyCloud cloud = Make<DeadlyCloud>("Cloud", fox.transform.position + Aside);
             Engine.Run(30);
             Assert.InRange(cloud.transform.localScale.x, 0.15f, 0.25f);
             Assert.True(fox.HasControl);
@@ -177,7 +182,7 @@ namespace LiftOff.Tests
         public void BoosterPushesTheFlyingFoxAlongItsForward()
         {
             PlayerCharacter fox = FlyingFox();
-            Booster booster = Make<Booster>("Booster", fox.transform.position);
+            Booster booster = Make<Booster>("Booster", fox.transform.position + Aside);
             Engine.Step();
             booster.SendMessage("OnTriggerEnter", fox.collider);
             Assert.Equal(0f, fox.rigidbody.velocity.z, 3);
@@ -266,7 +271,7 @@ namespace LiftOff.Tests
         // (their mesh, flap animation and 2x spot), petal i launching at 80 + 25 i (a colour rank each).
         static FinaleTarget Finale(out FinalePetalTarget[] petals)
         {
-            FinaleTarget finale = Make<FinaleTarget>("Finale", new Vector3(0f, 300f, 0f));
+            FinaleTarget finale = Make<FinaleTarget>("Finale", new Vector3(0f, 300f, 0f) + Aside);
             FinaleBullseyeTarget bulls = finale.m_Bullseye = Child<FinaleBullseyeTarget>(finale, "Bullseye");
             bulls.launch_vector = new Vector3(0f, 130f, 0f);
             bulls.m_BullseyeMesh = Clips(Child<MeshRenderer>(bulls, "bulls").gameObject, "Take 001");
@@ -437,7 +442,7 @@ namespace LiftOff.Tests
         public void TornadoAndBlackHoleCarryTheFox_LeavesBlowAboutIt()
         {
             PlayerCharacter fox = FlyingFox();
-            TornadoBooster tornado = Make<TornadoBooster>("Tornado", fox.transform.position);
+            TornadoBooster tornado = Make<TornadoBooster>("Tornado", fox.transform.position + Aside);
             Engine.Step();
             tornado.tcInner.SendMessage("OnTriggerEnter", fox.collider);
             Assert.True(fox.CheckDebuffActive(PlayerCharacter.Status.SPINNING));

@@ -313,6 +313,7 @@ namespace UnityEngine
 
         // ---- destroy ----
         internal static void QueueDestroy(Object o) { if (!s_DestroyQueue.Contains(o)) s_DestroyQueue.Add(o); }
+        internal static bool Destroying(Object o) { return s_DestroyQueue.Contains(o); }
 
         static void ProcessDestroyQueue()
         {

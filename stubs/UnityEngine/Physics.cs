@@ -190,7 +190,7 @@ namespace UnityEngine
             for (int i = 0; i < live.Length; i++)
                 for (int j = i + 1; j < live.Length; j++)
                 {
-                    if (!live[i] || !live[j] || !Meet(live[i], live[j])) continue;
+                    if (!Active(live[i]) || !Active(live[j]) || !Meet(live[i], live[j])) continue;
                     touching.Add((live[i], live[j]));
                     if (!s_Touching.Contains((live[i], live[j]))) Send(live[i], live[j], "Enter");
                 }
@@ -201,9 +201,12 @@ namespace UnityEngine
 
         internal static void Reset() { s_Touching.Clear(); gravity = new Vector3(0f, -9.81f, 0f); }
 
-        static Collider[] Live()
+        static Collider[] Live() { return Object.FindObjectsOfType(typeof(Collider)).Cast<Collider>().Where(Active).ToArray(); }
+
+        // Enabled on an active object, and not on its way out (a collider or object destroyed this frame has left the physics).
+        static bool Active(Collider c)
         {
-            return Object.FindObjectsOfType(typeof(Collider)).Cast<Collider>().Where(c => c.enabled && Radius(c) > 0f).ToArray();
+            return c && c.enabled && c.gameObject.activeInHierarchy && !Engine.Destroying(c) && !Engine.Destroying(c.gameObject) && Radius(c) > 0f;
         }
 
         // Colliders of one body don't meet: the same Rigidbody, or one object inside the other's hierarchy.
