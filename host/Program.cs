@@ -35,6 +35,19 @@ public static class Scenes
 		{ "Loading.m_LoadingBG", new Placeholder { Types = new[] { typeof(MeshRenderer) } } },
 		{ "Loading.m_TextMesh", new Placeholder { Types = new[] { typeof(MeshRenderer) } } },
 	};
+	// Scene 0's Sound Mod Manager: one SoundModEntry a sound the game plays, by type (looping or not), one blank clip
+	// each at Sounds/<name>.
+	static readonly (SoundModEntry.sfx_type type, bool looping, string names)[] Sounds = {
+		(SoundModEntry.sfx_type.LEVEL_MUSIC, true, "bgm01 bgm02 bgm03 bgm04"),
+		(SoundModEntry.sfx_type.COUNTDOWN, true, "npsx01"),
+		(SoundModEntry.sfx_type.UI_SOUND, false, "ui01 ui02 ui03 ui04 ui05 ui06 ui_1star ui_2star ui_3star"),
+		(SoundModEntry.sfx_type.ONESHOT_SFX, true, "snd_tank_engine snd_wind"),
+		(SoundModEntry.sfx_type.ONESHOT_SFX, false, "vox01 vox02 vox03 snd_black_flowers snd_blue_flowers snd_red_flowers snd_white_flowers " +
+			"snd_yellow_flowers snd_land snd_land_black snd_land_blue snd_land_grey snd_land_red snd_land_yellow snd_rising snd_flower_bloom " +
+			"snd_finale_flower snd_horizontal_rocket snd_explosion1 snd_mortar_explosion snd_mortar_flyby snd_tank_fire snd_tank_dies " +
+			"snd_riccochet snd_ricocchet SFX_snd_dlc_ufo_attack snd_dive snd_splat snd_splash snd_cloud snd_frozen snd_thaw " +
+			"snd_electrocuted snd_stage_complete snd_foxfire_1pt snd_foxfire_5pt snd_foxfire_10pt snd_sparkle_ring"),
+	};
 	static readonly string[] Names = { "Base", "Title", "LevelSelect", "Shop", "Social", "LocalResults", "Loading", "Controls" };
 
 	/// <summary>Hooks the scene table into the engine stand-in: 8 scenes and the stages of six worlds.</summary>
@@ -62,6 +75,17 @@ public static class Scenes
 			go.SetActive(false);
 			Component script = go.AddComponent(root);
 			Place(script);
+			if (root == typeof(SoundModManager))
+				foreach (var sounds in Sounds)
+					foreach (string sound in sounds.names.Split(' '))
+					{
+						var mod = new GameObject(sound).AddComponent<SoundModEntry>();
+						mod.transform.parent = go.transform;
+						mod.audio_sfx_name = sound;
+						mod.type = sounds.type;
+						mod.looping = sounds.looping;
+						mod.clip_paths_layer1[0] = "Sounds/" + sound;
+					}
 			if (root == typeof(GameStage))
 			{
 				// a stage's level content, at its plainest: the lift-off flower and one flower above it to reach
@@ -162,5 +186,8 @@ public static class Program
 			Vector3 at = ((Bounds)touch.GetValue(button)).center;
 			Console.WriteLine("  [" + button.name + "] at " + (int)(at.x * Screen.width) + " " + (int)(at.y * Screen.height));
 		}
+		// the sounds playing, with their volume
+		foreach (AudioSource source in UnityEngine.Object.FindObjectsOfType(typeof(AudioSource)).Cast<AudioSource>().Where(s => s.isPlaying))
+			Console.WriteLine("  sound " + source.clip.name + " volume " + source.volume.ToString("0.##") + (source.loop ? " looping" : ""));
 	}
 }

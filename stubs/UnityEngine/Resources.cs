@@ -113,6 +113,8 @@ namespace UnityEngine
                         if (line.Contains("=")) Assign(o, line.Substring(0, line.IndexOf('=')).Trim(), line.Substring(line.IndexOf('=') + 1).Trim(), null, file);
                 // a blank placeholder texture still has a plain size, so that sums over its pixels stay finite
                 if (o is Texture t) t.width = t.height = 2048;
+                // and a blank placeholder clip lasts a plain second, so that a sound that does not loop ends
+                if (o is AudioClip c) c.length = 1f;
                 return o;
             });
         }
