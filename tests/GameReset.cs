@@ -4,8 +4,8 @@ using System.Reflection;
 using UnityEngine;
 
 // A fresh start of the game for a test, as a new run of the program has it: a new player (engine), no input,
-// no device calls yet, the game's singletons not yet made and its static flags as they start, the save in a
-// folder of the test's own.
+// no device calls yet, the game's singletons not yet made, no sound described and its static flags as they
+// start, the save in a folder of the test's own.
 public static class GameReset
 {
 	static readonly Type[] Singletons = { typeof(GameManager), typeof(PlayerData), typeof(OptionSettings), typeof(ShopData),
@@ -33,6 +33,7 @@ public static class GameReset
 		PlayerPrefs.Folder = folder;
 		foreach (Type t in Singletons)
 			t.GetField("shared_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		((System.Collections.IDictionary)typeof(SoundManager).GetField("sfx_infos_", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
 		GameManager.Purchasing = false;
 		GameManager.mogaConnected = false;
 		FoxfireShopMenu.purchasing = false;

@@ -5,7 +5,7 @@ using Xunit;
 // The start: the game run as the host program runs it, from scene 0.
 public class HostTests
 {
-	static void Boot()
+	internal static void Boot()
 	{
 		GameReset.NewSave();
 		Scenes.Install();

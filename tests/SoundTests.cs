@@ -1,52 +1,44 @@
+using System;
+using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 using LiftOff.Defs;
 
-// The sound system: the sounds that scene 0's "Sound Mod Manager" describes, played by name through SoundManager.
+// The sound system: the sounds that scene 0's "Sound Mod Manager" describes (the host's table), played by name
+// through SoundManager.
 [Collection("Engine")]
 public class SoundTests
 {
-	readonly AudioClip beep;
-
-	public SoundTests()
+	// The title, booted from scene 0, knows every sound it plays and plays its music looping.
+	[Fact]
+	public void TheTitlePlaysItsMusicLoopingAndKnowsItsSounds()
 	{
-		GameReset.NewSave();
-		GameReset.OwnResources(("Sounds/beep.wav", ""), ("Sounds/tune.wav", ""));
-		beep = (AudioClip)Resources.Load("Sounds/beep", typeof(AudioClip));
-		beep.length = 0.5f;
+		var stdout = Console.Out;
+		var log = new StringWriter();
+		Console.SetOut(log);
+		try { HostTests.Boot(); }
+		finally { Console.SetOut(stdout); }
 
-		// scene 0: the mod manager with one entry a sound
-		GameObject mod = new GameObject("Sound Mod Manager");
-		AddEntry(mod, "snd_beep", SoundModEntry.sfx_type.ONESHOT_SFX, "Sounds/beep", false);
-		AddEntry(mod, "bgm_test", SoundModEntry.sfx_type.LEVEL_MUSIC, "Sounds/tune", true);
-		mod.AddComponent<SoundModManager>();
-		Engine.Step();
-	}
-
-	static void AddEntry(GameObject mod, string name, SoundModEntry.sfx_type type, string clip, bool looping)
-	{
-		GameObject child = new GameObject(name);
-		child.transform.parent = mod.transform;
-		SoundModEntry entry = child.AddComponent<SoundModEntry>();
-		entry.audio_sfx_name = name;
-		entry.type = type;
-		entry.looping = looping;
-		entry.volume_min = entry.volume_max = 0.5f;
-		entry.clip_paths_layer1[0] = clip;
+		Assert.DoesNotContain("no sound named", log.ToString());
+		AudioSource music = UnityEngine.Object.FindObjectsOfType(typeof(AudioSource)).Cast<AudioSource>().Single(s => s.isPlaying);
+		Assert.Equal("bgm04", music.clip.name);
+		Assert.True(music.loop);
 	}
 
 	[Fact]
 	public void ASoundOfTheModManagerPlaysByNameAndFinishesOverFrames()
 	{
+		HostTests.Boot();
 		Assert.Null(GameObject.FindGameObjectWithTag(Tag.SoundModManager));
 
-		SFX sfx = SoundManager.instance.createNewSFX("snd_beep", false);
+		SFX sfx = SoundManager.instance.createNewSFX("snd_land", false);
 		Assert.False(sfx.has_started);
 		sfx.playSFX();
 		AudioSource source = sfx.GetComponent<AudioSource>();
-		Assert.Same(beep, source.clip);
+		Assert.Same(Resources.Load("Sounds/snd_land", typeof(AudioClip)), source.clip);
 		Assert.True(source.isPlaying);
-		Assert.Equal(0.5f * OptionSettings.instance.SFXVolume, source.volume, 4);
+		Assert.Equal(OptionSettings.instance.SFXVolume, source.volume, 4);
 
 		Engine.Step();
 		SoundManager.instance.pauseAllAudio();
@@ -64,7 +56,7 @@ public class SoundTests
 		Application.LoadLevel(0);
 		Engine.Step();
 		Assert.True(manager == SoundManager.instance);
-		SFX again = SoundManager.instance.createNewSFX("snd_beep", false);
+		SFX again = SoundManager.instance.createNewSFX("snd_land", false);
 		again.playSFX();
 		Engine.Step();
 		Assert.True(again.GetComponent<AudioSource>().isPlaying);
@@ -77,6 +69,7 @@ public class SoundTests
 	[Fact]
 	public void AnUnknownNamePlaysNothingAndIsGoneWhenDone()
 	{
+		GameReset.NewSave();
 		SFX sfx = SoundManager.instance.createNewSFX(new GameObject("target").transform, "snd_no_such_sound", true);
 
 		Assert.NotNull(sfx);
@@ -87,28 +80,27 @@ public class SoundTests
 		Assert.True(sfx == null);
 	}
 
+	// The title's music.
 	[Fact]
 	public void TheMusicPausesStopsAndIsStartedAgain()
 	{
-		SoundManager.instance.setMusic("bgm_test");
-		Assert.False(SoundManager.instance.isMusicPlaying());
-		SoundManager.instance.playMusic();
+		HostTests.Boot();
 		Assert.True(SoundManager.instance.isMusicPlaying());
 
 		OptionSettings.instance.MusicVolume = 0.25f;
 		Engine.Step();
-		AudioSource music = SoundManager.instance.sound_manager.GetComponentInChildren<SFX>().GetComponent<AudioSource>();
-		Assert.Equal(0.5f * 0.25f, music.volume, 4);
+		AudioSource music = GameObject.Find("bgm04").GetComponent<AudioSource>();
+		Assert.Equal(0.25f, music.volume, 4);
 
 		SoundManager.instance.PauseAudio(eTypeSFX.eTypeSFX_MusicRound);
 		Assert.False(music.isPlaying);
 		SoundManager.instance.ResumeAudio(eTypeSFX.eTypeSFX_MusicRound);
 		Assert.True(music.isPlaying);
 
-		SFX beep_sfx = SoundManager.instance.createNewSFX("snd_beep", false);
-		beep_sfx.playSFX();
+		SFX land = SoundManager.instance.createNewSFX("snd_land", false);
+		land.playSFX();
 		SoundManager.instance.stopAllAudio(true, false);
-		Assert.True(beep_sfx.finished);
+		Assert.True(land.finished);
 		Assert.True(SoundManager.instance.isMusicPlaying());
 
 		SoundManager.instance.stopMusic(false);

@@ -143,7 +143,8 @@ public class StageTests
 		AssertNoStageErrors();
 	}
 
-	// The app goes to the background while the fox rides up: the pause menu comes up and the stage stops; the back key resumes.
+	// The app goes to the background while the fox rides up: the pause menu comes up and the stage and its music stop;
+	// the back key resumes both.
 	[Fact]
 	public void AppPauseOpensThePauseMenuAndBackResumes()
 	{
@@ -152,6 +153,8 @@ public class StageTests
 		Assert.True(stage.PauseMenuActive);
 		Assert.True(stage.Paused);
 		Assert.NotNull(UnityEngine.Object.FindObjectOfType(typeof(PauseMenu)));
+		AudioSource music = UnityEngine.Object.FindObjectsOfType(typeof(AudioSource)).Cast<AudioSource>().Single(s => s.clip.name.StartsWith("bgm"));
+		Assert.False(music.isPlaying);
 		Vector3 at = stage.pc.transform.position;
 		Engine.Run(10);
 		Assert.Equal(at, stage.pc.transform.position);
@@ -163,6 +166,7 @@ public class StageTests
 		Assert.False(stage.PauseMenuActive);
 		Assert.False(stage.Paused);
 		Assert.Null(UnityEngine.Object.FindObjectOfType(typeof(PauseMenu)));
+		Assert.True(music.isPlaying);
 		AssertNoStageErrors();
 	}
 
