@@ -11,7 +11,7 @@ using InGameState = LiftOff.Defs.InGameState;
 public class StageTests
 {
 	// The host's scene table: a stage is GameStage with its placeholders and its plainest level content,
-	// the lift-off flower at the origin and a second flower above it.
+	// the lift-off flower at the origin and a second flower off to one side, within reach of a steered ride.
 	public StageTests()
 	{
 		GameReset.NewSave();
@@ -52,15 +52,31 @@ public class StageTests
 		return stage.winMenu ? stage.winMenu.GetComponentsInChildren<ShadowedTextMesh>(true).FirstOrDefault(t => t.name == "STM: " + name) : null;
 	}
 
+	// The fox falls onto the lift-off flower by itself (the engine's contacts) and rides its rocket up.
+	static void RideTheLiftOffFlower(GameStage stage)
+	{
+		for (int i = 0; i < 300 && stage.pc.players_rocket == null; i++)
+			Engine.Step();
+		Assert.NotNull(stage.pc.players_rocket);
+	}
+
+	// Rides up and tilts the device toward the second flower (to the right) until the fox reaches it.
+	static void SteerToTheSecondFlower(GameStage stage)
+	{
+		RideTheLiftOffFlower(stage);
+		Engine.Run(15);
+		Input.acceleration = new Vector3(0f, -0.5f, -1f);
+		for (int i = 0; i < 60 && !stage.stage_complete; i++)
+			Engine.Step();
+		Input.acceleration = Vector3.zero;
+	}
+
 	// Plays "1a" with the given gold mark, rides both flowers and waits while the results menu counts the total up.
 	static GameStage WinStage1a(int goldScore)
 	{
 		GameStage stage = PlayStage1a();
 		stage.MinimumScoreForGold = goldScore;
-		BasicTarget[] flowers = UnityEngine.Object.FindObjectsOfType(typeof(BasicTarget)).Cast<BasicTarget>().OrderBy(f => f.transform.position.y).ToArray();
-		flowers[0].SendMessage("OnCollisionEnter", new Collision(stage.pc.collider));
-		Engine.Run(15);
-		flowers[1].SendMessage("OnCollisionEnter", new Collision(stage.pc.collider));
+		SteerToTheSecondFlower(stage);
 		for (int i = 0; i < 900 && (WinText(stage, "Total Score Text") == null || WinText(stage, "Total Score Text").Hidden); i++)
 			Engine.Step();
 		Assert.True(int.Parse(WinText(stage, "Total Score Text").Text) < stage.Totals.Score);
@@ -90,33 +106,24 @@ public class StageTests
 	// Rides the lift-off flower, and the app goes to the background while the fox rides up: the pause menu comes up.
 	static void RideAndPause(GameStage stage)
 	{
-		UnityEngine.Object.FindObjectsOfType(typeof(BasicTarget)).Cast<BasicTarget>().OrderBy(f => f.transform.position.y).First()
-			.SendMessage("OnCollisionEnter", new Collision(stage.pc.collider));
+		RideTheLiftOffFlower(stage);
 		Engine.Run(20);
 		Engine.ApplicationPause(true);
 		Engine.Run(10);
 	}
 
-	// The countdown ends in the lift-off; landing on the lift-off flower sends the fox up on its rocket, the second
-	// flower is the last objective: the stage is complete, scores, and the results menu comes up.
+	// Job 14, with the engine's contacts only: the countdown ends in the lift-off; the fox falls onto the lift-off
+	// flower, which sends it up on its rocket; tilted toward the second flower, the last objective, the fox reaches
+	// it: the stage is complete, scores, and the results menu comes up.
 	[Fact]
-	public void FoxRidesBothFlowersAndTheStageIsWon()
+	public void FoxRidesTheLiftOffFlowerSteersIntoTheSecondAndTheStageIsWon()
 	{
 		GameStage stage = PlayStage1a();
 		PlayerCharacter fox = stage.pc;
 		Assert.False(fox.TheRigidbody.isKinematic);
-		BasicTarget[] flowers = UnityEngine.Object.FindObjectsOfType(typeof(BasicTarget)).Cast<BasicTarget>().OrderBy(f => f.transform.position.y).ToArray();
 		Assert.Equal(2, stage.CountObjectives());
 
-		flowers[0].SendMessage("OnCollisionEnter", new Collision(fox.collider));
-		Engine.Run(15);
-		Assert.Equal(1, stage.CountObjectives());
-		Assert.NotNull(fox.players_rocket);
-		Assert.True(fox.TheRigidbody.velocity.y > 0f);
-		Assert.True(fox.transform.position.y > 10f);
-
-		flowers[1].SendMessage("OnCollisionEnter", new Collision(fox.collider));
-		Engine.Step();
+		SteerToTheSecondFlower(stage);
 		Assert.True(stage.stage_complete);
 		Assert.Equal(0, stage.CountObjectives());
 		Assert.Equal(200, stage.Totals.FlowerocketsScore);
@@ -129,11 +136,13 @@ public class StageTests
 		AssertNoStageErrors();
 	}
 
-	// Missing the lift-off flower: the fox falls below the floor, dies, and the fail menu comes up.
+	// Without steering the fox rides up past the second flower, off to one side: it falls below the floor, dies, and
+	// the fail menu comes up.
 	[Fact]
 	public void FoxFallsAndTheStageIsFailed()
 	{
 		GameStage stage = FailStage1a();
+		Assert.Equal(1, stage.CountObjectives());
 		Assert.False(stage.pc.alive);
 		Assert.False(stage.stage_complete);
 		Assert.NotNull(stage.failMenu);
@@ -285,8 +294,7 @@ public class StageTests
 	{
 		GameStage stage = PlayStage1a();
 		PlayerCharacter fox = stage.pc;
-		UnityEngine.Object.FindObjectsOfType(typeof(BasicTarget)).Cast<BasicTarget>().OrderBy(f => f.transform.position.y).First()
-			.SendMessage("OnCollisionEnter", new Collision(fox.collider));
+		RideTheLiftOffFlower(stage);
 		Engine.Run(5);
 		Input.acceleration = new Vector3(0.2f, 0.3f, -1f);
 		Vector3 at = fox.transform.position;
