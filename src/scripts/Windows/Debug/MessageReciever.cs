@@ -305,7 +305,7 @@ public class MessageReciever : MonoBehaviour
             }
 			if( GameObject.Find("PLAYER"))
 				Destroy(GameObject.Find("PLAYER"));
-			GameManager.instance.Load((int)GameManager.instance.current_game_state, (int)LiftOff.Defs.GameState.LOADING);
+			GameManager.instance.Load((int)GameManager.instance.current_game_state, (int)LiftOff.Defs.GameState.CONTROLS);
 		}
         else
         {
