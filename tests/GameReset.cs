@@ -30,6 +30,7 @@ public static class GameReset
 		Input.Reset();
 		RocketFoxDevice.Calls.Clear();
 		RocketFoxDevice.Freemium = true;
+		RocketFoxDevice.Moga = false;
 		PlayerPrefs.Folder = folder;
 		foreach (Type t in Singletons)
 			t.GetField("shared_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);

@@ -66,7 +66,7 @@ public class MenusTests
 	}
 
 	// Job 3: the title's buttons. Options opens and closes the options menu; the full version popup asks the store,
-	// which answers unpaid (the title waits, then goes on, still not paid); restore, more games and comics go to the
+	// which answers unpaid on the next frame (the title goes on, still not paid); restore, more games and comics go to the
 	// device; the back key quits.
 	[Fact]
 	public void Title_OptionsUpgradeRestoreMoreGamesComicsAndBack()
@@ -88,7 +88,7 @@ public class MenusTests
 		Assert.False(upgrade);
 		Assert.True(Called("IAP_RequestProduct"));
 		Assert.True(GameManager.Purchasing);
-		Engine.Run((int)(61f / Engine.FrameTime));
+		Engine.Step();
 		Assert.False(GameManager.Purchasing);
 		Assert.False(PlayerData.instance.FullVersion);
 
@@ -243,6 +243,24 @@ public class MenusTests
 		Engine.Run(100);
 		Assert.Contains(1, Engine.LoadedLevels);
 		Assert.DoesNotContain(7, Engine.LoadedLevels);
+		Assert.Empty(Engine.Errors);
+	}
+
+	// On a device with the MOGA service a pad that connects (the Java side's ChangeMogaControllerState to the Message
+	// Reciever) brings up "Controller connected" on the title; yes opens the controller callouts (scene 7).
+	[Fact]
+	public void ControllerConnected_YesOpensTheCallouts()
+	{
+		RocketFoxDevice.Moga = true;
+		Boot();
+		GameObject.Find("Message Reciever").SendMessage("ChangeMogaControllerState", "true");
+		Engine.Run(2);
+		EnhancedPopup popup = MessageReciever.m_ControlsConnectedConfirmation;
+		Assert.Contains("Controller connected", Texts(popup));
+		Tap(popup, "Button: Yes");
+		Engine.Run(100);
+		Assert.Contains(7, Engine.LoadedLevels);
+		Assert.True(ControllerCalloutsMenu.instance);
 		Assert.Empty(Engine.Errors);
 	}
 

@@ -103,9 +103,9 @@ public class PlatformTests
 	}
 
 	// The full version is bought from the store: the request goes to the device, and until the store answers nothing is
-	// unlocked; the stand-in store never answers, so Shop Rebound gives up after a minute. Only the store's answer through
-	// the callback (UnitySendMessage("Shop Rebound", "PurchaseFullVersionResponse", status)) unlocks it, for good; a refund
-	// takes it back, a failure or a cancel changes nothing.
+	// unlocked; the stand-in store answers on the next frame, not paid. Only the store's answer through the callback
+	// (UnitySendMessage("Shop Rebound", "PurchaseFullVersionResponse", status)) unlocks it, for good; a refund takes it
+	// back, a failure or a cancel changes nothing.
 	[Fact]
 	public void FullVersion_CountsOnlyWhenTheStoreReportsThePurchase()
 	{
@@ -116,10 +116,8 @@ public class PlatformTests
 		RocketFoxDevice.Calls.Clear();
 		GameManager.instance.PurchaseUpgrade();
 		Assert.Equal(5, RocketFoxDevice.Calls.Single(c => c.methodName == "IAP_RequestProduct").args[0]);
-		Engine.Run(30 * 59);
 		Assert.True(GameManager.Purchasing);
-		Assert.False(PlayerData.instance.FullVersion);
-		Engine.Run(30 * 2);
+		Engine.Step();
 		Assert.False(GameManager.Purchasing);
 		Assert.False(PlayerData.instance.FullVersion);
 

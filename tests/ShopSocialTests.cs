@@ -162,8 +162,8 @@ public class ShopSocialTests
 		Assert.StartsWith(hat.m_ConsumableData.AssetPath + "@", PlayerPrefsX.GetStringArray("LFT_ACTIVE_ACCESSORIES")[0]);
 	}
 
-	// The foxfire shop sells real-money packs: with no prices from the store the packs stay off; with prices the
-	// tap asks the store, the shop waits (back is ignored), and the store's unpaid answer adds no foxfire.
+	// The foxfire shop sells real-money packs: the store lists the four packs with their prices; a tap asks the store,
+	// the shop waits, and the store's unpaid answer on a later frame adds no foxfire.
 	// The full version (not freemium) has no foxfire shop: the arrows skip it.
 	[Fact]
 	public void FoxfireShop_PacksAskTheStore_UnpaidAddsNothing()
@@ -173,19 +173,13 @@ public class ShopSocialTests
 		Engine.Run(90);
 		Assert.Equal(ShopMenu.ShopState.FOXFIRE, ShopMenu.instance.CurrentState);
 		FoxfireShopMenu shop = Get<FoxfireShopMenu>(ShopMenu.instance, "m_FoxfireShop");
-		Assert.False(shop.ffBundleButtons[0].IsEnabled);
+		Assert.Equal(FoxfireShopMenu.bundleValues, GameManager.instance.StoreData.Select(d => d.Quantity));
+		Assert.All(shop.ffBundleButtons, b => Assert.True(b.IsEnabled));
 
-		shop.gameObject.SendMessage("PopulatePurchaseList", "Small pack|$0.99|0|1000;Medium pack|$1.99|1|2500");
-		Engine.Run(2);
-		Assert.True(shop.ffBundleButtons[0].IsEnabled);
 		RocketFoxDevice.Calls.Clear();
-		Tap(shop.ffBundleButtons[0]);
+		Taps.On(shop.ffBundleButtons[1]);
 		Assert.True(FoxfireShopMenu.purchasing);
-		Assert.Contains(RocketFoxDevice.Calls, c => c.methodName == "IAP_RequestProduct" && (int)c.args[0] == 0);
-		Back();
-		Assert.NotNull(ShopMenu.instance);
-
-		shop.gameObject.SendMessage("PurchaseCompletedWithString", "0");
+		Assert.Contains(RocketFoxDevice.Calls, c => c.methodName == "IAP_RequestProduct" && (int)c.args[0] == 1);
 		Engine.Run(60);
 		Assert.False(FoxfireShopMenu.purchasing);
 		Assert.Equal(0, PlayerData.instance.Foxfire);

@@ -46,7 +46,7 @@ namespace UnityEngine
         public static void Reset()
         {
             foreach (GameObject go in s_Objects.ToArray()) if (go.transform.parent == null) DestroyNow(go);
-            s_Objects.Clear(); s_Behaviours.Clear(); s_DestroyQueue.Clear(); s_PendingLevels.Clear(); Errors.Clear();
+            s_Objects.Clear(); s_Behaviours.Clear(); s_DestroyQueue.Clear(); s_PendingLevels.Clear(); Errors.Clear(); UnityPlayer.Clear();
             QuitRequested = false; s_FixedAccumulator = 0f;
             Random.Reseed(1); ParticleEmitter.Reseed(12345); Physics.gravity = new Vector3(0f, -9.81f, 0f);
             Time.time = 0f; Time.deltaTime = 0f; Time.timeScale = 1f; Time.realtimeSinceStartup = 0f;
@@ -61,6 +61,7 @@ namespace UnityEngine
             Time.deltaTime = FrameTime * Time.timeScale;
             Time.time += Time.deltaTime;
             float frameDelta = Time.deltaTime;
+            UnityPlayer.Deliver();
             RunStarts();
             s_FixedAccumulator += frameDelta;
             while (s_FixedAccumulator >= FixedTime && FixedTime > 0f)
