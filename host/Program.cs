@@ -1,6 +1,7 @@
 // The start: plays Unity's part for LiftOff on the engine stand-in. It loads scene 0, creates each scene's
 // root classes (scenes are not written), runs the frame loop at a fixed step and feeds the device's input
-// from standard input, one command a line: frames N | touch X Y | back | tilt X Y | quit.
+// from standard input, one command a line: frames N | touch X Y | back | tilt X Y | pad ... | quit.
+// The start option `moga` gives the device the MOGA service and a pad (pad connect | disconnect | stick X Y | A | B | ...).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -106,8 +107,9 @@ public static class Scenes
 
 public static class Program
 {
-	public static void Main()
+	public static void Main(string[] args)
 	{
+		RocketFoxDevice.Moga = args.Contains("moga");
 		Scenes.Install();
 		Application.LoadLevel(0);
 		Engine.Step();
@@ -123,8 +125,9 @@ public static class Program
 				case "touch": Tap(float.Parse(p[1]), float.Parse(p[2])); break;
 				case "back": Input.SetKey(KeyCode.Escape, true); Engine.Step(); Input.SetKey(KeyCode.Escape, false); Engine.Step(); break;
 				case "tilt": Input.acceleration = new Vector3(float.Parse(p[1]), float.Parse(p[2]), -1f); Engine.Step(); break;
+				case "pad": Pad(p); break;
 				case "quit": return;
-				default: Console.WriteLine("commands: frames N | touch X Y | back | tilt X Y | quit"); continue;
+				default: Console.WriteLine("commands: frames N | touch X Y | back | tilt X Y | pad connect|disconnect|stick X Y|A|B|X|Y|L1|R1|START|SELECT | quit"); continue;
 			}
 			Show();
 		}
@@ -140,6 +143,16 @@ public static class Program
 		Engine.Step();
 		Input.SetTouches(new Touch(0, at, TouchPhase.Ended));
 		Input.SetMouseButton(0, false);
+		Engine.Step();
+	}
+
+	/// <summary>The MOGA pad (with the `moga` option): connects or disconnects, holds the left stick there, or presses a button
+	/// (down on one frame, up on the next); then a frame runs.</summary>
+	static void Pad(string[] p)
+	{
+		if (p[1] == "connect" || p[1] == "disconnect") RocketFoxDevice.ConnectPad(p[1] == "connect");
+		else if (p[1] == "stick") RocketFoxDevice.PadStick = new Vector2(float.Parse(p[2]), float.Parse(p[3]));
+		else { RocketFoxDevice.PadButton = p[1]; Engine.Step(); RocketFoxDevice.PadButton = null; }
 		Engine.Step();
 	}
 
