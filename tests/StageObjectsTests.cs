@@ -362,18 +362,18 @@ namespace LiftOff.Tests
             Assert.Empty(Engine.Errors);
         }
 
-        // 19: the boss fight end to end: the mega tank's three hits in phase 1, a cut-scene, three in phase 2, after which
-        // the Grand Marshal stands where it fell; the ground of phase 1 breaks and falls, that of phase 2 is absorbed;
-        // three hits on the Marshal, a cut-scene, and the fox's rocket finishes it off.
+        // 19: the boss fight end to end: the mega tank's three hits in phase 1, each the fox's rocket from a flower, a
+        // cut-scene, three in phase 2, after which the Grand Marshal stands where it fell; the ground of phase 1 breaks
+        // and falls, that of phase 2 is absorbed; three hits on the Marshal, a cut-scene, and the fox's rocket finishes it off.
         [Fact]
         public void BossFightRunsThroughItsPhases()
         {
             const string scene = "<Scene>\n\t<WaitForTime time=\"1\"/>\n</Scene>\n";
             GameReset.OwnResources(("Boss/1.xml", scene), ("Boss/2.xml", scene), ("Boss/3.xml", scene));
             PlayerCharacter fox = FlyingFox();
-            fox.rigidbody.isKinematic = true;
             Transform bossParent = new GameObject("Boss Path").transform;
-            MegaTank tank = Make<MegaTank>("Mega Tank", new Vector3(0f, 0f, 100f));
+            Vector3 bossAt = new Vector3(0f, 300f, 100f);
+            MegaTank tank = Make<MegaTank>("Mega Tank", bossAt);
             tank.transform.parent = bossParent;
             // The fight runs its coroutines on an active object (the stage here is kept inactive).
             BossEncounter fight = new GameObject("Boss Fight").AddComponent<BossEncounter>();
@@ -403,23 +403,37 @@ namespace LiftOff.Tests
             Engine.Run(3);
             Assert.NotNull(tank.meshObject);
 
-            System.Action<int, Defs.Phase> hits = (n, next) =>
+            System.Action<System.Action, Defs.Phase> threeHits = (hit, next) =>
             {
-                for (int i = 0; i < n; i++, Engine.Run(3)) fight.DoDamage();
+                for (int i = 0; i < 3; i++, Engine.Run(3)) hit();
                 for (int i = 0; i < 90 && fight.CurrentPhase != next; i++) Engine.Step();
                 Assert.Equal(next, fight.CurrentPhase);
             };
-            hits(3, Defs.Phase.P2);
+            // Phase 1: the fox meets a flower (on the Target layer, as a scene has it) and rides its rocket, which reaches
+            // the tank (sent, the two kept apart: the fox's sphere, which holds its rocket's, would meet the tank first);
+            // the tank throws the rocket off and the fox back up from the tank's height. The fox is then held still.
+            threeHits(() =>
+            {
+                Assert.Equal(Defs.Phase.P1, fight.CurrentPhase);
+                Make<BasicTarget>("Flower", fox.transform.position).gameObject.layer = Layer.Target;
+                Engine.Step();
+                Rocket rocket = fox.players_rocket;
+                tank.SendMessage("OnCollisionEnter", new Collision(rocket.collider));
+                Assert.Null(fox.players_rocket);
+                Assert.Null(rocket.transform.parent);
+                Assert.Equal(bossAt.y, fox.transform.position.y);
+            }, Defs.Phase.P2);
             Assert.True(tank.Phase2.enabled);
-            hits(3, Defs.Phase.P3);
+            fox.rigidbody.isKinematic = true;
+            threeHits(fight.DoDamage, Defs.Phase.P3);
             Assert.False(tank);
             UltimateTank marshal = fight.BossUltimaTank;
             Assert.Same(marshal.gameObject, fight.TheBoss);
-            Assert.Equal(new Vector3(0f, 0f, 100f), marshal.transform.position);
+            Assert.Equal(bossAt, marshal.transform.position);
             Engine.Run(70);
             Assert.NotNull(ground[0].rigidbody);
             Assert.False(ground[2]);
-            hits(3, Defs.Phase.P4);
+            threeHits(fight.DoDamage, Defs.Phase.P4);
 
             BasicRocket ride = Make<BasicRocket>("Ride", fox.transform.position);
             Engine.Step();

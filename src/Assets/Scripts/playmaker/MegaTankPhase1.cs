@@ -11,6 +11,14 @@ public class MegaTankPhase1 : MonoBehaviour
         m_pMegaTank = ( MegaTank ) GetComponent( typeof( MegaTank ) );
     }
 
+    // The rocket and the fox are thrown off by MegaTankPhase2, which takes every contact; phase 1 counts the hit.
+    void OnCollisionEnter( Collision collision )
+    {
+        if( hp > 0 && collision.gameObject.GetComponent( typeof( Rocket ) ) != null ) {
+            Damage();
+        }
+    }
+
     public void DoDamage()
     {
         Damage();

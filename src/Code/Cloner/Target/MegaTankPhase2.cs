@@ -260,7 +260,7 @@ public class MegaTankPhase2 : Target
 		
 		Rocket r = (Rocket) collision.gameObject.GetComponent(typeof(Rocket));
 		
-		if (r != null)
+		if (r != null && m_pMegaTank != null)
 		{
 			Debug.Log("Mega Tank: a rocket hit "+collision.gameObject+":"+collision.gameObject.layer);
 			Damage();
