@@ -188,6 +188,22 @@ public static class Program
 		Engine.Step();
 	}
 
+	/// <summary>The pickups on screen (foxfire among them), where the main camera shows them, each with a place to tap it:
+	/// its centre, or the screen's edge where only a part of its sphere is on screen.</summary>
+	public static IEnumerable<(Collectible pickup, Vector2 at)> Pickups()
+	{
+		Camera cam = Camera.main;
+		foreach (Collectible pickup in UnityEngine.Object.FindObjectsOfType(typeof(Collectible)).Cast<Collectible>())
+		{
+			var sphere = pickup.collider as SphereCollider;
+			if (cam == null || sphere == null) continue;
+			Vector3 at = cam.WorldToScreenPoint(pickup.transform.position);
+			float reach = 0.9f * (cam.WorldToScreenPoint(pickup.transform.position + cam.transform.up * sphere.radius) - at).magnitude;
+			if (at.z > 0f && at.x > -reach && at.x < Screen.width + reach && at.y > -reach && at.y < Screen.height + reach)
+				yield return (pickup, new Vector2(Mathf.Clamp(at.x, 0f, Screen.width - 1), Mathf.Clamp(at.y, 0f, Screen.height - 1)));
+		}
+	}
+
 	/// <summary>The loaded level and the texts that the screen shows, with where they stand on the screen.</summary>
 	public static void Show()
 	{
@@ -207,13 +223,8 @@ public static class Program
 			Vector3 at = ((Bounds)touch.GetValue(button)).center;
 			Console.WriteLine("  [" + button.name + "] at " + (int)(at.x * Screen.width) + " " + (int)(at.y * Screen.height));
 		}
-		// the pickups on screen (foxfire among them), where the main camera shows them
-		foreach (Collectible pickup in UnityEngine.Object.FindObjectsOfType(typeof(Collectible)).Cast<Collectible>())
-		{
-			Vector3 at = Camera.main != null ? Camera.main.WorldToScreenPoint(pickup.transform.position) : -Vector3.one;
-			if (at.z > 0f && at.x >= 0f && at.x < Screen.width && at.y >= 0f && at.y < Screen.height)
-				Console.WriteLine("  (" + pickup.name + ") at " + (int)at.x + " " + (int)at.y);
-		}
+		foreach (var (pickup, at) in Pickups())
+			Console.WriteLine("  (" + pickup.name + ") at " + (int)at.x + " " + (int)at.y);
 		// the sounds playing, with their volume
 		foreach (AudioSource source in UnityEngine.Object.FindObjectsOfType(typeof(AudioSource)).Cast<AudioSource>().Where(s => s.isPlaying))
 			Console.WriteLine("  sound " + source.clip.name + " volume " + source.volume.ToString("0.##") + (source.loop ? " looping" : ""));

@@ -136,6 +136,20 @@ public class StageTests
 		AssertNoStageErrors();
 	}
 
+	// Job 14: the ride gives off foxfire pickups; a tap where the host shows one collects it (the camera's ray meets it).
+	[Fact]
+	public void TappedFoxfirePickupIsCounted()
+	{
+		GameStage stage = PlayStage1a();
+		RideTheLiftOffFlower(stage);
+		Engine.Run(10);
+		Vector2 at = Program.Pickups().First(p => p.pickup is FoxfireCollectible).at;
+		Assert.Equal(0, stage.Totals.FoxfireCollected);
+		Program.Tap(at.x, at.y);
+		Assert.Equal(1, stage.Totals.FoxfireCollected);
+		Assert.Equal(10, stage.Totals.FoxfireScore);
+	}
+
 	// Without steering the fox rides up past the second flower, off to one side: it falls below the floor, dies, and
 	// the fail menu comes up.
 	[Fact]
