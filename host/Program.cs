@@ -171,8 +171,7 @@ public static class Program
 		Input.mousePosition = at;
 		Input.SetTouches(new Touch(0, at, TouchPhase.Began));
 		Input.SetMouseButton(0, true);
-		Engine.Step();
-		Engine.Run(frames - 1);
+		Engine.Run(frames);
 		Input.SetTouches(new Touch(0, at, TouchPhase.Ended));
 		Input.SetMouseButton(0, false);
 		Engine.Step();
@@ -193,10 +192,11 @@ public static class Program
 	public static IEnumerable<(Collectible pickup, Vector2 at)> Pickups()
 	{
 		Camera cam = Camera.main;
+		if (cam == null) yield break;
 		foreach (Collectible pickup in UnityEngine.Object.FindObjectsOfType(typeof(Collectible)).Cast<Collectible>())
 		{
 			var sphere = pickup.collider as SphereCollider;
-			if (cam == null || sphere == null) continue;
+			if (sphere == null) continue;
 			Vector3 at = cam.WorldToScreenPoint(pickup.transform.position);
 			float reach = 0.9f * (cam.WorldToScreenPoint(pickup.transform.position + cam.transform.up * sphere.radius) - at).magnitude;
 			if (at.z > 0f && at.x > -reach && at.x < Screen.width + reach && at.y > -reach && at.y < Screen.height + reach)

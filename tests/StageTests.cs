@@ -60,11 +60,9 @@ public class StageTests
 		Assert.NotNull(stage.pc.players_rocket);
 	}
 
-	// Rides up and tilts the device toward the second flower (to the right) until the fox reaches it.
+	// Tilts the device toward the second flower (to the right) while the fox rides up, until the fox reaches it.
 	static void SteerToTheSecondFlower(GameStage stage)
 	{
-		RideTheLiftOffFlower(stage);
-		Engine.Run(15);
 		Input.acceleration = new Vector3(0f, -0.5f, -1f);
 		for (int i = 0; i < 60 && !stage.stage_complete; i++)
 			Engine.Step();
@@ -76,6 +74,8 @@ public class StageTests
 	{
 		GameStage stage = PlayStage1a();
 		stage.MinimumScoreForGold = goldScore;
+		RideTheLiftOffFlower(stage);
+		Engine.Run(15);
 		SteerToTheSecondFlower(stage);
 		for (int i = 0; i < 900 && (WinText(stage, "Total Score Text") == null || WinText(stage, "Total Score Text").Hidden); i++)
 			Engine.Step();
@@ -122,6 +122,12 @@ public class StageTests
 		PlayerCharacter fox = stage.pc;
 		Assert.False(fox.TheRigidbody.isKinematic);
 		Assert.Equal(2, stage.CountObjectives());
+
+		RideTheLiftOffFlower(stage);
+		Engine.Run(15);
+		Assert.Equal(1, stage.CountObjectives());
+		Assert.True(fox.TheRigidbody.velocity.y > 0f);
+		Assert.True(fox.transform.position.y > 10f);
 
 		SteerToTheSecondFlower(stage);
 		Assert.True(stage.stage_complete);

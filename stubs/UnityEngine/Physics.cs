@@ -172,8 +172,8 @@ namespace UnityEngine
                 float along = Vector3.Dot(to, ray.direction), r = Radius(c);
                 float d2 = to.sqrMagnitude - along * along;
                 if (d2 > r * r) continue;
-                float at = along - Mathf.Sqrt(r * r - d2);
-                if (at < 0f) at = along + Mathf.Sqrt(r * r - d2);
+                float half = Mathf.Sqrt(r * r - d2), at = along - half;
+                if (at < 0f) at = along + half;
                 if (at < 0f || at > nearest) continue;
                 nearest = at;
                 hitInfo.collider = c;
