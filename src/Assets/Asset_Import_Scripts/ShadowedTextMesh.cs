@@ -762,6 +762,7 @@ public class ShadowedTextMesh : MonoBehaviour
 					stm.CharacterSize -= ( stm.CharacterSize * 0.1f );	// Reduce by 10% of the current size
 					i = -1;
 					printText = string.Empty;
+					linecount = 1;
 				}
 			}
 		}
@@ -971,6 +972,7 @@ public class ShadowedTextMesh : MonoBehaviour
 		
 			if( m_Hidden || m_StartHidden ) {
 				m_ShadowedMeshObject.active = false;
+				m_Hidden = ( m_MainMesh != null );
 			}
 		}
 		
