@@ -13,13 +13,13 @@ public class ParticleSystem {
 		}
 	
 		if (game_object.GetComponent(typeof(ParticleAnimator)) != null){
-			Object.Destroy (game_object.GetComponent(typeof(ParticleAnimator)));
+			Object.DestroyImmediate (game_object.GetComponent(typeof(ParticleAnimator)));
 		}
 		
 		game_object.AddComponent(typeof(ParticleAnimator));
 		
 		if (game_object.GetComponent(typeof(ParticleRenderer)) != null){
-			Object.Destroy (game_object.GetComponent(typeof(ParticleRenderer)));
+			Object.DestroyImmediate (game_object.GetComponent(typeof(ParticleRenderer)));
 		}
 		
 		game_object.AddComponent(typeof(ParticleRenderer));
