@@ -779,7 +779,8 @@ public class CutScenePlayer : MonoBehaviour
                             string lockStr = reader.GetAttribute("lock");
                             if(!String.IsNullOrEmpty(lockStr))
                             {
-                                toLock = GameObject.Find(lockStr).transform;
+                                GameObject lockObj = GameObject.Find(lockStr);
+                                toLock = (lockObj != null) ? lockObj.transform : null;
                             }
                             string targetStr = reader.GetAttribute("target");
                             if(!String.IsNullOrEmpty(targetStr))
@@ -842,7 +843,7 @@ public class CutScenePlayer : MonoBehaviour
             obj = GameObject.Find(objName);
             if(obj != null)
             {
-                m_LookUp.Add(objName, obj);
+                m_LookUp[objName] = obj;
             }
         }
         return obj;
@@ -984,11 +985,13 @@ public class CutScenePlayer : MonoBehaviour
         switch (easingType.Trim().ToLower())
         {
         case "easeinout":
+            targetPosition = (obj.parent != null) ? obj.parent.InverseTransformPoint(targetPosition) : targetPosition;
             moveAnimationClip.SetCurve(string.Empty, typeof(Transform), "localPosition.x", AnimationCurve.EaseInOut(0.0f, obj.localPosition.x, easingTime, targetPosition.x));
             moveAnimationClip.SetCurve(string.Empty, typeof(Transform), "localPosition.y", AnimationCurve.EaseInOut(0.0f, obj.localPosition.y, easingTime, targetPosition.y));
             moveAnimationClip.SetCurve(string.Empty, typeof(Transform), "localPosition.z", AnimationCurve.EaseInOut(0.0f, obj.localPosition.z, easingTime, targetPosition.z));
             break;
         case "linear":
+            targetPosition = (obj.parent != null) ? obj.parent.InverseTransformPoint(targetPosition) : targetPosition;
             moveAnimationClip.SetCurve(string.Empty, typeof(Transform), "localPosition.x", AnimationCurve.Linear(0.0f, obj.localPosition.x, easingTime, targetPosition.x));
             moveAnimationClip.SetCurve(string.Empty, typeof(Transform), "localPosition.y", AnimationCurve.Linear(0.0f, obj.localPosition.y, easingTime, targetPosition.y));
             moveAnimationClip.SetCurve(string.Empty, typeof(Transform), "localPosition.z", AnimationCurve.Linear(0.0f, obj.localPosition.z, easingTime, targetPosition.z));
@@ -1066,12 +1069,14 @@ public class CutScenePlayer : MonoBehaviour
         switch (easingType.Trim().ToLower())
         {
         case "easeinout":
+            targetRotation = (obj.parent != null) ? Quaternion.Inverse(obj.parent.rotation) * targetRotation : targetRotation;
             rotAnimationClip.SetCurve(string.Empty, typeof(Transform), "localRotation.w", AnimationCurve.EaseInOut(0.0f, obj.localRotation.w, easingTime, targetRotation.w));
             rotAnimationClip.SetCurve(string.Empty, typeof(Transform), "localRotation.x", AnimationCurve.EaseInOut(0.0f, obj.localRotation.x, easingTime, targetRotation.x));
             rotAnimationClip.SetCurve(string.Empty, typeof(Transform), "localRotation.y", AnimationCurve.EaseInOut(0.0f, obj.localRotation.y, easingTime, targetRotation.y));
             rotAnimationClip.SetCurve(string.Empty, typeof(Transform), "localRotation.z", AnimationCurve.EaseInOut(0.0f, obj.localRotation.z, easingTime, targetRotation.z));
             break;
         case "linear":
+            targetRotation = (obj.parent != null) ? Quaternion.Inverse(obj.parent.rotation) * targetRotation : targetRotation;
             rotAnimationClip.SetCurve(string.Empty, typeof(Transform), "localRotation.w", AnimationCurve.Linear(0.0f, obj.localRotation.w, easingTime, targetRotation.w));
             rotAnimationClip.SetCurve(string.Empty, typeof(Transform), "localRotation.x", AnimationCurve.Linear(0.0f, obj.localRotation.x, easingTime, targetRotation.x));
             rotAnimationClip.SetCurve(string.Empty, typeof(Transform), "localRotation.y", AnimationCurve.Linear(0.0f, obj.localRotation.y, easingTime, targetRotation.y));
