@@ -71,6 +71,7 @@ public class AchievementsManager{
     void Load(){
         m_FoxfireCollected = PlayerPrefs.GetInt("LFT_TOTAL_FOXFIRE_COLLECTED", 0);
         m_DistanceDived = PlayerPrefs.GetFloat("LFT_TOTAL_DISTANCE_DIVED", 0.0f);
+        m_TimeDived = PlayerPrefs.GetFloat("LFT_TOTAL_TIME_DIVED", 0.0f);
         m_ACIDBitField = PlayerPrefs.GetInt("LFT_ACID_FIELD",0);
         unlockedAchievements = new List<ACID>();
     }
