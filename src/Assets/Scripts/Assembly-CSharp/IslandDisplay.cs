@@ -76,6 +76,7 @@ public class IslandDisplay : MonoBehaviour
 	private GameObject[] m_IslandPrefabs;
 	private LandSkyController m_LandSky;
 	private bool m_StopRotatingCam = false;
+	private int m_MoveId = 0;
 	
 	public static IslandDisplay Create ()
 	{
@@ -196,6 +197,7 @@ public class IslandDisplay : MonoBehaviour
 	
 	private IEnumerator MoveIslandCamera (GameObject currentHazard, int page, float time, int direction)
 	{
+		int moveId = ++m_MoveId;
 		m_StopMovingCam = false;
 		float step = 0;
 		float rate = 1f/time;
@@ -220,6 +222,9 @@ public class IslandDisplay : MonoBehaviour
 		if (step > 1) {
 			m_IslandCam.transform.RotateAround(transform.position, Vector3.up, 1f - lastStep);	
 		}
+		if (moveId != m_MoveId) {
+			yield break;
+		}
 		
 		m_LandSky.HemisphereNode.transform.parent = m_IslandPrefabs[page].transform;
 		m_LandSky.HemisphereNode.transform.localPosition = Vector3.zero;
@@ -232,11 +237,11 @@ public class IslandDisplay : MonoBehaviour
 	
 	public void DoMoveIslandCamera (int page)
 	{
-		m_PrevPage = m_CurrentPage;
-		m_CurrentPage = page;
 		DoMoveIslandCamera(page, 0);
-		m_LandSky.HemisphereNode.transform.parent = m_IslandPrefabs[page].transform;
-		m_LandSky.HemisphereNode.transform.localPosition = Vector3.zero;
+		if (page < m_MaxIndices) {
+			m_LandSky.HemisphereNode.transform.parent = m_IslandPrefabs[page].transform;
+			m_LandSky.HemisphereNode.transform.localPosition = Vector3.zero;
+		}
 	}
 	
 	public void DoMoveIslandCamera (int page, int direction)
