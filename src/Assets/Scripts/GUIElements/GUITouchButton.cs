@@ -207,7 +207,7 @@ public class GUITouchButton : MonoBehaviour
 
         if (RefCam.aspect < 1.0f)
         {
-            worldWidth = worldHeight / RefCam.aspect;
+            worldWidth = worldHeight * RefCam.aspect;
         }
         else
         {
@@ -226,18 +226,23 @@ public class GUITouchButton : MonoBehaviour
 
         if (!m_NoText)
         {
-            if (StringDB.instance.IsEFIGS() && m_LabelFontIndex != 1)
-            {
-                m_LabelSTM = ShadowedTextMesh.Create(name + " Label", GlobalDefines.SINGLE_SLEEVE_MESH, m_Label, m_LabelSTMParent, 6f, m_LabelColor, Color.black, TextAnchor.MiddleCenter);
-                m_LabelSTM.Position = m_LabelWorldPosition + m_LabelWorldOffset;
+            CreateLabel();
+        }
+    }
 
-                m_LabelSTM.CharacterSize = (LABEL_FULL_SIZE) * (m_LabelSize * 2f);
-                if(m_LabelMaxWidth >= 0.0f || m_LabelMaxHeight >= 0.0f)
-                {
-                    m_LabelSTM.MaxWidth = Mathf.Max(-1.0f, m_LabelMaxWidth);
-                    m_LabelSTM.MaxHeight = Mathf.Max(-1.0f, m_LabelMaxHeight);
-                    m_LabelSTM.ShrinkToFitWidth = ShrinkToFit;
-                }
+    private void CreateLabel()
+    {
+        if (StringDB.instance.IsEFIGS() && m_LabelFontIndex != 1)
+        {
+            m_LabelSTM = ShadowedTextMesh.Create(name + " Label", GlobalDefines.SINGLE_SLEEVE_MESH, m_Label, m_LabelSTMParent, 6f, m_LabelColor, Color.black, TextAnchor.MiddleCenter);
+            m_LabelSTM.Position = m_LabelWorldPosition + m_LabelWorldOffset;
+
+            m_LabelSTM.CharacterSize = (LABEL_FULL_SIZE) * (m_LabelSize * 2f);
+            if(m_LabelMaxWidth >= 0.0f || m_LabelMaxHeight >= 0.0f)
+            {
+                m_LabelSTM.MaxWidth = Mathf.Max(-1.0f, m_LabelMaxWidth);
+                m_LabelSTM.MaxHeight = Mathf.Max(-1.0f, m_LabelMaxHeight);
+                m_LabelSTM.ShrinkToFitWidth = ShrinkToFit;
             }
         }
     }
@@ -320,6 +325,11 @@ public class GUITouchButton : MonoBehaviour
                 }
 
                 m_NoText = value;
+
+                if (!value && m_Transform != null && m_LabelSTM == null)
+                {
+                    CreateLabel();
+                }
             }
         }
     }
