@@ -375,6 +375,8 @@ public class GameData{
 	}
 
 	public bool TryUnlockSpecial(){
+		if(GameData.CREDITS_WORLD_INDEX < 0 || GameData.CREDITS_STAGE_INDEX < 0)
+			return false;
 		for(int i = 0; i < GameData.CREDITS_WORLD_INDEX;i++){
 			if(!m_Worlds[i].CheckUnlocked())
 				return false;
