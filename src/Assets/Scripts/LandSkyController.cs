@@ -199,10 +199,10 @@ public class LandSkyController : GenericPauseListener
 	    if(m_Paused != pStatus)
 	    {
 		    if(m_HazardUVScroller != null){
-			    m_HazardUVScroller.OnPause(true);
+			    m_HazardUVScroller.OnPause(pStatus);
 		    }
 		
-		    base.OnPause(true);			
+		    base.OnPause(pStatus);			
 	    }
     }
 
