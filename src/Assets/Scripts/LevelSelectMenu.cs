@@ -363,7 +363,8 @@ public class LevelSelectMenu : MonoBehaviour
 			NativeExtern.UI_FlushView(0);
 		}
         
-        GameManager.instance.RegisterAudioListener(Camera.mainCamera.GetComponent<AudioListener>());
+        if (Camera.mainCamera != null)
+            GameManager.instance.RegisterAudioListener(Camera.mainCamera.GetComponent<AudioListener>());
 
         if (GameManager.instance.iPad) {
             //set panel offsets and sizes based on how many levels the page has
