@@ -733,7 +733,7 @@ public class NNAIGUI
 		}
 		else
 		{
-			guicamObj.name = String.Format("GUI Camera (MainCamera) ({0})", parent.name);
+			guicamObj.name = parent != null ? String.Format("GUI Camera (MainCamera) ({0})", parent.name) : "GUI Camera (MainCamera)";
 			guicam.depth = 0;
 			guicam.clearFlags = CameraClearFlags.Skybox;
 			guicam.backgroundColor = new Color(0.19f,0.30f,0.47f,0.02f);
