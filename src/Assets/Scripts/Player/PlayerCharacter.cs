@@ -59,7 +59,7 @@ public class PlayerCharacter : TornadoCanCatchThis {
 
 	public static PlayerCharacter instance {
 		get {
-			if(shared_instance == null) shared_instance = new PlayerCharacter();
+			if(shared_instance == null) shared_instance = (PlayerCharacter)FindObjectOfType(typeof(PlayerCharacter));
 			return shared_instance;
 		}
 	}
@@ -752,7 +752,8 @@ public class PlayerCharacter : TornadoCanCatchThis {
 			m_shock2.gameObject.active = false;
 	    }
 		
-		if(gameObject.collider == null)
+		m_SphereCollider = gameObject.GetComponent<SphereCollider>();
+		if(m_SphereCollider == null)
 		{
 			m_SphereCollider = gameObject.AddComponent<SphereCollider>();
 			PhysicMaterial slippery = new PhysicMaterial("SlipperyFoxPhysics");
@@ -1570,7 +1571,7 @@ public class PlayerCharacter : TornadoCanCatchThis {
 			yield return null;
 		}
 		
-		m_StatusFlags ^= 1 << (int)debuffType;
+		m_StatusFlags &= ~(1 << (int)debuffType);
 		
 		if(!CheckDebuffActive(Status.FROZEN)) {
 			ResumeCurrentAnimation();
@@ -2422,7 +2423,7 @@ public class PlayerCharacter : TornadoCanCatchThis {
 			if(m_GuyFox_Mat != null) {
 				m_GuyFox_Mat.SetTexture(shaderName, m_Shirt_Blank);
 			}
-			Transform accessoryTf = m_PermAccTransforms[AccIndex((int)category)];
+			Transform accessoryTf = category != LiftOff.Shop.SHOP_ACCESSORIES.SHIRT ? m_PermAccTransforms[AccIndex((int)category)] : null;
 			if(accessoryTf != null) {
 				accessoryTf.gameObject.SetActiveRecursively(false);
 				m_PermAccTransforms[AccIndex((int)category)] = null;
