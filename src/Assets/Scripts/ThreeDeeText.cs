@@ -35,7 +35,7 @@ public class ThreeDeeText : MonoBehaviour
 
     void Build()
     {
-        if (lastFontType != m_FontType)
+        if (lastFontType != m_FontType || m_TextMesh == null)
         {
             if (m_TextMesh != null)
             {
