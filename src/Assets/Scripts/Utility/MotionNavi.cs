@@ -58,6 +58,7 @@ public class MotionNavi : MotionBase {
 	private bool m_Finished = false;
 	public bool m_AutomaticTraversal = true;
 	public bool m_SmartNavToClosestWaypoint = false;
+	private bool m_SmartNavOverride = false;
 	
 	// allow gamestage to temporarily pause movement (e.g. the movement arrows)
 	protected bool pause_traversal = false;
@@ -96,6 +97,7 @@ public class MotionNavi : MotionBase {
 		float dist = shortest_dist;
 		
 		int closest_index = 0;
+		m_SmartNavOverride = smartOverride;
 		if (smartOverride || m_SmartNavToClosestWaypoint) {
 			snap_to_first_waypoint = false;
 			for (int i = 1; i < path.Length; i++) {
@@ -178,7 +180,7 @@ public class MotionNavi : MotionBase {
 							}
 							
 							path = path_reversed;
-							destination_index = 0;
+							destination_index = path.Length > 1 ? 1 : 0;
 							
 							continueTraversal();
 						} else if (traversal_type == TraversalType.STRAIGHT) {
@@ -255,7 +257,7 @@ public class MotionNavi : MotionBase {
 			if (path.Length > 1) {
 				destination_index = 1;
 			}
-		} else if (!m_SmartNavToClosestWaypoint) {
+		} else if (!m_SmartNavToClosestWaypoint && !m_SmartNavOverride) {
 			destination_index = 0;
 		}
 
