@@ -236,6 +236,8 @@ public class TabGroup : MonoBehaviour
 	{
 		m_ActiveTabs.ForEach(o => o.Hide(true) );
 		m_InactiveTabs.ForEach(o => o.Hide(true) );
+		m_LeftActiveHBar.hidden = true;
+		m_RightActiveHBar.hidden = true;
 		m_Hidden = true;
 	}
 
@@ -243,6 +245,7 @@ public class TabGroup : MonoBehaviour
 	{
 		m_ActiveTabs.ForEach(o => o.Hide(false) );
 		m_InactiveTabs.ForEach(o => o.Hide(false) );
+		m_LastTab = -1;
 		m_Hidden = false;
 	}
 
