@@ -51,7 +51,7 @@ public class FoxfireSpawn : MonoBehaviour
 	{
 		m_CheckQuickDraw = nFoxfire >= AchievementsManager.instance.CriteriaLookup(LiftOff.Achievements.ACID.A005_QuickDraw);
 
-		foxfire_count = nFoxfire;
+		foxfire_count = 0;
 		
 		float divergence = 360f / nFoxfire;
 		
@@ -63,7 +63,7 @@ public class FoxfireSpawn : MonoBehaviour
 			foxfire.transform.parent = m_Transform;
 			foxfire.transform.localPosition = Vector3.zero;
 			foxfire.transform.localRotation = Quaternion.identity;
-			foxfire.transform.RotateAround(foxfire.transform.up, divergence * i);
+			foxfire.transform.RotateAround(foxfire.transform.up, divergence * i * Mathf.Deg2Rad);
 			foxfire_list.Add(foxCol, foxfire.transform);
 
 			if(nFoxfire >= 10)
@@ -82,6 +82,7 @@ public class FoxfireSpawn : MonoBehaviour
 				nFoxfire--;
 			}
 			i++;
+			foxfire_count++;
 		}
 	}
 	
