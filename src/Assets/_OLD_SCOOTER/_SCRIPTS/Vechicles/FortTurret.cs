@@ -159,7 +159,7 @@ public class FortTurret : MonoBehaviour
 			}
 			
 			Vector3 cannonLocation = cannonTransform.position - turretTransform.position;
-			cannonLocation = new Vector3(Mathf.Cos(dBaseAngle) * cannonLocation.x + Mathf.Sin(dBaseAngle) * cannonLocation.z, cannonLocation.y, -Mathf.Sin(dBaseAngle) * cannonLocation.x + Mathf.Cos(dBaseAngle) * cannonLocation.z);
+			cannonLocation = new Vector3(Mathf.Cos(dBaseAngle * Mathf.Deg2Rad) * cannonLocation.x + Mathf.Sin(dBaseAngle * Mathf.Deg2Rad) * cannonLocation.z, cannonLocation.y, -Mathf.Sin(dBaseAngle * Mathf.Deg2Rad) * cannonLocation.x + Mathf.Cos(dBaseAngle * Mathf.Deg2Rad) * cannonLocation.z);
 			Vector3 cannonPosition = turretTransform.position + cannonLocation;
 			
 			
@@ -187,7 +187,7 @@ public class FortTurret : MonoBehaviour
 			float hitTime = (diff.magnitude - barrelLength) / TANK_FIRING_FORCE;
 			firing_delay = i + 1 - hitTime;
 			
-			if (vAngleValid && dBaseAngle / 90 < firing_delay && dElevationAngle / 90 < firing_delay)
+			if (vAngleValid && Mathf.Abs(dBaseAngle) / 90 < firing_delay && Mathf.Abs(dElevationAngle) / 90 < firing_delay)
 			{
 				m_AimingPos = targetpositions[i];
 				return true;
