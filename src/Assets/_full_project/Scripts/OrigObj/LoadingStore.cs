@@ -15,7 +15,7 @@ public class LoadingStore {
 
   public static int GetAndAutoClearQueuedIndex() {
     int result = QueuedLevelIndex;
-    m_QueuedLevelIndex = 0;
+    m_QueuedLevelIndex = -1;
     return result;
   }
 }
