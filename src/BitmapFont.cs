@@ -2,6 +2,7 @@ using TALVOTRA;
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 
 public class BitmapFontCharacter
 {
@@ -242,19 +243,19 @@ public class BitmapFont : MonoBehaviour
                     }
                     else if(reader.Name == "x") {
                         reader.Read();
-                        character.topLeftOrigin.x = (float)(double.Parse(reader.Value));
+                        character.topLeftOrigin.x = (float)(double.Parse(reader.Value, CultureInfo.InvariantCulture));
                     }
                     else if(reader.Name == "y") {
                         reader.Read();
-                        character.topLeftOrigin.y = (float)(double.Parse(reader.Value));
+                        character.topLeftOrigin.y = (float)(double.Parse(reader.Value, CultureInfo.InvariantCulture));
                     }
                     else if(reader.Name == "w") {
                         reader.Read();
-                        character.size.x = (float)(double.Parse(reader.Value));
+                        character.size.x = (float)(double.Parse(reader.Value, CultureInfo.InvariantCulture));
                     }
                     else if(reader.Name == "h") {
                         reader.Read();
-                        character.size.y = (float)(double.Parse(reader.Value));
+                        character.size.y = (float)(double.Parse(reader.Value, CultureInfo.InvariantCulture));
                     }
                     break;
                 case XmlNodeType.EndElement:
@@ -383,7 +384,7 @@ public class BitmapFont : MonoBehaviour
                     
                     AddRangesWithColors(ss, lastSpace, pairs, pairList, colors, colorList, color);
                     
-                    lastSpace = i + 1;
+                    lastSpace = i;
                 }
                 else {
                     int charCount = lastSpaceIndex - lastSpace;
@@ -456,8 +457,8 @@ public class BitmapFont : MonoBehaviour
     
     public void AddRangesWithColors(string s, int firstCharIndex, IntPair[] pairs, List<IntPair[]> pairList, Color[] colors, List<Color[]> colorList, Color backupColor)
     {
-        if(pairList == null || pairs == null) return;
-        if(colorList == null || colors == null) return;
+        if(pairList == null || colorList == null) return;
+        if(pairs == null || colors == null) { pairList.Add(null); colorList.Add(null); return; }
         
         IntPair[] newPairs = new IntPair[s.Length];
         Color[] newColors = new Color[s.Length];
@@ -604,7 +605,7 @@ public class BitmapFont : MonoBehaviour
                 {
                     string ss = s.Substring(lastSpace, i-lastSpace).Trim();
                     lines.Add(ss);
-                    lastSpace = i + 1;
+                    lastSpace = i;
                 }
                 else {
                     string ss = s.Substring(lastSpace, lastSpaceIndex-lastSpace).Trim();
