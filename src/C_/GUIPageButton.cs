@@ -238,11 +238,26 @@ public class GUIPageButton : MonoBehaviour
     public void SetHidden(bool bHidden)
     {
         this.m_bHidden = bHidden;
+        if (bHidden)
+            this.ReleaseTouch();
     }
 
     public void SetEnabled(bool bEnabled)
     {
         this.m_bEnabled = bEnabled;
+        if (!bEnabled)
+            this.ReleaseTouch();
+    }
+
+    private void ReleaseTouch()
+    {
+        this.m_CurrentFingerID = -1;
+        this.m_State = GUIButtonState.Normal;
+        if (this.isBeingAccessed)
+        {
+            GUIState.Accessing = false;
+            this.isBeingAccessed = false;
+        }
     }
 
     private void UpdateBoundsInfo()
