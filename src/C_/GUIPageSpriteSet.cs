@@ -57,7 +57,7 @@ public class GUIPageSpriteSet
             if (this.m_Hidden == value)
                 return;
             this.m_ActiveSprites.ForEach((Action<Sprite>)(s => this.m_SM.HideSprite(s)));
-            this.m_IdleSprites.ForEach((Action<Sprite>)(s => this.m_SM.HideSprite(s)));
+            this.m_IdleSprites.ForEach((Action<Sprite>)(s => { if (value) this.m_SM.HideSprite(s); else this.m_SM.ShowSprite(s); }));
             this.m_Hidden = value;
         }
     }
