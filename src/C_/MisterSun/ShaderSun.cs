@@ -78,6 +78,10 @@ public class ShaderSun : MonoBehaviour
 				MeshFilter[] meshFilter = environment.GetComponentsInChildren<MeshFilter>();
 				foreach (MeshFilter mf in meshFilter)
 				{
+					if (mf.gameObject.renderer == null || mf.gameObject.renderer.sharedMaterial == null) {
+						continue;
+					}
+					
 					MeshMergeStruct merger;
 					if (materialIndex.ContainsKey(mf.gameObject.renderer.sharedMaterial))
 					{
@@ -183,7 +187,7 @@ public class ShaderSun : MonoBehaviour
 					CType collType = GetColliderType(cwt.collider);
 					if (collType != CType.NONE && collType != CType.MESH)
 					{
-						GameObject go = new GameObject(cwt.transform.parent.name + "_" + cwt.type.ToString());
+						GameObject go = new GameObject((cwt.transform.parent != null ? cwt.transform.parent.name : cwt.transform.name) + "_" + cwt.type.ToString());
 						go.transform.parent = newCollisions.transform;
 						go.transform.position = cwt.transform.position;
 						go.transform.rotation = cwt.transform.rotation;
@@ -400,7 +404,7 @@ public class ShaderSun : MonoBehaviour
 				CType collType = GetColliderType(cwt.collider);
 				if (collType != CType.NONE && collType != CType.MESH)
 				{
-					GameObject go = new GameObject(cwt.transform.parent.name + "_" + cwt.type.ToString());
+					GameObject go = new GameObject((cwt.transform.parent != null ? cwt.transform.parent.name : cwt.transform.name) + "_" + cwt.type.ToString());
 					go.transform.parent = newCollisions.transform;
 					go.transform.position = cwt.transform.position;
 					go.transform.rotation = cwt.transform.rotation;
