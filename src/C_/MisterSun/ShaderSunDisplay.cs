@@ -69,6 +69,7 @@ public class ShaderSunDisplay : MonoBehaviour
 			MeshFilter[] meshFilter = environment.GetComponentsInChildren<MeshFilter>();
 			foreach (MeshFilter mf in meshFilter)
 			{
+				if (mf.gameObject.renderer == null || mf.gameObject.renderer.sharedMaterial == null) continue;
 				MeshMergeStruct merger;
 				if (materialIndex.ContainsKey(mf.gameObject.renderer.sharedMaterial))
 				{
