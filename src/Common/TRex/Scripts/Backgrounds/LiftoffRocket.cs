@@ -72,7 +72,7 @@ public class LiftoffRocket : MonoBehaviour
             }
 
 			burst_effect.SetActiveRecursively(true);
-			if( GameManager.useParticles ) {
+			if( burst_effect.particleEmitter != null && GameManager.useParticles ) {
 				burst_effect.particleEmitter.emit = true;
 			}
 		}
