@@ -238,8 +238,9 @@ public class AccessoriesShopMenu : GenericShopTemplate
 
         if ( GUIButton.PressedOrHeld( playerBtnArea ) || inputHeld )
         {
-            Touch touch = Input.touches[ 0 ];
-            if ( touch.phase == TouchPhase.Ended )
+            bool noTouch = ( Input.touchCount == 0 );
+            Touch touch = noTouch ? new Touch() : Input.touches[ 0 ];
+            if ( noTouch || touch.phase == TouchPhase.Ended || touch.phase == TouchPhase.Canceled )
             {
                 currentTouch = Vector3.zero;
                 prevTouch = Vector3.zero;
