@@ -22,6 +22,7 @@ public class RotateAround : MotionBase
 	void Awake()
 	{
 		m_Transform = transform;
+		m_WorldRotation = m_Transform.rotation;
 	}
 
 	protected override void Start()
@@ -43,13 +44,14 @@ public class RotateAround : MotionBase
 		if (!m_Updating)
 		{
 			m_Updating = true;
-			StartCoroutine(DoUpdate());
+			StartCoroutine("DoUpdate");
 		}
 	}
 	
 	void OnDisable()
 	{
 		m_Updating = false;
+		StopCoroutine("DoUpdate");
 	}
 	
 	private IEnumerator DoUpdate()
