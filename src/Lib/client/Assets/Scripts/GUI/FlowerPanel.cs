@@ -621,7 +621,6 @@ public class FlowerPanel : MonoBehaviour {
 		}
 		
 		m_BGSize = size;
-		m_OriginalBGSize = size;
 		
 		/// The standard, actual screen dimensions are reported to be different according to the aspect ratio of the
 		/// platform running this game - so we need a horizontal correction so that FlowerPanels appear at an *actual* 1:1
@@ -629,6 +628,7 @@ public class FlowerPanel : MonoBehaviour {
 		if( GameManager.instance.iPhoneAspect == false ) {
 	    	m_BGSize.x = size.x * ( Screen.width / GameManager.instance.ScreenSize.x ) * ( GameManager.instance.ScreenSize.y / Screen.height );
 	    }
+		m_OriginalBGSize = m_BGSize;
 		
 		m_TrimmedBGSize = new Vector2( m_BGSize.x - 0.35f * m_TLData[1].x, m_BGSize.y - 0.35f * m_TLData[1].y );
 		
