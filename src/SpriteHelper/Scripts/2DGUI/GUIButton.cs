@@ -1085,7 +1085,7 @@ public class GUIButton : GUIBaseClass
             }
             else {
                 worldPos = new Vector3(m_ViewportPosition.x * Screen.width - Screen.width/2, m_ViewportPosition.y * Screen.height - Screen.height /2, zLayer);
-
+                labelWorldPos = new Vector3(m_LabelViewportPosition.x * Screen.width - Screen.width/2, m_LabelViewportPosition.y * Screen.height - Screen.height /2, zLayer);
             }
 	    }
 
@@ -1943,21 +1943,26 @@ public class GUIButton : GUIBaseClass
                             }
                         }
                         m_CurrentFingerID = -1; // clear the stored finger ID
+                        if (isBeingAccessed)
+                        {
+                            GUIState.Accessing = false; // clear the global accessing state
+                            isBeingAccessed = false;
+                        }
+                        // set object state back to normal
+                        m_State = GUIButtonState.Normal;
                     }
-                    if (isBeingAccessed)
-                    {
-                        GUIState.Accessing = false; // clear the global accessing state
-                        isBeingAccessed = false;
-                    }
-                    // set object state back to normal
-                    m_State = GUIButtonState.Normal;
                     break;
             }
         } // end of for-loop (each touch)
         // check the number of touches, if no more touches, then clear the current object state
         if (Input.touchCount == 0)
         {
+            if (isBeingAccessed)
+            {
+                GUIState.Accessing = false;
+            }
             isBeingAccessed = false;
+            m_CurrentFingerID = -1;
         }
     }
 
