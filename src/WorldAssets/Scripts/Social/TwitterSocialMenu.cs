@@ -329,7 +329,7 @@ public class TwitterSocialMenu : GenericSocialTemplate
 			HidePreviewText();
 			SetBuyButtonHidden(true);
 		
-			if(GameManager.instance.owned_tw_achievements_ids.Count % MaxItemsPerPage == 0)
+			if((CurrentCategory == 0 ? GameManager.instance.owned_tw_achievements_ids.Count : GameManager.instance.owned_tw_highscores_ids.Count) % MaxItemsPerPage == 0)
 			{
 				if ( CurrentPage ==  m_MaxPagesInCategory - 1)
 				{
