@@ -62,6 +62,7 @@ public class SpriteTab
         if (Right != null) Right.manager.RemoveSprite(Right);
         if (BottomLeft != null) BottomLeft.manager.RemoveSprite(BottomLeft);
         if (BottomRight != null) BottomRight.manager.RemoveSprite(BottomRight);
+        if (BG != null) BG.manager.RemoveSprite(BG);
 
         if (TopLeftGlow != null) TopLeftGlow.manager.RemoveSprite(TopLeftGlow);
         if (TopGlow != null) TopGlow.manager.RemoveSprite(TopGlow);
@@ -79,6 +80,7 @@ public class SpriteTab
         if (groupGlow != null)
         {
             groupGlow.ResetScale(SpriteManager.SPRITE_PLANE.XY);
+            scaleFade = MOGA_FADE_EQUILIBRIUM;
             groupGlow.SetHidden(hidden);
         }
     }
