@@ -152,8 +152,8 @@ namespace TALVOTRA
 									return false;
 							}
 
-							endPos = m_Pos - 1;
-							while ( ( m_XMLString[m_Pos] != '\r' ) && ( m_XMLString[m_Pos] != '\n' ) && ( m_XMLString[m_Pos] != ' ' ) && ( m_XMLString[m_Pos] != '\t' ) )
+							endPos = m_Pos;
+							while ( ( m_XMLString[m_Pos] == '\r' ) || ( m_XMLString[m_Pos] == '\n' ) || ( m_XMLString[m_Pos] == ' ' ) || ( m_XMLString[m_Pos] == '\t' ) || ( m_XMLString[m_Pos] == '>' ) )
 							{
 								if ( m_XMLString[m_Pos] == '>' )
 								{
