@@ -120,7 +120,7 @@ public class World {
 				return false;
 			}
 			
-			if (stage.Status != Defs.StageStatus.GOLD) {
+			if (stage.DefaultStatus != Defs.StageStatus.SECRET && stage.Status != Defs.StageStatus.GOLD) {
 				return false;
 			}
 		}
