@@ -195,7 +195,7 @@ public class ConsumableData
     {
         if ((object)cb1 == null || (object)cb2 == null)
         {
-            return false;
+            return (object)cb1 == (object)cb2;
         }
         if (System.Object.ReferenceEquals(cb1, cb2))
         {
