@@ -56,7 +56,7 @@ public class FallingEnvironmentController : MonoBehaviour {
 		get {
 			if (m_FallingEnvironments != null) {
 				return m_FallingEnvironments.FindAll(
-					fe => fe.DoneFalling == false).Count > 0;
+					fe => fe != null && fe.DoneFalling == false).Count > 0;
 			}
 			return false;
 		}
