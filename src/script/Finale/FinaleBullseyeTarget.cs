@@ -150,7 +150,9 @@ public class FinaleBullseyeTarget : Target {
 			
 			AchievementsManager.instance.TryUnlockAchievement(LiftOff.Achievements.ACID.A010_UltimateBullseye);
 			
-			m_ParentFinaleTarget.Score = score_;
+			if (m_ParentFinaleTarget != null) {
+				m_ParentFinaleTarget.Score = score_;
+			}
 			SoundManager.instance.createNewSFX("snd_land", true); 
 			p.TheTransform.Translate(launch_position_offset);
 			
