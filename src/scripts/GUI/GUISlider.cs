@@ -230,7 +230,7 @@ public class GUISlider : MonoBehaviour
         
         if(Camera.mainCamera.aspect < 1)
         {
-            width = height / m_RefCam.aspect;            
+            width = height * m_RefCam.aspect;            
         }
         else
         {
@@ -271,7 +271,7 @@ public class GUISlider : MonoBehaviour
 		{
             int drawLayer = 1;
 
-            sliderBarSprite = NNAIGUI.AddSprite("Slider Bar", spriteManager, this.gameObject, sliderBarTopLeft, sliderBarSize, Vector3.zero, sliderBarSize, false);
+            sliderBarSprite = NNAIGUI.AddSprite("Slider Bar", spriteManager, this.gameObject, sliderBarTopLeft, sliderBarSize, Vector3.zero, sliderBarWorldSize, false);
             //For setting slider the visual mode
             if (sliderRangeInWorldSpace == 0)
                 sliderRangeInWorldSpace = sliderBarWorldSize.x;
@@ -426,8 +426,8 @@ public class GUISlider : MonoBehaviour
 			if ( sliderPipDownSprite != null )
 			{
 				sliderPipDownSprite.SetOffset(new Vector3(sliderOffset, 0f, 0f));
-				sliderPipSprite.SetOffset(new Vector3(sliderOffset, 0f, 0f));
 			}
+			sliderPipSprite.SetOffset(new Vector3(sliderOffset, 0f, 0f));
 			
 			spriteManager.Transform(sliderPipSprite);
             spriteManager.Transform(sliderPipDownSprite);
