@@ -1010,7 +1010,7 @@ public class EnhancedPopup : MonoBehaviour
 			#region MOGA A Button - Click
 			if( AndroidNative.IsAButtonTimedPressed(true, 0.25F) || AndroidNative.IsSelectButtonTimedPressed(true, 0.25F) )
 			{
-				if( m_Style != PopupLayout.DLC )
+				if( m_Style != PopupLayout.ITEM_UNLOCK )
 				{
 					mogaMenu.Click();
 				}
