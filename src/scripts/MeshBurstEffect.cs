@@ -69,11 +69,12 @@ public class MeshBurstEffect : BurstEffect {
 			if (value != null) {
 				m_ColorAnimation = value;
 				if (particle_system != null) {
-					if (isDetonating()) {
+					bool wasDetonating = isDetonating();
+					if (wasDetonating) {
 						particle_system.particleEmitter.emit = false;
 					}
 					setAnimationColors(m_ColorAnimation);
-					particle_system.particleEmitter.emit = true;
+					particle_system.particleEmitter.emit = wasDetonating;
 				}
 			}
 		}
