@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using System;
+using System.Globalization;
 using TALVOTRA;
 
 public class CutScenePlayer : MonoBehaviour
@@ -165,7 +166,7 @@ public class CutScenePlayer : MonoBehaviour
                     sourceObj.transform.LookAt(targetObj.transform);
                     Quaternion dstQ = sourceObj.transform.rotation;
                     float easeSpeed = 1.0f;
-                    if(float.TryParse(easingTime,out easeSpeed))
+                    if(float.TryParse(easingTime, NumberStyles.Float, CultureInfo.InvariantCulture, out easeSpeed))
                     {
                         float easeTime = 1.0f / easeSpeed;
                         float runTime = 0.0f;
@@ -524,8 +525,8 @@ public class CutScenePlayer : MonoBehaviour
                         writeTextObj.textStyle = 1;
                     }
                     
-                    float.TryParse(reader.GetAttribute("font"), out writeTextObj.textFont);
-                    float.TryParse(reader.GetAttribute("size"), out writeTextObj.textSize);
+                    float.TryParse(reader.GetAttribute("font"), NumberStyles.Float, CultureInfo.InvariantCulture, out writeTextObj.textFont);
+                    float.TryParse(reader.GetAttribute("size"), NumberStyles.Float, CultureInfo.InvariantCulture, out writeTextObj.textSize);
                     string hAlign = reader.GetAttribute("halign");
                     if (string.IsNullOrEmpty(hAlign))
                     {
@@ -567,11 +568,11 @@ public class CutScenePlayer : MonoBehaviour
 
                     writeTextObj.textSound = reader.GetAttribute("sfx");
                     
-                    float.TryParse(reader.GetAttribute("w"), out writeTextObj.textDisplayWidth);
+                    float.TryParse(reader.GetAttribute("w"), NumberStyles.Float, CultureInfo.InvariantCulture, out writeTextObj.textDisplayWidth);
 
                     string writeUnitType = reader.GetAttribute("unit");
                     float writeSpeed = 0.0f;
-                    float.TryParse(reader.GetAttribute("speed"), out writeSpeed);
+                    float.TryParse(reader.GetAttribute("speed"), NumberStyles.Float, CultureInfo.InvariantCulture, out writeSpeed);
                     
                     //Read in until the next End Element
                     writeTextData = String.Empty;
@@ -731,7 +732,7 @@ public class CutScenePlayer : MonoBehaviour
                 #region WaitForTime
             case "waitfortime":
                 float timer = 0;
-                float.TryParse(reader.GetAttribute("time"), out timer);
+                float.TryParse(reader.GetAttribute("time"), NumberStyles.Float, CultureInfo.InvariantCulture, out timer);
                 while (timer > 0)
                 {
                     if(!m_Paused && Loading.instance == null)
@@ -852,9 +853,9 @@ public class CutScenePlayer : MonoBehaviour
     private Vector3 ParseVector3(string x, string y, string z)
     {
         Vector3 translation = Vector3.zero;
-        if (float.TryParse(x, out translation.x) &&
-            float.TryParse(y, out translation.y) &&
-            float.TryParse(z, out translation.z))
+        if (float.TryParse(x, NumberStyles.Float, CultureInfo.InvariantCulture, out translation.x) &&
+            float.TryParse(y, NumberStyles.Float, CultureInfo.InvariantCulture, out translation.y) &&
+            float.TryParse(z, NumberStyles.Float, CultureInfo.InvariantCulture, out translation.z))
         {
             return translation;
         }
@@ -868,10 +869,10 @@ public class CutScenePlayer : MonoBehaviour
     private Quaternion ParseQuaternion(string w, string x, string y, string z)
     {
         Quaternion rotation = Quaternion.identity;
-        float.TryParse(x, out rotation.x);
-        float.TryParse(y, out rotation.y);
-        float.TryParse(z, out rotation.z);
-        if (w == null || !float.TryParse(w, out rotation.w))
+        float.TryParse(x, NumberStyles.Float, CultureInfo.InvariantCulture, out rotation.x);
+        float.TryParse(y, NumberStyles.Float, CultureInfo.InvariantCulture, out rotation.y);
+        float.TryParse(z, NumberStyles.Float, CultureInfo.InvariantCulture, out rotation.z);
+        if (w == null || !float.TryParse(w, NumberStyles.Float, CultureInfo.InvariantCulture, out rotation.w))
         {
             rotation = Quaternion.Euler(rotation.x, rotation.y, rotation.z);
         }
@@ -968,9 +969,9 @@ public class CutScenePlayer : MonoBehaviour
             }
 
             float easingTimeValue = 0.0f;
-            float.TryParse(easingTime, out easingTimeValue);
+            float.TryParse(easingTime, NumberStyles.Float, CultureInfo.InvariantCulture, out easingTimeValue);
             float easingSpeedValue = 0.0f;
-            float.TryParse(easingSpeed, out easingSpeedValue);
+            float.TryParse(easingSpeed, NumberStyles.Float, CultureInfo.InvariantCulture, out easingSpeedValue);
             Translate(obj.transform, translation, easingType, easingTimeValue);
         }
     }
@@ -1052,9 +1053,9 @@ public class CutScenePlayer : MonoBehaviour
             }
             
             float easingTimeValue = 0.0f;
-            float.TryParse(easingTime, out easingTimeValue);
+            float.TryParse(easingTime, NumberStyles.Float, CultureInfo.InvariantCulture, out easingTimeValue);
             float easingSpeedValue = 0.0f;
-            float.TryParse(easingSpeed, out easingSpeedValue);
+            float.TryParse(easingSpeed, NumberStyles.Float, CultureInfo.InvariantCulture, out easingSpeedValue);
             Rotate(obj.transform, rotation, easingType, easingTimeValue);
         }
     }
@@ -1144,9 +1145,9 @@ public class CutScenePlayer : MonoBehaviour
                 easingTransformType = easingTransformType.ToLower();
             }
             float easingTimeValue = 0.0f;
-            float.TryParse(easingTime, out easingTimeValue);
+            float.TryParse(easingTime, NumberStyles.Float, CultureInfo.InvariantCulture, out easingTimeValue);
             float easingSpeedValue = 0.0f;
-            float.TryParse(easingSpeed, out easingSpeedValue);
+            float.TryParse(easingSpeed, NumberStyles.Float, CultureInfo.InvariantCulture, out easingSpeedValue);
             Scale(obj.transform, scale, easingTransformType, easingTimeValue);
         }
     }
@@ -1196,9 +1197,9 @@ public class CutScenePlayer : MonoBehaviour
 
         easingType = easingType.ToLower();
         float easingTimeValue = 0.0f;
-        float.TryParse(easingTime, out easingTimeValue);
+        float.TryParse(easingTime, NumberStyles.Float, CultureInfo.InvariantCulture, out easingTimeValue);
         float easingSpeedValue = 0.0f;
-        float.TryParse(easingSpeed, out easingSpeedValue);
+        float.TryParse(easingSpeed, NumberStyles.Float, CultureInfo.InvariantCulture, out easingSpeedValue);
 
         //Translate the object 
         Translate(obj.transform, target.transform.position, easingType, easingTimeValue);
