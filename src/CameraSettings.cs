@@ -33,7 +33,7 @@ public class CameraSettings
                     }
                     else
                     {
-                        CameraSettings.cameraWidth = CameraSettings.cameraHeight / c.aspect;
+                        CameraSettings.cameraWidth = CameraSettings.cameraHeight * c.aspect;
                     }
 
                     m_Init = true;

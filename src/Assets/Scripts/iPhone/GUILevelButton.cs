@@ -613,7 +613,7 @@ public class GUILevelButton : GUIBaseClass
 		float num2 = RefCam.orthographicSize * 2f;
 		if(RefCam.aspect < 1f)
 		{
-			num = num2 / RefCam.aspect;
+			num = num2 * RefCam.aspect;
 		}
 		else
 		{

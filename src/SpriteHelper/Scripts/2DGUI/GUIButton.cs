@@ -688,7 +688,7 @@ public class GUIButton : GUIBaseClass
         if (RefCam.aspect < 1)
         {
             // Portrait
-            vWidth = vHeight / RefCam.aspect;
+            vWidth = vHeight * RefCam.aspect;
         }
         else
         {
