@@ -789,6 +789,7 @@ public class GUILevelButton : GUIBaseClass
 		else
 		{
 			vector = new Vector3(m_ViewportPosition.x * (float)Screen.width - (float)Screen.width * 0.5f, m_ViewportPosition.y * (float)Screen.height - (float)Screen.height * 0.5f, zLayer);
+			vector2 = new Vector3(m_LabelViewportPosition.x * (float)Screen.width - (float)Screen.width * 0.5f, m_LabelViewportPosition.y * (float)Screen.height - (float)Screen.height * 0.5f, zLayer);
 		}
 		m_WorldPosition = vector;
 		Vector3 world = m_Transform.TransformPoint(m_WorldPosition);
