@@ -424,18 +424,18 @@ public class GUIPageButton : MonoBehaviour
             }
             else
             {
-                if (this.isBeingAccessed)
-                {
-                    GUIState.Accessing = false;
-                    this.isBeingAccessed = false;
-                }
                 if (this.m_CurrentFingerID == touch.fingerId)
                 {
                     if (touch.phase == TouchPhase.Ended && this.m_TouchBounds.Contains(pos))
                         this.m_ClickedInside = true;
                     this.m_CurrentFingerID = -1;
+                    if (this.isBeingAccessed)
+                    {
+                        GUIState.Accessing = false;
+                        this.isBeingAccessed = false;
+                    }
+                    this.m_State = GUIButtonState.Normal;
                 }
-                this.m_State = GUIButtonState.Normal;
                 ++index;
             }
         }

@@ -518,12 +518,6 @@ public class GUITouchButton : MonoBehaviour
             }
             else
             {
-                if( isBeingAccessed )
-                {
-                    GUIState.Accessing = false;
-                    isBeingAccessed = false;
-                }
-
                 if (m_CurrentFingerID == t.fingerId)
                 {
                     if (t.phase == TouchPhase.Ended)
@@ -535,9 +529,15 @@ public class GUITouchButton : MonoBehaviour
                     }
                     
                     m_CurrentFingerID = -1;
+
+                    if( isBeingAccessed )
+                    {
+                        GUIState.Accessing = false;
+                        isBeingAccessed = false;
+                    }
+
+                    m_State = GUIButtonState.Normal;
                 }
-                
-                m_State = GUIButtonState.Normal;
             }
         }
     }

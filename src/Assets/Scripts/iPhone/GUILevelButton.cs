@@ -1145,11 +1145,6 @@ public class GUILevelButton : GUIBaseClass
 				}
 				continue;
 			}
-			if(isBeingAccessed)
-			{
-				GUIState.Accessing = false;
-				isBeingAccessed = false;
-			}
 			if(m_CurrentFingerID == touch.fingerId)
 			{
 				if(touch.phase == TouchPhase.Ended && m_TouchBounds.Contains(vector))
@@ -1157,8 +1152,13 @@ public class GUILevelButton : GUIBaseClass
 					m_ClickedInside = true;
 				}
 				m_CurrentFingerID = -1;
+				if(isBeingAccessed)
+				{
+					GUIState.Accessing = false;
+					isBeingAccessed = false;
+				}
+				m_State = GUIButtonState.Normal;
 			}
-			m_State = GUIButtonState.Normal;
 		}
 		if(Input.touchCount == 0)
 			isBeingAccessed = false;
