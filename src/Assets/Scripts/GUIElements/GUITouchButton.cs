@@ -540,6 +540,12 @@ public class GUITouchButton : MonoBehaviour
                 }
             }
         }
+        if (Input.touchCount == 0 && isBeingAccessed)
+        {
+            GUIState.Accessing = false;
+            isBeingAccessed = false;
+            m_CurrentFingerID = -1;
+        }
     }
 
     public void Untouch()

@@ -1161,7 +1161,12 @@ public class GUILevelButton : GUIBaseClass
 			}
 		}
 		if(Input.touchCount == 0)
+		{
+			if(isBeingAccessed)
+				GUIState.Accessing = false;
 			isBeingAccessed = false;
+			m_CurrentFingerID = -1;
+		}
 	}
 
 	public void Untouch()
