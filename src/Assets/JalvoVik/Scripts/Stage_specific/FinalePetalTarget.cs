@@ -197,7 +197,7 @@ public class FinalePetalTarget : Target {
 
             m_playerCollided = true;
 
-            if (m_ParentFinaleTarget.CollidedPetalTarget == null)
+            if (m_ParentFinaleTarget != null && m_ParentFinaleTarget.CollidedPetalTarget == null)
             {
                 m_ParentFinaleTarget.CollidedPetalTarget = this;
             }
@@ -239,7 +239,8 @@ public class FinalePetalTarget : Target {
             }
 			
 			// store the value on the parent FinaleTarget
-			m_ParentFinaleTarget.Score = score_;
+			if (m_ParentFinaleTarget != null)
+				m_ParentFinaleTarget.Score = score_;
         }
     }
 
@@ -254,7 +255,8 @@ public class FinalePetalTarget : Target {
         doOnCollisionEnter(collision);
 
         score_ *= 2;
-        m_ParentFinaleTarget.Score = score_;
+        if (m_ParentFinaleTarget != null)
+            m_ParentFinaleTarget.Score = score_;
     }
 	
 	protected override void doDetonate()
