@@ -36,6 +36,7 @@ public class ShakeyCam : MonoBehaviour {
 		{
 			float minDist = -1.0f;
 			m_FallingEnvironmentController.m_FallingEnvironments.ForEach(delegate(FallingEnvironment fe) {
+				if (fe == null) return;
 				float dist = Vector3.SqrMagnitude(fe.transform.position - CPlayer.TheTransform.position);
 				if(minDist < 0.0f || dist < minDist) {
 					minDist = dist;
