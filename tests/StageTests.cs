@@ -238,7 +238,7 @@ public class StageTests
 	public void FailMenuBoostBoughtWithFoxfireIsPaidAndAppliedOnRetry()
 	{
 		GameStage stage = FailStage1a();
-		PlayerData.instance.modifyFoxfire(60);
+		PlayerData.instance.modifyFoxfire(60 - PlayerData.instance.Foxfire);
 		Tap("Button: Pity Item #2");
 		Engine.Step();
 		Assert.Null(GameObject.Find("Button: Yes"));
@@ -260,7 +260,7 @@ public class StageTests
 	public void FailMenuLevelSelectDropsTheBoughtBoost()
 	{
 		FailStage1a();
-		PlayerData.instance.modifyFoxfire(60);
+		PlayerData.instance.modifyFoxfire(60 - PlayerData.instance.Foxfire);
 		Tap("Button: Pity Item #0");
 		Tap("Button: Yes");
 		Assert.Equal(35, PlayerData.instance.PendingBalance);
