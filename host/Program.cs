@@ -4,6 +4,7 @@
 // The start option `moga` gives the device the MOGA service and a pad (pad connect | disconnect | stick X Y | A | B | ...).
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -147,10 +148,10 @@ public static class Program
 			switch (p[0])
 			{
 				case "frames": Engine.Run(int.Parse(p[1])); break;
-				case "touch": Tap(float.Parse(p[1]), float.Parse(p[2])); break;
-				case "hold": Hold(float.Parse(p[1]), float.Parse(p[2]), int.Parse(p[3])); break;
+				case "touch": Tap(float.Parse(p[1], CultureInfo.InvariantCulture), float.Parse(p[2], CultureInfo.InvariantCulture)); break;
+				case "hold": Hold(float.Parse(p[1], CultureInfo.InvariantCulture), float.Parse(p[2], CultureInfo.InvariantCulture), int.Parse(p[3])); break;
 				case "back": Input.SetKey(KeyCode.Escape, true); Engine.Step(); Input.SetKey(KeyCode.Escape, false); Engine.Step(); break;
-				case "tilt": Input.acceleration = new Vector3(float.Parse(p[1]), float.Parse(p[2]), -1f); Engine.Step(); break;
+				case "tilt": Input.acceleration = new Vector3(float.Parse(p[1], CultureInfo.InvariantCulture), float.Parse(p[2], CultureInfo.InvariantCulture), -1f); Engine.Step(); break;
 				case "pause": Engine.ApplicationPause(true); break;
 				case "resume": Engine.ApplicationPause(false); Engine.Step(); break;
 				case "pad": Pad(p); break;
@@ -182,7 +183,7 @@ public static class Program
 	static void Pad(string[] p)
 	{
 		if (p[1] == "connect" || p[1] == "disconnect") RocketFoxDevice.ConnectPad(p[1] == "connect");
-		else if (p[1] == "stick") RocketFoxDevice.PadStick = new Vector2(float.Parse(p[2]), float.Parse(p[3]));
+		else if (p[1] == "stick") RocketFoxDevice.PadStick = new Vector2(float.Parse(p[2], CultureInfo.InvariantCulture), float.Parse(p[3], CultureInfo.InvariantCulture));
 		else { RocketFoxDevice.PadButton = p[1]; Engine.Step(); RocketFoxDevice.PadButton = null; }
 		Engine.Step();
 	}
