@@ -37,6 +37,7 @@ public static class GameReset
 		((System.Collections.IDictionary)typeof(SoundManager).GetField("sfx_infos_", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
 		GameManager.Purchasing = false;
 		GameManager.mogaConnected = false;
+		GUIState.Accessing = false;
 		FoxfireShopMenu.purchasing = false;
 		ShopMenu.pcInstance = null;
 		GameStage.pcInstance = null;

@@ -132,6 +132,26 @@ public class MenusTests
 		Assert.Empty(Engine.Errors);
 	}
 
+	// A finger lifted off a button while it is hidden lets the buttons go: once the comics button shows again, Play works.
+	[Fact]
+	public void Title_FingerLiftedOffAHiddenButtonLeavesTheOthersWorking()
+	{
+		Title3D title = Boot();
+		GUIButton comics = Child<GUIButton>(title, "Button: Localized Comics");
+		Vector2 at = new Vector2(comics.m_TouchBounds.center.x * Screen.width, comics.m_TouchBounds.center.y * Screen.height);
+		Input.SetTouches(new Touch(0, at, TouchPhase.Began));
+		Engine.Step();
+		comics.SetHidden(true);
+		Input.SetTouches(new Touch(0, at, TouchPhase.Ended));
+		Engine.Step();
+		Input.SetTouches();
+		comics.SetHidden(false);
+		Engine.Step();
+		Tap(title, "Button: Localized Play");
+		Engine.Run(200);
+		Assert.True(LevelSelectMenu.instance);
+	}
+
 	// Job 4: the options menu. The sound slider sets the effects volume, the controls button steps the scheme on,
 	// and back keeps both for the next run of the game.
 	[Fact]

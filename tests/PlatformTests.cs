@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -73,6 +74,26 @@ public class PlatformTests
 			Assert.True(shown[i] >= shown[i - 1]);
 		}
 		Assert.Empty(Engine.Errors);
+	}
+
+	// A device whose locale writes a decimal comma reads the game's data, written with dots, the same: the font's glyph
+	// sizes, and the fail scene's writing speed and wait (the scene is done within its few seconds).
+	[Fact]
+	public void DecimalCommaDevice_ReadsTheFontAndTheCutScenesDotDecimals()
+	{
+		CultureInfo locale = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+		try
+		{
+			Assert.Equal(60f / 2048f, FontManager.GetInstance().GetFont(0).GetCharWidth('A'));
+			CutScenePlayer player = Play("failure_scene", "Cutscene: Failure");
+			Engine.Run(150);
+			Assert.False(player.isPlaying);
+		}
+		finally
+		{
+			CultureInfo.CurrentCulture = locale;
+		}
 	}
 
 	// The device's back key skips the scene at once: its later lines are never written; while the game is paused the

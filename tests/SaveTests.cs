@@ -92,4 +92,21 @@ public class SaveTests
 		GameReset.NewRun(m_Save);
 		Assert.Equal("ID_OPT_CTRL2", OptionSettings.instance.GameControls);
 	}
+
+	// Achievements: the time dived adds up over the runs; gold on every normal stage of the worlds open so far unlocks
+	// Hardcore Hero, whatever the secret stages hold.
+	[Fact]
+	public void TimeDivedAddsUpOverRunsAndGoldOnTheNormalStagesUnlocksHardcoreHero()
+	{
+		PlayerPrefs.SetInt("LFT_MAX_UNLOCKED_WORLD", AchievementsManager.A005_MINIMUM_UNLOCKED_WORLD_INDEX_BEFORE_VALID);
+		AchievementsManager.instance.AddTimeDived(120f);
+		GameReset.NewRun(m_Save);
+		AchievementsManager.instance.AddTimeDived(200f);
+		Assert.Equal(320f, AchievementsManager.instance.TimeDived);
+
+		GameData data = GameManager.instance.GlobalGameData;
+		for (int w = 0; w < data.MaxWorldsUnlocked; w++)
+			data.Worlds[w].Stages.FindAll(s => s.DefaultStatus != Defs.StageStatus.SECRET).ForEach(s => { s.Unlock(); s.SaveComplete(Defs.StageStatus.GOLD, 1000); });
+		Assert.True(AchievementsManager.instance.IsAchievementUnlocked(LiftOff.Achievements.ACID.A004_HardcoreHero));
+	}
 }

@@ -162,6 +162,28 @@ public class ShopSocialTests
 		Assert.StartsWith(hat.m_ConsumableData.AssetPath + "@", PlayerPrefsX.GetStringArray("LFT_ACTIVE_ACCESSORIES")[0]);
 	}
 
+	// A drag on the fox that the device cancels ends as a lifted one does: the fox spins again and the shop goes on.
+	[Fact]
+	public void AccessoriesShop_CancelledDragOnTheFoxLetsItSpinAgain()
+	{
+		Open(3);
+		Tap(Get<GUIButton>(ShopMenu.instance, "m_RightArrowButton"));
+		Engine.Run(90);
+		AccessoriesShopMenu shop = Get<AccessoriesShopMenu>(ShopMenu.instance, "m_AccessoriesShop");
+		GUIButton fox = Get<GUIButton>(shop, "playerBtnArea");
+		Vector2 at = new Vector2(fox.m_TouchBounds.center.x * Screen.width, fox.m_TouchBounds.center.y * Screen.height);
+		Input.SetTouches(new Touch(0, at, TouchPhase.Began));
+		Engine.Step();
+		Input.SetTouches(new Touch(0, at + new Vector2(40f, 0f), TouchPhase.Moved));
+		Engine.Run(5);
+		Input.SetTouches(new Touch(0, at, TouchPhase.Canceled));
+		Engine.Step();
+		Input.SetTouches();
+		Engine.Run(5);
+		Assert.True(Get<bool>(shop, "m_ShouldSpin"));
+		Assert.Empty(Engine.Errors);
+	}
+
 	// The foxfire shop sells real-money packs: the store lists the four packs with their prices; a tap asks the store,
 	// the shop waits, and the store's unpaid answer on a later frame adds no foxfire.
 	// The full version (not freemium) has no foxfire shop: the arrows skip it.

@@ -157,6 +157,21 @@ namespace LiftOff.Tests
             Assert.Empty(Engine.Errors);
         }
 
+        // A mortar that hits the fox takes its control for a second; a second hit within that second doesn't keep it.
+        [Fact]
+        public void FoxHitByTwoMortarsGetsItsControlBack()
+        {
+            PlayerCharacter fox = FlyingFox();
+            MortarRocket mortar = Make<MortarRocket>("Mortar", fox.transform.position + Aside);
+            mortar.gameObject.AddComponent<SphereCollider>();
+            fox.SendMessage("OnCollisionEnter", new Collision(mortar.collider));
+            Engine.Run(10);
+            fox.SendMessage("OnCollisionEnter", new Collision(mortar.collider));
+            Assert.False(fox.HasControl);
+            Engine.Run(60);
+            Assert.True(fox.HasControl);
+        }
+
         // 20: a 50-point foxfire pickup goes to the stage's foxfire tally once, however often the fox touches it,
         // and is gone the next frame.
         [Fact]

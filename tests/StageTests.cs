@@ -173,7 +173,7 @@ public class StageTests
 	}
 
 	// The app goes to the background while the fox rides up: the pause menu comes up and the stage and its music stop;
-	// the back key resumes both.
+	// the back key resumes both, and the sky.
 	[Fact]
 	public void AppPauseOpensThePauseMenuAndBackResumes()
 	{
@@ -196,6 +196,7 @@ public class StageTests
 		Assert.False(stage.Paused);
 		Assert.Null(UnityEngine.Object.FindObjectOfType(typeof(PauseMenu)));
 		Assert.True(music.isPlaying);
+		Assert.False(((LandSkyController)UnityEngine.Object.FindObjectOfType(typeof(LandSkyController))).Paused);
 		AssertNoStageErrors();
 	}
 
