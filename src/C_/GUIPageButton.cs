@@ -171,7 +171,7 @@ public class GUIPageButton : MonoBehaviour
             this.touchedViewportPosition = this.viewportPosition;
         this.m_Transform = this.transform;
         float viewHeight = this.m_RefCam.orthographicSize * 2f;
-        float viewWidth = !((double)this.m_RefCam.aspect < 1.0) ? viewHeight * this.m_RefCam.aspect : viewHeight / this.m_RefCam.aspect;
+        float viewWidth = !((double)this.m_RefCam.aspect < 1.0) ? viewHeight * this.m_RefCam.aspect : viewHeight * this.m_RefCam.aspect;
         if (this.matchTouchSizeToPixelSize && this.touchSize == Vector3.zero)
         {
             this.touchSize.x = (this.regularSpritePixelSize.x * this.worldScale.x + this.m_TouchPadding.x) / viewWidth;
@@ -238,11 +238,26 @@ public class GUIPageButton : MonoBehaviour
     public void SetHidden(bool bHidden)
     {
         this.m_bHidden = bHidden;
+        if (bHidden)
+            this.ReleaseTouch();
     }
 
     public void SetEnabled(bool bEnabled)
     {
         this.m_bEnabled = bEnabled;
+        if (!bEnabled)
+            this.ReleaseTouch();
+    }
+
+    private void ReleaseTouch()
+    {
+        this.m_CurrentFingerID = -1;
+        this.m_State = GUIButtonState.Normal;
+        if (this.isBeingAccessed)
+        {
+            GUIState.Accessing = false;
+            this.isBeingAccessed = false;
+        }
     }
 
     private void UpdateBoundsInfo()
@@ -409,18 +424,18 @@ public class GUIPageButton : MonoBehaviour
             }
             else
             {
-                if (this.isBeingAccessed)
-                {
-                    GUIState.Accessing = false;
-                    this.isBeingAccessed = false;
-                }
                 if (this.m_CurrentFingerID == touch.fingerId)
                 {
                     if (touch.phase == TouchPhase.Ended && this.m_TouchBounds.Contains(pos))
                         this.m_ClickedInside = true;
                     this.m_CurrentFingerID = -1;
+                    if (this.isBeingAccessed)
+                    {
+                        GUIState.Accessing = false;
+                        this.isBeingAccessed = false;
+                    }
+                    this.m_State = GUIButtonState.Normal;
                 }
-                this.m_State = GUIButtonState.Normal;
                 ++index;
             }
         }

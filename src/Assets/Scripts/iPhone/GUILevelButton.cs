@@ -613,7 +613,7 @@ public class GUILevelButton : GUIBaseClass
 		float num2 = RefCam.orthographicSize * 2f;
 		if(RefCam.aspect < 1f)
 		{
-			num = num2 / RefCam.aspect;
+			num = num2 * RefCam.aspect;
 		}
 		else
 		{
@@ -789,6 +789,7 @@ public class GUILevelButton : GUIBaseClass
 		else
 		{
 			vector = new Vector3(m_ViewportPosition.x * (float)Screen.width - (float)Screen.width * 0.5f, m_ViewportPosition.y * (float)Screen.height - (float)Screen.height * 0.5f, zLayer);
+			vector2 = new Vector3(m_LabelViewportPosition.x * (float)Screen.width - (float)Screen.width * 0.5f, m_LabelViewportPosition.y * (float)Screen.height - (float)Screen.height * 0.5f, zLayer);
 		}
 		m_WorldPosition = vector;
 		Vector3 world = m_Transform.TransformPoint(m_WorldPosition);
@@ -1144,11 +1145,6 @@ public class GUILevelButton : GUIBaseClass
 				}
 				continue;
 			}
-			if(isBeingAccessed)
-			{
-				GUIState.Accessing = false;
-				isBeingAccessed = false;
-			}
 			if(m_CurrentFingerID == touch.fingerId)
 			{
 				if(touch.phase == TouchPhase.Ended && m_TouchBounds.Contains(vector))
@@ -1156,11 +1152,21 @@ public class GUILevelButton : GUIBaseClass
 					m_ClickedInside = true;
 				}
 				m_CurrentFingerID = -1;
+				if(isBeingAccessed)
+				{
+					GUIState.Accessing = false;
+					isBeingAccessed = false;
+				}
+				m_State = GUIButtonState.Normal;
 			}
-			m_State = GUIButtonState.Normal;
 		}
 		if(Input.touchCount == 0)
+		{
+			if(isBeingAccessed)
+				GUIState.Accessing = false;
 			isBeingAccessed = false;
+			m_CurrentFingerID = -1;
+		}
 	}
 
 	public void Untouch()
