@@ -151,7 +151,7 @@ public class GUIPageButton : MonoBehaviour
 
     private void Start()
     {
-        if ((UnityEngine.Object)this.m_RefCam == (UnityEngine.Object)null)
+        if (this.m_RefCam == null)
             this.m_RefCam = NNAIGUI.FindGUICamera();
         if (this.coordStyle == GUIPageButton.CoordStyle.XMLExport || this.coordStyle == GUIPageButton.CoordStyle.XMLExport_2Pos)
         {
@@ -171,7 +171,7 @@ public class GUIPageButton : MonoBehaviour
             this.touchedViewportPosition = this.viewportPosition;
         this.m_Transform = this.transform;
         float viewHeight = this.m_RefCam.orthographicSize * 2f;
-        float viewWidth = !((double)this.m_RefCam.aspect < 1.0) ? viewHeight * this.m_RefCam.aspect : viewHeight * this.m_RefCam.aspect;
+        float viewWidth = !(this.m_RefCam.aspect < 1.0) ? viewHeight * this.m_RefCam.aspect : viewHeight * this.m_RefCam.aspect;
         if (this.matchTouchSizeToPixelSize && this.touchSize == Vector3.zero)
         {
             this.touchSize.x = (this.regularSpritePixelSize.x * this.worldScale.x + this.m_TouchPadding.x) / viewWidth;
@@ -182,14 +182,14 @@ public class GUIPageButton : MonoBehaviour
         this.m_LabelWorldOffset = new Vector3(this.labelOffset.x * viewWidth, this.labelOffset.y * viewHeight, this.labelZOffset);
         this.m_TouchWorldSize = new Vector3(viewWidth * this.touchSize.x, viewHeight * this.touchSize.y, 100f);
         this.UpdateBoundsInfo();
-        if ((UnityEngine.Object)this.spriteManager == (UnityEngine.Object)null && (UnityEngine.Object)this.spriteTexture != (UnityEngine.Object)null)
+        if (this.spriteManager == null && this.spriteTexture != null)
         {
             this.spriteManager = new GameObject("ButtonSpriteManager_" + this.gameObject.name).AddComponent("SpriteManager") as SpriteManager;
             this.spriteManager.winding = SpriteManager.WINDING_ORDER.CW;
             this.spriteManager.material = new Material(Shader.Find("SpriteSimple"));
             this.spriteManager.material.mainTexture = this.spriteTexture;
         }
-        if ((UnityEngine.Object)this.spriteManager != (UnityEngine.Object)null)
+        if (this.spriteManager != null)
         {
             this.m_IdleSprite = this.spriteManager.AddSprite(this.gameObject, this.m_IdleWorldSize.x, this.m_IdleWorldSize.y, (int)this.idleSpritePixelStart.x, (int)this.idleSpritePixelStart.y, (int)this.idleSpritePixelSize.x, (int)this.idleSpritePixelSize.y, false);
             this.m_IdleSprite.drawLayer = this.spriteDrawLayer;
@@ -205,19 +205,19 @@ public class GUIPageButton : MonoBehaviour
     {
         if (this.m_RegularSprite != null)
         {
-            if ((UnityEngine.Object)this.spriteManager != (UnityEngine.Object)null)
+            if (this.spriteManager != null)
                 this.spriteManager.RemoveSprite(this.m_RegularSprite);
             this.m_RegularSprite = (Sprite)null;
         }
         if (this.m_TouchedSprite != null)
         {
-            if ((UnityEngine.Object)this.spriteManager != (UnityEngine.Object)null)
+            if (this.spriteManager != null)
                 this.spriteManager.RemoveSprite(this.m_TouchedSprite);
             this.m_TouchedSprite = (Sprite)null;
         }
         if (this.m_IdleSprite != null)
         {
-            if ((UnityEngine.Object)this.spriteManager != (UnityEngine.Object)null)
+            if (this.spriteManager != null)
                 this.spriteManager.RemoveSprite(this.m_IdleSprite);
             this.m_IdleSprite = (Sprite)null;
         }
@@ -262,7 +262,7 @@ public class GUIPageButton : MonoBehaviour
 
     private void UpdateBoundsInfo()
     {
-        Vector3 position = !this.m_RefCam.isOrthoGraphic ? new Vector3(this.viewportPosition.x * (float)Screen.width - (float)(Screen.width / 2), this.viewportPosition.y * (float)Screen.height - (float)(Screen.height / 2), this.zLayer) : this.m_RefCam.ViewportToWorldPoint(new Vector3(this.viewportPosition.x, this.viewportPosition.y, 0.0f));
+        Vector3 position = !this.m_RefCam.isOrthoGraphic ? new Vector3(this.viewportPosition.x * Screen.width - (Screen.width / 2), this.viewportPosition.y * Screen.height - (Screen.height / 2), this.zLayer) : this.m_RefCam.ViewportToWorldPoint(new Vector3(this.viewportPosition.x, this.viewportPosition.y, 0.0f));
         position.z = this.zLayer;
         this.m_WorldPosition = position;
         Vector3 center = this.m_Transform.TransformPoint(this.m_WorldPosition);
@@ -295,7 +295,7 @@ public class GUIPageButton : MonoBehaviour
 
     private void ManageVisibility()
     {
-        if (!((UnityEngine.Object)this.spriteManager != (UnityEngine.Object)null) || this.m_RegularSprite == null || this.m_TouchedSprite == null)
+        if (this.spriteManager == null || this.m_RegularSprite == null || this.m_TouchedSprite == null)
             return;
         if (this.m_bHidden)
         {
@@ -376,7 +376,7 @@ public class GUIPageButton : MonoBehaviour
         if (this.label.Length <= 0 || this.m_bHidden)
             return;
         Color c = this.m_State == GUIButtonState.Pressed ? this.labelTouchedColor : this.labelColor;
-        if ((double)this.labelWrapWidth <= 0.0)
+        if (this.labelWrapWidth <= 0.0)
             FontManager.GetInstance().GetFont(this.labelFontIndex).DrawString(this.label, this.m_LabelWorldPosition + this.m_LabelWorldOffset, this.labelSize, this.labelHorizontalAlignment, this.labelVerticalAlignment, c);
         else
             FontManager.GetInstance().GetFont(this.labelFontIndex).DrawWrappedString(this.labelWrapWidth, this.label, this.m_LabelWorldPosition + this.m_LabelWorldOffset, this.labelSize, this.labelHorizontalAlignment, this.labelVerticalAlignment, c);
@@ -398,7 +398,7 @@ public class GUIPageButton : MonoBehaviour
         while (index < touches.Length)
         {
             Touch touch = touches[index];
-            pos = Camera.mainCamera.ScreenToViewportPoint((Vector3)touch.position);
+            pos = Camera.mainCamera.ScreenToViewportPoint(touch.position);
             if (touch.phase == TouchPhase.Began)
             {
                 if (!GUIState.Accessing && !this.isBeingAccessed && (this.m_CurrentFingerID == -1 && this.m_TouchBounds.Contains(pos)))
@@ -539,7 +539,7 @@ public class GUIPageButton : MonoBehaviour
 
     public static bool Clicked(GUIPageButton button)
     {
-        if ((UnityEngine.Object)button != (UnityEngine.Object)null && button.m_bEnabled && !button.m_bHidden)
+        if (button != null && button.m_bEnabled && !button.m_bHidden)
         {
             button.DoUpdate();
             if (button.GetClicked())

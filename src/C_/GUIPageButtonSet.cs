@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -24,11 +23,11 @@ public class GUIPageButtonSet
         this.m_PressedSize = pressedData[1];
         this.m_IdleSize = idleData[1];
         this.m_Spacing = psSpacing;
-        float halfRowWidth = (float)(nPageButtons - 1) / 2f * (psSpacing.x + activeData[1].x * scale.x);
+        float halfRowWidth = (nPageButtons - 1) / 2f * (psSpacing.x + activeData[1].x * scale.x);
         for (int index = 0; index < this.m_NumPages; ++index)
         {
-            Vector2 centerOnScreen = new Vector2(viewportCoords.x - halfRowWidth / GameManager.instance.ScreenSize.x + (float)index * (activeData[1].x * scale.x + psSpacing.x) / GameManager.instance.ScreenSize.x, viewportCoords.y);
-            GUIPageButton guiPageButton = NNAIGUI.AddPageButton(parent, sm, string.Format("Page #{0} button", (object)index), scale, centerOnScreen, zDepth, activeData, pressedData, idleData);
+            Vector2 centerOnScreen = new Vector2(viewportCoords.x - halfRowWidth / GameManager.instance.ScreenSize.x + index * (activeData[1].x * scale.x + psSpacing.x) / GameManager.instance.ScreenSize.x, viewportCoords.y);
+            GUIPageButton guiPageButton = NNAIGUI.AddPageButton(parent, sm, string.Format("Page #{0} button", index), scale, centerOnScreen, zDepth, activeData, pressedData, idleData);
             guiPageButton.RefCam = this.m_RefCam;
             guiPageButton.TouchPadding = psSpacing;
             this.m_PageButtons.Add(guiPageButton);
@@ -105,7 +104,7 @@ public class GUIPageButtonSet
         {
             if (!(this.m_Color != value))
                 return;
-            this.m_PageButtons.ForEach((Action<GUIPageButton>)(pb => pb.SetSpriteColor(value)));
+            this.m_PageButtons.ForEach(pb => pb.SetSpriteColor(value));
             this.m_Color = value;
         }
     }
@@ -121,12 +120,12 @@ public class GUIPageButtonSet
             this.m_RefCam = value;
             if (this.m_PageButtons == null || this.m_PageButtons.Count <= 0)
                 return;
-            this.m_PageButtons.ForEach((Action<GUIPageButton>)(pb =>
+            this.m_PageButtons.ForEach(pb =>
             {
-                if (!((UnityEngine.Object)pb != (UnityEngine.Object)null))
+                if (pb == null)
                     return;
                 pb.RefCam = this.m_RefCam;
-            }));
+            });
         }
     }
 
@@ -146,15 +145,15 @@ public class GUIPageButtonSet
     {
         if (this.m_PageButtons != null)
         {
-            this.m_PageButtons.ForEach((Action<GUIPageButton>)(o =>
+            this.m_PageButtons.ForEach(o =>
             {
-                if (!((UnityEngine.Object)o != (UnityEngine.Object)null))
+                if (o == null)
                     return;
                 o.DeInit();
-            }));
+            });
             this.m_PageButtons.Clear();
         }
-        this.m_PageButtons = (List<GUIPageButton>)null;
+        this.m_PageButtons = null;
         this.m_Trashing = true;
     }
 
@@ -170,10 +169,10 @@ public class GUIPageButtonSet
         int pageIndex = 0;
         foreach (GUIPageButton pageButton in this.m_PageButtons)
         {
-            if ((UnityEngine.Object)pageButton != (UnityEngine.Object)null)
+            if (pageButton != null)
             {
                 pageButton.Current = pageIndex == currentPage;
-                if (!forced && !pageButton.Current && GUIPageButton.Clicked(pageButton) && ((UnityEngine.Object)LevelSelectMenu.instance == (UnityEngine.Object)null || !LevelSelectMenu.instance.InAlertPopup))
+                if (!forced && !pageButton.Current && GUIPageButton.Clicked(pageButton) && (LevelSelectMenu.instance == null || !LevelSelectMenu.instance.InAlertPopup))
                     return pageIndex;
             }
             ++pageIndex;

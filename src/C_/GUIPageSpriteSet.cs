@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -25,14 +24,14 @@ public class GUIPageSpriteSet
         this.m_ActiveSize = activeData[1];
         this.m_IdleSize = idleData[1];
         this.m_Spacing = psSpacing;
-        float halfRowWidth = (float)(nPages - 1) / 2f * (psSpacing.x + activeData[1].x * scale.x);
+        float halfRowWidth = (nPages - 1) / 2f * (psSpacing.x + activeData[1].x * scale.x);
         for (int index = 0; index < this.m_NumPages; ++index)
         {
-            Vector2 position = new Vector2(centerOffset.x - halfRowWidth + (float)index * (activeData[1].x * scale.x + psSpacing.x), centerOffset.y);
-            Sprite activeSprite = NNAIGUI.AddSprite(string.Format("Page Sprite #{0} [ACTIVE]", (object)index), this.m_SM, parent.gameObject, activeData, (Vector3)position, false);
+            Vector2 position = new Vector2(centerOffset.x - halfRowWidth + index * (activeData[1].x * scale.x + psSpacing.x), centerOffset.y);
+            Sprite activeSprite = NNAIGUI.AddSprite(string.Format("Page Sprite #{0} [ACTIVE]", index), this.m_SM, parent.gameObject, activeData, position, false);
             activeSprite.hidden = true;
             this.m_ActiveSprites.Add(activeSprite);
-            Sprite idleSprite = NNAIGUI.AddSprite(string.Format("Page Sprite #{0} [IDLE]", (object)index), this.m_SM, parent.gameObject, idleData, (Vector3)position, false);
+            Sprite idleSprite = NNAIGUI.AddSprite(string.Format("Page Sprite #{0} [IDLE]", index), this.m_SM, parent.gameObject, idleData, position, false);
             this.m_IdleSprites.Add(idleSprite);
         }
         this.m_Hidden = false;
@@ -56,8 +55,8 @@ public class GUIPageSpriteSet
         {
             if (this.m_Hidden == value)
                 return;
-            this.m_ActiveSprites.ForEach((Action<Sprite>)(s => this.m_SM.HideSprite(s)));
-            this.m_IdleSprites.ForEach((Action<Sprite>)(s => { if (value) this.m_SM.HideSprite(s); else this.m_SM.ShowSprite(s); }));
+            this.m_ActiveSprites.ForEach(s => this.m_SM.HideSprite(s));
+            this.m_IdleSprites.ForEach(s => { if (value) this.m_SM.HideSprite(s); else this.m_SM.ShowSprite(s); });
             this.m_Hidden = value;
         }
     }
@@ -96,8 +95,8 @@ public class GUIPageSpriteSet
         {
             if (!(this.m_Color != value))
                 return;
-            this.m_ActiveSprites.ForEach((Action<Sprite>)(s => s.SetColor(value)));
-            this.m_IdleSprites.ForEach((Action<Sprite>)(s => s.SetColor(value)));
+            this.m_ActiveSprites.ForEach(s => s.SetColor(value));
+            this.m_IdleSprites.ForEach(s => s.SetColor(value));
             this.m_Color = value;
         }
     }
@@ -118,26 +117,26 @@ public class GUIPageSpriteSet
     {
         if (this.m_ActiveSprites != null)
         {
-            this.m_ActiveSprites.ForEach((Action<Sprite>)(s =>
+            this.m_ActiveSprites.ForEach(s =>
             {
-                if (!((UnityEngine.Object)this.m_SM != (UnityEngine.Object)null) || s == null)
+                if (this.m_SM == null || s == null)
                     return;
                 this.m_SM.RemoveSprite(s);
-            }));
+            });
             this.m_ActiveSprites.Clear();
         }
-        this.m_ActiveSprites = (List<Sprite>)null;
+        this.m_ActiveSprites = null;
         if (this.m_IdleSprites != null)
         {
-            this.m_IdleSprites.ForEach((Action<Sprite>)(s =>
+            this.m_IdleSprites.ForEach(s =>
             {
-                if (!((UnityEngine.Object)this.m_SM != (UnityEngine.Object)null) || s == null)
+                if (this.m_SM == null || s == null)
                     return;
                 this.m_SM.RemoveSprite(s);
-            }));
+            });
             this.m_IdleSprites.Clear();
         }
-        this.m_IdleSprites = (List<Sprite>)null;
+        this.m_IdleSprites = null;
         this.m_Trashing = true;
     }
 
@@ -151,8 +150,8 @@ public class GUIPageSpriteSet
         if (this.m_Trashing || !forced && this.m_Disabled || currentPage >= this.m_ActiveSprites.Count)
             return;
         this.m_SM.ShowSprite(this.m_ActiveSprites[currentPage]);
-        this.m_ActiveSprites.FindAll((Predicate<Sprite>)(s => (object)s != (object)this.m_ActiveSprites[currentPage])).ForEach((Action<Sprite>)(s => this.m_SM.HideSprite(s)));
+        this.m_ActiveSprites.FindAll(s => s != this.m_ActiveSprites[currentPage]).ForEach(s => this.m_SM.HideSprite(s));
         this.m_SM.HideSprite(this.m_IdleSprites[currentPage]);
-        this.m_IdleSprites.FindAll((Predicate<Sprite>)(s => (object)s != (object)this.m_IdleSprites[currentPage])).ForEach((Action<Sprite>)(s => this.m_SM.ShowSprite(s)));
+        this.m_IdleSprites.FindAll(s => s != this.m_IdleSprites[currentPage]).ForEach(s => this.m_SM.ShowSprite(s));
     }
 }
