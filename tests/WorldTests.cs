@@ -2,11 +2,11 @@ using UnityEngine;
 using Xunit;
 using Defs = LiftOff.Defs;
 
-// Rules that work once the names the game's files use meet the names that are written.
+// A world's stages, read back from the save.
 [Collection("Engine")]
-public class MendsTests
+public class WorldTests
 {
-	public MendsTests()
+	public WorldTests()
 	{
 		GameReset.NewSave();
 	}
