@@ -43,16 +43,16 @@ public class FacebookSocialMenu : GenericSocialTemplate
 
 	protected override void SetupShopItemButtonLayout(bool update, int maxRowsPerPage, int maxColsPerPage, Vector2 centerOffset, Vector2 drawableSpace)
 	{
-		Vector2 vector = default(Vector2);
-		vector.x = 0f;
-		vector.y = 0f;
+		Vector2 verticalPaddingSpace = default(Vector2);
+		verticalPaddingSpace.x = 0f;
+		verticalPaddingSpace.y = 0f;
 		nData = UIData.instance.ShellTexData("black_foxfire_95");
 		gData = UIData.instance.ShellTexData("level_selector_sm");
 		tData = UIData.instance.ShellTexData("black_foxfire_down_foxfireshop");
 		Vector2 slotSize = Vector2.zero;
 		if (GameManager.instance.iPad)
 		{
-			slotSize = gData[1] + cData[1] + new Vector2(0f, 0f - vector.y);
+			slotSize = gData[1] + cData[1] + new Vector2(0f, 0f - verticalPaddingSpace.y);
 		}
 		else
 		{
@@ -68,25 +68,25 @@ public class FacebookSocialMenu : GenericSocialTemplate
 		{
 			consumableAchievementButtons = new System.Collections.Generic.List<ConsumableSocialButton>();
 		}
-		int num = NumConsumablesOnPage(m_CurrentPage);
-		int num2 = 0;
-		num2 = ((num2 > maxRowsPerPage * maxColsPerPage) ? (num - num % (maxRowsPerPage * maxColsPerPage)) : num);
-		float num3 = (drawableSpace.x - (float)maxColsPerPage * nData[1].x) / (float)(2 * maxColsPerPage);
-		float num4 = (drawableSpace.y - (float)maxRowsPerPage * nData[1].y) / (float)(2 * maxRowsPerPage);
-		Vector2 vector2;
-		Vector2 vector3;
+		int n = NumConsumablesOnPage(m_CurrentPage);
+		int numRows = 0;
+		numRows = ((numRows > maxRowsPerPage * maxColsPerPage) ? (n - n % (maxRowsPerPage * maxColsPerPage)) : n);
+		float colSep = (drawableSpace.x - maxColsPerPage * nData[1].x) / (2 * maxColsPerPage);
+		float rowSep = (drawableSpace.y - maxRowsPerPage * nData[1].y) / (2 * maxRowsPerPage);
+		Vector2 shopItemSpace;
+		Vector2 firstOffset;
 		if (!GameManager.instance.iPhoneAspect)
 		{
-			vector2 = new Vector2(2f * num3 + nData[1].x, 2f * num4 + nData[1].y);
-			vector3 = centerOffset + new Vector2((0f - drawableSpace.x) * 0.5f, drawableSpace.y * 0.5f) + new Vector2(nData[1].x + num3, (0f - nData[1].y) * 0.5f);
+			shopItemSpace = new Vector2(2f * colSep + nData[1].x, 2f * rowSep + nData[1].y);
+			firstOffset = centerOffset + new Vector2((0f - drawableSpace.x) * 0.5f, drawableSpace.y * 0.5f) + new Vector2(nData[1].x + colSep, (0f - nData[1].y) * 0.5f);
 		}
 		else
 		{
-			Vector2 vector4 = new Vector2(Mathf.CeilToInt(drawableSpace.x - slotSize.x * (float)maxColsPerPage), Mathf.CeilToInt(drawableSpace.y - slotSize.y * (float)maxRowsPerPage));
-			vector2 = new Vector2(Mathf.CeilToInt(vector4.x / (float)maxColsPerPage + slotSize.x), Mathf.CeilToInt(slotSize.y + 2f));
-			vector3 = centerOffset + new Vector2((0f - drawableSpace.x) * 0.5f, drawableSpace.y * 0.5f) + new Vector2(gData[1].x, 0f - gData[1].y) * 0.5f + new Vector2(10f, 13f);
+			Vector2 phDrawableSpace = new Vector2(Mathf.CeilToInt(drawableSpace.x - slotSize.x * maxColsPerPage), Mathf.CeilToInt(drawableSpace.y - slotSize.y * maxRowsPerPage));
+			shopItemSpace = new Vector2(Mathf.CeilToInt(phDrawableSpace.x / maxColsPerPage + slotSize.x), Mathf.CeilToInt(slotSize.y + 2f));
+			firstOffset = centerOffset + new Vector2((0f - drawableSpace.x) * 0.5f, drawableSpace.y * 0.5f) + new Vector2(gData[1].x, 0f - gData[1].y) * 0.5f + new Vector2(10f, 13f);
 		}
-		int num5 = 0;
+		int realIndex = 0;
 		for (int i = 0; i < CurrentList.Count; i++)
 		{
 			if (CurrentCategory == 0 && !GameManager.instance.owned_fb_achievements_ids.Contains(CurrentList[i].UID))
@@ -97,97 +97,97 @@ public class FacebookSocialMenu : GenericSocialTemplate
 			{
 				continue;
 			}
-			int num6 = num5 % MaxItemsPerPage / maxColsPerPage;
-			int num7 = num5 % MaxItemsPerPage % maxColsPerPage;
-			Vector2 cellOffset = new Vector2(vector2.x * (float)num7, (0f - vector2.y) * (float)num6);
-			Vector2 cellPosition = vector3 + cellOffset;
-			Vector2 vector5 = NNAIGUI.CenterOffsetToViewport(cellPosition);
-			float num8 = 24f;
-			if (update && num5 < consumableAchievementButtons.Count)
+			int r = realIndex % MaxItemsPerPage / maxColsPerPage;
+			int c = realIndex % MaxItemsPerPage % maxColsPerPage;
+			Vector2 cellOffset = new Vector2(shopItemSpace.x * c, (0f - shopItemSpace.y) * r);
+			Vector2 cellPosition = firstOffset + cellOffset;
+			Vector2 adjustedFinalOffset = NNAIGUI.CenterOffsetToViewport(cellPosition);
+			float capFontSize = 24f;
+			if (update && realIndex < consumableAchievementButtons.Count)
 			{
-				consumableAchievementButtons[num5].m_ConsumableData = CurrentList[i];
-				consumableAchievementButtons[num5].m_Button.HideCaption = false;
-				consumableAchievementButtons[num5].m_Button.m_PersistentGlow = false;
-				if (num5 - m_CurrentPage * MaxItemsPerPage >= num2 || num5 < m_CurrentPage * MaxItemsPerPage)
+				consumableAchievementButtons[realIndex].m_ConsumableData = CurrentList[i];
+				consumableAchievementButtons[realIndex].m_Button.HideCaption = false;
+				consumableAchievementButtons[realIndex].m_Button.m_PersistentGlow = false;
+				if (realIndex - m_CurrentPage * MaxItemsPerPage >= numRows || realIndex < m_CurrentPage * MaxItemsPerPage)
 				{
-					consumableAchievementButtons[num5].m_Button.SetHidden(true);
+					consumableAchievementButtons[realIndex].m_Button.SetHidden(true);
 				}
 				else
 				{
-					consumableAchievementButtons[num5].m_Button.SetHidden(false);
+					consumableAchievementButtons[realIndex].m_Button.SetHidden(false);
 					if (mogaMenu != null)
                     {
 						// The plus two is because it's defaulted as 0,0 and we want it to start at 2,0
-						mogaMenu.SetObject(num6 + 2, num7, consumableAchievementButtons[num5], 2);
+						mogaMenu.SetObject(r + 2, c, consumableAchievementButtons[realIndex], 2);
 					}
 				}
-				consumableAchievementButtons[num5].m_Button.Highlighted = false;
-				consumableAchievementButtons[num5].m_Button.CurrentStepState = GUIButton.StepState.NONE;
+				consumableAchievementButtons[realIndex].m_Button.Highlighted = false;
+				consumableAchievementButtons[realIndex].m_Button.CurrentStepState = GUIButton.StepState.NONE;
 			}
 			else
 			{
-				GUIButton gUIButton = NNAIGUI.AddTextLessButton("Button: Shop Item Index #" + num5, base.gameObject, sm_main, GUIButton.LabelStyle.TEXT_AND_SPRITE_WITH_CAPTIONS, GUIButton.PressedStyle.TOUCHED_WITH_GLOW, Vector2.one, vector5, kDepth_Button, nData, tData, CurrentList[i].TexData, gData, GUIButtonSoundType.Purchase);
-				gUIButton.RefCam = guiCam;
-				gUIButton.TwoStep = true;
-				gUIButton.m_LabelSpriteManager = sm_shop;
+				GUIButton sc = NNAIGUI.AddTextLessButton("Button: Shop Item Index #" + realIndex, base.gameObject, sm_main, GUIButton.LabelStyle.TEXT_AND_SPRITE_WITH_CAPTIONS, GUIButton.PressedStyle.TOUCHED_WITH_GLOW, Vector2.one, adjustedFinalOffset, kDepth_Button, nData, tData, CurrentList[i].TexData, gData, GUIButtonSoundType.Purchase);
+				sc.RefCam = guiCam;
+				sc.TwoStep = true;
+				sc.m_LabelSpriteManager = sm_shop;
 				if (!string.IsNullOrEmpty(CurrentList[i].AssetData))
 				{
 					Debug.Log("gb.name : " + CurrentList[i].Name);
-					gUIButton.m_Label = CurrentList[i].Name;
-					gUIButton.m_LabelWrapWidth = 70f;
-					gUIButton.m_LabelOverrideLineHeight = true;
-					gUIButton.m_LabelLineHeight = num8;
-					string[] array = CurrentList[i].AssetData.Split(new string[1] { "," }, 3, StringSplitOptions.None);
-					for (int j = 0; j < array.Length; j++)
+					sc.m_Label = CurrentList[i].Name;
+					sc.m_LabelWrapWidth = 70f;
+					sc.m_LabelOverrideLineHeight = true;
+					sc.m_LabelLineHeight = capFontSize;
+					string[] splitLabel = CurrentList[i].AssetData.Split(new string[1] { "," }, 3, StringSplitOptions.None);
+					for (int si = 0; si < splitLabel.Length; si++)
 					{
-						array[j] = array[j].Trim();
+						splitLabel[si] = splitLabel[si].Trim();
 					}
-					Color white = Color.white;
-					if (array.Length == 3 && float.TryParse(array[0], out white.r) && float.TryParse(array[1], out white.g) && float.TryParse(array[2], out white.b))
+					Color _newColor = Color.white;
+					if (splitLabel.Length == 3 && float.TryParse(splitLabel[0], out _newColor.r) && float.TryParse(splitLabel[1], out _newColor.g) && float.TryParse(splitLabel[2], out _newColor.b))
 					{
-						gUIButton.m_LabelColor = white;
+						sc.m_LabelColor = _newColor;
 					}
 				}
 				else
 				{
-					gUIButton.m_Label = string.Empty;
-					gUIButton.m_LabelWrapWidth = 0f;
-					gUIButton.m_LabelOverrideLineHeight = false;
-					gUIButton.m_LabelLineHeight = 0f;
+					sc.m_Label = string.Empty;
+					sc.m_LabelWrapWidth = 0f;
+					sc.m_LabelOverrideLineHeight = false;
+					sc.m_LabelLineHeight = 0f;
 				}
-				gUIButton.m_Label = CurrentList[i].Name;
-				gUIButton.m_CaptionFontIndex = 0;
-				gUIButton.m_CaptionLabelSize = 0.25f;
-				gUIButton.m_LabelStatus = GUIButton.LabelStatus.SPRITE;
-				gUIButton.m_CaptionSpriteExists = true;
-				gUIButton.m_CaptionLabelColor = Color.white;
-				gUIButton.m_CaptionSpriteOffset = new Vector3((0f - cData[1].x) + vector.x, 0f - nData[1].y + cData[1].y - vector.y, 0f);
-				gUIButton.m_CaptionLabelOffset = new Vector3((0f - cData[1].x) + vector.x, 0f - nData[1].y + cData[1].y - vector.y, 0f);
-				gUIButton.m_CaptionLabelExists = true;
-				bool flag = num5 - m_CurrentPage * MaxItemsPerPage >= num2 || num5 < m_CurrentPage * MaxItemsPerPage;
-				gUIButton.SetHidden(flag);
+				sc.m_Label = CurrentList[i].Name;
+				sc.m_CaptionFontIndex = 0;
+				sc.m_CaptionLabelSize = 0.25f;
+				sc.m_LabelStatus = GUIButton.LabelStatus.SPRITE;
+				sc.m_CaptionSpriteExists = true;
+				sc.m_CaptionLabelColor = Color.white;
+				sc.m_CaptionSpriteOffset = new Vector3((0f - cData[1].x) + verticalPaddingSpace.x, 0f - nData[1].y + cData[1].y - verticalPaddingSpace.y, 0f);
+				sc.m_CaptionLabelOffset = new Vector3((0f - cData[1].x) + verticalPaddingSpace.x, 0f - nData[1].y + cData[1].y - verticalPaddingSpace.y, 0f);
+				sc.m_CaptionLabelExists = true;
+				bool buttonShouldBeHidden = realIndex - m_CurrentPage * MaxItemsPerPage >= numRows || realIndex < m_CurrentPage * MaxItemsPerPage;
+				sc.SetHidden(buttonShouldBeHidden);
 				if (CurrentCategory == 1)
 				{
-					gUIButton.CaptionLabel = string.Empty + CurrentList[i].Value;
+					sc.CaptionLabel = string.Empty + CurrentList[i].Value;
 				}
 				else
 				{
-					gUIButton.CaptionLabel = string.Empty;
+					sc.CaptionLabel = string.Empty;
 				}
-				gUIButton.CaptionLabelAnchor = TextAnchor.MiddleLeft;
-				gUIButton.SetAlpha(1f);
-				gUIButton.m_PersistentGlow = false;
-				gUIButton.Highlighted = false;
-				gUIButton.CurrentStepState = GUIButton.StepState.NONE;
-				ConsumableSocialButton consumableSocialButton = new ConsumableSocialButton(gUIButton, CurrentList[i]);
+				sc.CaptionLabelAnchor = TextAnchor.MiddleLeft;
+				sc.SetAlpha(1f);
+				sc.m_PersistentGlow = false;
+				sc.Highlighted = false;
+				sc.CurrentStepState = GUIButton.StepState.NONE;
+				ConsumableSocialButton consumableSocialButton = new ConsumableSocialButton(sc, CurrentList[i]);
 				consumableAchievementButtons.Add(consumableSocialButton);
-				if (GameManager.UseMogaMenus() && SocialMenu.instance.mogaMenu != null && !flag)
+				if (GameManager.UseMogaMenus() && SocialMenu.instance.mogaMenu != null && !buttonShouldBeHidden)
 				{
 					// plus two because it starts at 0,0 and we need to start at 2,0
-					SocialMenu.instance.mogaMenu.SetObject(num6 + 2, num7, consumableSocialButton, 2);
+					SocialMenu.instance.mogaMenu.SetObject(r + 2, c, consumableSocialButton, 2);
 				}
 			}
-			num5++;
+			realIndex++;
 		}
 		if (forceResetInitialItem)
 		{
@@ -468,8 +468,8 @@ public class FacebookSocialMenu : GenericSocialTemplate
 
 	private string GetPreviewText(int id)
 	{
-		string str = "ID_ACH" + (id + 1).ToString("D2");
-		return StringDB.instance.GetStringLocalized(str);
+		string stringId = "ID_ACH" + (id + 1).ToString("D2");
+		return StringDB.instance.GetStringLocalized(stringId);
 	}
 
 	protected override void SetCurrentCategory(int category)
@@ -512,10 +512,10 @@ public class FacebookSocialMenu : GenericSocialTemplate
 		switch (m_CurrentCategory)
 		{
 		case 0:
-			m_MaxPagesInCategory = Mathf.CeilToInt((float)GameManager.instance.owned_fb_achievements_ids.Count / (float)MaxItemsPerPage);
+			m_MaxPagesInCategory = Mathf.CeilToInt((float)GameManager.instance.owned_fb_achievements_ids.Count / MaxItemsPerPage);
 			break;
 		case 1:
-			m_MaxPagesInCategory = Mathf.CeilToInt((float)GameManager.instance.owned_fb_highscores_ids.Count / (float)MaxItemsPerPage);
+			m_MaxPagesInCategory = Mathf.CeilToInt((float)GameManager.instance.owned_fb_highscores_ids.Count / MaxItemsPerPage);
 			break;
 		}
 	}
@@ -525,31 +525,31 @@ public class FacebookSocialMenu : GenericSocialTemplate
 		m_PageButtonSet = null;
 		m_PageSpriteSet = null;
 		m_PageSpriteSet = new GUIPageSpriteSet[2];
-		Vector2 vector = UIData.instance.LayoutViewportOffset("lo_ui_level select_coordinates_adbar", "PAGE SELECT STAR") - new Vector2(0f, 5f / GameManager.instance.ScreenSize.y);
-		vector.x = 0.5f + m_TabbedPanel.m_PanelOffset.x / GameManager.instance.ScreenSize.x;
-		vector.y = 0.5f + (m_TabbedPanel.m_PanelOffset.y - m_TabbedPanel.m_BGSize.y / 2f) / GameManager.instance.ScreenSize.y;
-		vector = NNAIGUI.CenterOffsetToViewport(NNAIGUI.TabbedPanelToolbarWorldOffset);
+		Vector2 groupOffset = UIData.instance.LayoutViewportOffset("lo_ui_level select_coordinates_adbar", "PAGE SELECT STAR") - new Vector2(0f, 5f / GameManager.instance.ScreenSize.y);
+		groupOffset.x = 0.5f + m_TabbedPanel.m_PanelOffset.x / GameManager.instance.ScreenSize.x;
+		groupOffset.y = 0.5f + (m_TabbedPanel.m_PanelOffset.y - m_TabbedPanel.m_BGSize.y / 2f) / GameManager.instance.ScreenSize.y;
+		groupOffset = NNAIGUI.CenterOffsetToViewport(NNAIGUI.TabbedPanelToolbarWorldOffset);
 		for (int i = 0; i < numCategories; i++)
 		{
-			int num = 1;
-			int num2 = 1;
+			int ownedCount = 1;
+			int pageCount = 1;
 			switch (categoryTypes[i])
 			{
 			case SocialCategory.ACHIEVEMENT:
-				num = GameManager.instance.owned_fb_achievements_ids.Count;
+				ownedCount = GameManager.instance.owned_fb_achievements_ids.Count;
 				break;
 			case SocialCategory.HIGHSCORE:
-				num = GameManager.instance.owned_fb_highscores_ids.Count;
+				ownedCount = GameManager.instance.owned_fb_highscores_ids.Count;
 				break;
 			}
-			num2 = Mathf.CeilToInt((float)num / (float)MaxItemsPerPage);
-			if (num2 <= 1)
+			pageCount = Mathf.CeilToInt((float)ownedCount / MaxItemsPerPage);
+			if (pageCount <= 1)
 			{
 				m_PageSpriteSet[i] = null;
 			}
 			else
 			{
-				m_PageSpriteSet[i] = new GUIPageSpriteSet(base.transform, sm_main, num2, NNAIGUI.ViewportToCenterOffset(vector), Vector2.one, Vector2.one * 5f, kDepth_Button, UIData.instance.ShellTexData("levelselect_flower"), UIData.instance.ShellTexData("levelselect_smallflower"));
+				m_PageSpriteSet[i] = new GUIPageSpriteSet(base.transform, sm_main, pageCount, NNAIGUI.ViewportToCenterOffset(groupOffset), Vector2.one, Vector2.one * 5f, kDepth_Button, UIData.instance.ShellTexData("levelselect_flower"), UIData.instance.ShellTexData("levelselect_smallflower"));
 			}
 		}
 	}
