@@ -609,40 +609,40 @@ public class GUILevelButton : GUIBaseClass
 		m_LabelViewportPosition = m_ViewportPosition;
 		touchedViewportPosition = m_ViewportPosition;
 		m_Transform = base.transform;
-		float num = 0f;
-		float num2 = RefCam.orthographicSize * 2f;
+		float vWidth = 0f;
+		float vHeight = RefCam.orthographicSize * 2f;
 		if(RefCam.aspect < 1f)
 		{
-			num = num2 * RefCam.aspect;
+			vWidth = vHeight * RefCam.aspect;
 		}
 		else
 		{
-			num = num2 * RefCam.aspect;
+			vWidth = vHeight * RefCam.aspect;
 		}
 		if(matchTouchSizeToPixelSize && touchSize == Vector3.zero)
 		{
-			touchSize.x = ((regularLockedSpritePixelSize.x * worldScale.x) + m_TouchPadding.x) / num;
-			touchSize.y = ((regularLockedSpritePixelSize.y * worldScale.y) + m_TouchPadding.y) / num2;
+			touchSize.x = ((regularLockedSpritePixelSize.x * worldScale.x) + m_TouchPadding.x) / vWidth;
+			touchSize.y = ((regularLockedSpritePixelSize.y * worldScale.y) + m_TouchPadding.y) / vHeight;
 		}
 		m_WorldSize = new Vector3(regularLockedSpritePixelSize.x * worldScale.x, regularLockedSpritePixelSize.y * worldScale.y, 100f);
-		m_LabelWorldOffset = new Vector3(labelOffset.x * num, labelOffset.y * num2, labelZOffset);
-		m_TouchWorldSize = new Vector3(num * touchSize.x, num2 * touchSize.y, 100f);
+		m_LabelWorldOffset = new Vector3(labelOffset.x * vWidth, labelOffset.y * vHeight, labelZOffset);
+		m_TouchWorldSize = new Vector3(vWidth * touchSize.x, vHeight * touchSize.y, 100f);
 		UpdateBoundsInfo();
 		if(spriteManager == null && spriteTexture != null)
 		{
-			GameObject gameObject = new GameObject("ButtonSpriteManager_" + base.gameObject.name);
-			spriteManager = gameObject.AddComponent("SpriteManager") as SpriteManager;
+			GameObject spriteManagerObj = new GameObject("ButtonSpriteManager_" + base.gameObject.name);
+			spriteManager = spriteManagerObj.AddComponent("SpriteManager") as SpriteManager;
 			spriteManager.winding = SpriteManager.WINDING_ORDER.CW;
 			spriteManager.material = new Material(Shader.Find("SpriteSimple"));
 			spriteManager.material.mainTexture = spriteTexture;
 		}
 		if(spriteManager != null)
 		{
-			Vector2 vector = new Vector2(regularLockedSpritePixelSize.x * worldScale.x, regularLockedSpritePixelSize.y * worldScale.y);
-			m_RegularLockedSprite = spriteManager.AddSprite(base.gameObject, vector.x, vector.y, (int)regularLockedSpritePixelStart.x, (int)regularLockedSpritePixelStart.y, (int)regularLockedSpritePixelSize.x, (int)regularLockedSpritePixelSize.y, false);
+			Vector2 lockedSprSize = new Vector2(regularLockedSpritePixelSize.x * worldScale.x, regularLockedSpritePixelSize.y * worldScale.y);
+			m_RegularLockedSprite = spriteManager.AddSprite(base.gameObject, lockedSprSize.x, lockedSprSize.y, (int)regularLockedSpritePixelStart.x, (int)regularLockedSpritePixelStart.y, (int)regularLockedSpritePixelSize.x, (int)regularLockedSpritePixelSize.y, false);
 			m_RegularLockedSprite.drawLayer = spriteDrawLayer;
-			Vector2 vector2 = new Vector2(regularUnlockedSpritePixelSize.x * worldScale.x, regularUnlockedSpritePixelSize.y * worldScale.y);
-			m_RegularUnlockedSprite = spriteManager.AddSprite(base.gameObject, vector2.x, vector2.y, (int)regularUnlockedSpritePixelStart.x, (int)regularUnlockedSpritePixelStart.y, (int)regularUnlockedSpritePixelSize.x, (int)regularUnlockedSpritePixelSize.y, false);
+			Vector2 unlockedSprSize = new Vector2(regularUnlockedSpritePixelSize.x * worldScale.x, regularUnlockedSpritePixelSize.y * worldScale.y);
+			m_RegularUnlockedSprite = spriteManager.AddSprite(base.gameObject, unlockedSprSize.x, unlockedSprSize.y, (int)regularUnlockedSpritePixelStart.x, (int)regularUnlockedSpritePixelStart.y, (int)regularUnlockedSpritePixelSize.x, (int)regularUnlockedSpritePixelSize.y, false);
 			m_RegularUnlockedSprite.drawLayer = spriteDrawLayer;
 			if(m_PressedStyle != PressedStyle.NORMAL_HALF_ALPHA)
 			{
@@ -662,8 +662,8 @@ public class GUILevelButton : GUIBaseClass
 			m_LabelSprite = spriteManager.AddSprite(base.gameObject, m_LabelSpriteWorldSize.x, m_LabelSpriteWorldSize.y, (int)labelSpritePixelStart.x, (int)labelSpritePixelStart.y, (int)labelSpritePixelSize.x, (int)labelSpritePixelSize.y, false);
 			m_LabelSprite.drawLayer = spriteDrawLayer;
 
-            goldSpriteData = (Vector2[])UIData.instance.ShellTexData("smallgold_win");
-            greySpriteData = (Vector2[])UIData.instance.ShellTexData("smallgrey_win");
+            goldSpriteData = UIData.instance.ShellTexData("smallgold_win");
+            greySpriteData = UIData.instance.ShellTexData("smallgrey_win");
 
 			m_MedalOffsets = new Vector3[3] {MedalP0Offset, MedalP1Offset, MedalP2Offset};
 			m_MedalSprites = new Sprite[][] {
@@ -684,28 +684,28 @@ public class GUILevelButton : GUIBaseClass
 
 	public System.Collections.Generic.List<Sprite> GetAllSprites()
 	{
-		System.Collections.Generic.List<Sprite> list = new System.Collections.Generic.List<Sprite>();
+		System.Collections.Generic.List<Sprite> allSprites = new System.Collections.Generic.List<Sprite>();
 		if(m_RegularUnlockedSprite != null)
 		{
-			list.Add(m_RegularUnlockedSprite);
+			allSprites.Add(m_RegularUnlockedSprite);
 		}
 		if(m_RegularLockedSprite != null)
 		{
-			list.Add(m_RegularLockedSprite);
+			allSprites.Add(m_RegularLockedSprite);
 		}
 		if(m_TouchedSprite != null)
 		{
-			list.Add(m_TouchedSprite);
+			allSprites.Add(m_TouchedSprite);
 		}
 		if(m_GlowSprite != null)
 		{
-			list.Add(m_GlowSprite);
+			allSprites.Add(m_GlowSprite);
 		}
 		if(m_LabelSprite != null)
 		{
-			list.Add(m_LabelSprite);
+			allSprites.Add(m_LabelSprite);
 		}
-		return list;
+		return allSprites;
 	}
 
 	public void DeInit()
@@ -776,29 +776,29 @@ public class GUILevelButton : GUIBaseClass
 
 	private void UpdateBoundsInfo()
 	{
-		Vector3 vector = Vector3.zero;
-		Vector3 vector2 = Vector3.zero;
+		Vector3 worldPos = Vector3.zero;
+		Vector3 labelWorldPos = Vector3.zero;
 		if(RefCam.isOrthoGraphic)
 		{
-			vector = RefCam.ViewportToWorldPoint(new Vector3(m_ViewportPosition.x, m_ViewportPosition.y, 0f));
-			vector.z = zLayer;
-			m_WorldPosition = vector;
-			vector2 = RefCam.ViewportToWorldPoint(new Vector3(m_LabelViewportPosition.x, m_LabelViewportPosition.y, 0f));
-			vector2.z = zLayer;
+			worldPos = RefCam.ViewportToWorldPoint(new Vector3(m_ViewportPosition.x, m_ViewportPosition.y, 0f));
+			worldPos.z = zLayer;
+			m_WorldPosition = worldPos;
+			labelWorldPos = RefCam.ViewportToWorldPoint(new Vector3(m_LabelViewportPosition.x, m_LabelViewportPosition.y, 0f));
+			labelWorldPos.z = zLayer;
 		}
 		else
 		{
-			vector = new Vector3(m_ViewportPosition.x * (float)Screen.width - (float)Screen.width * 0.5f, m_ViewportPosition.y * (float)Screen.height - (float)Screen.height * 0.5f, zLayer);
-			vector2 = new Vector3(m_LabelViewportPosition.x * (float)Screen.width - (float)Screen.width * 0.5f, m_LabelViewportPosition.y * (float)Screen.height - (float)Screen.height * 0.5f, zLayer);
+			worldPos = new Vector3(m_ViewportPosition.x * Screen.width - Screen.width * 0.5f, m_ViewportPosition.y * Screen.height - Screen.height * 0.5f, zLayer);
+			labelWorldPos = new Vector3(m_LabelViewportPosition.x * Screen.width - Screen.width * 0.5f, m_LabelViewportPosition.y * Screen.height - Screen.height * 0.5f, zLayer);
 		}
-		m_WorldPosition = vector;
-		Vector3 world = m_Transform.TransformPoint(m_WorldPosition);
-		m_WorldBounds = new Bounds(world, m_TouchWorldSize);
-		Vector3 point = Vector3.zero;
-		point = RefCam.WorldToViewportPoint(world);
-		point.z = 0f;
-		m_TouchBounds = new Bounds(point, touchSize);
-		m_LabelWorldPosition = m_Transform.TransformPoint(new Vector3(vector2.x, vector2.y, zLayer));
+		m_WorldPosition = worldPos;
+		Vector3 transformedPos = m_Transform.TransformPoint(m_WorldPosition);
+		m_WorldBounds = new Bounds(transformedPos, m_TouchWorldSize);
+		Vector3 vp = Vector3.zero;
+		vp = RefCam.WorldToViewportPoint(transformedPos);
+		vp.z = 0f;
+		m_TouchBounds = new Bounds(vp, touchSize);
+		m_LabelWorldPosition = m_Transform.TransformPoint(new Vector3(labelWorldPos.x, labelWorldPos.y, zLayer));
 		m_LabelWorldPosition.z -= 0.1f;
 	}
 
@@ -1110,15 +1110,15 @@ public class GUILevelButton : GUIBaseClass
 
 	private void HandleSmartphoneInput()
 	{
-		Vector3 vector = Vector3.zero;
+		Vector3 touchPositionInViewport = Vector3.zero;
 		Touch[] touches = Input.touches;
 		for(int i = 0; i < touches.Length; i++)
 		{
 			Touch touch = touches[i];
-			vector = Camera.mainCamera.ScreenToViewportPoint(touch.position);
+			touchPositionInViewport = Camera.mainCamera.ScreenToViewportPoint(touch.position);
 			if(touch.phase == TouchPhase.Began)
 			{
-				if(!GUIState.Accessing && !isBeingAccessed && m_CurrentFingerID == -1 && m_TouchBounds.Contains(vector))
+				if(!GUIState.Accessing && !isBeingAccessed && m_CurrentFingerID == -1 && m_TouchBounds.Contains(touchPositionInViewport))
 				{
 					ResetSizeAfterButtonTouched();
 					GUIState.Accessing = true;
@@ -1134,7 +1134,7 @@ public class GUILevelButton : GUIBaseClass
 			{
 				if(isBeingAccessed && GUIState.Accessing && m_CurrentFingerID != -1 && touch.fingerId == m_CurrentFingerID)
 				{
-					if(m_TouchBounds.Contains(vector))
+					if(m_TouchBounds.Contains(touchPositionInViewport))
 					{
 						m_State = GUIButtonState.Pressed;
 					}
@@ -1147,7 +1147,7 @@ public class GUILevelButton : GUIBaseClass
 			}
 			if(m_CurrentFingerID == touch.fingerId)
 			{
-				if(touch.phase == TouchPhase.Ended && m_TouchBounds.Contains(vector))
+				if(touch.phase == TouchPhase.Ended && m_TouchBounds.Contains(touchPositionInViewport))
 				{
 					m_ClickedInside = true;
 				}
@@ -1195,35 +1195,35 @@ public class GUILevelButton : GUIBaseClass
 
 	private void HandleDesktopInput()
 	{
-		Vector3 vector = Vector3.zero;
-		bool flag = false;
-		bool flag2 = false;
-		bool flag3 = false;
-		bool mouseButtonDown = Input.GetMouseButtonDown(0);
-		bool mouseButton = Input.GetMouseButton(0);
-		bool mouseButtonUp = Input.GetMouseButtonUp(0);
-		if(mouseButtonDown || mouseButtonUp || mouseButton)
+		Vector3 touchPositionInViewport = Vector3.zero;
+		bool isMouseStationaryDown = false;
+		bool isMouseReleased = false;
+		bool isMouseClicked = false;
+		bool isMouseClickedInside = Input.GetMouseButtonDown(0);
+		bool isMouseDown = Input.GetMouseButton(0);
+		bool isMouseUp = Input.GetMouseButtonUp(0);
+		if(isMouseClickedInside || isMouseUp || isMouseDown)
 		{
-			vector = Camera.mainCamera.ScreenToViewportPoint(Input.mousePosition);
+			touchPositionInViewport = Camera.mainCamera.ScreenToViewportPoint(Input.mousePosition);
 			ResetSizeAfterButtonTouched();
-			if(mouseButtonDown && mouseButton)
+			if(isMouseClickedInside && isMouseDown)
 			{
-				flag3 = true;
+				isMouseClicked = true;
 			}
-			if(mouseButtonUp)
+			if(isMouseUp)
 			{
-				flag2 = true;
+				isMouseReleased = true;
 			}
-			if(mouseButton)
+			if(isMouseDown)
 			{
-				flag = true;
+				isMouseStationaryDown = true;
 			}
 		}
-		if(flag3 || flag)
+		if(isMouseClicked || isMouseStationaryDown)
 		{
-			if(flag && isBeingAccessed && GUIState.Accessing)
+			if(isMouseStationaryDown && isBeingAccessed && GUIState.Accessing)
 			{
-				if(m_TouchBounds.Contains(vector))
+				if(m_TouchBounds.Contains(touchPositionInViewport))
 				{
 					m_State = GUIButtonState.Pressed;
 				}
@@ -1232,7 +1232,7 @@ public class GUILevelButton : GUIBaseClass
 					m_State = GUIButtonState.Normal;
 				}
 			}
-			else if(flag3 && m_TouchBounds.Contains(vector))
+			else if(isMouseClicked && m_TouchBounds.Contains(touchPositionInViewport))
 			{
 				if(!GUIState.Accessing && !isBeingAccessed)
 				{
@@ -1247,14 +1247,14 @@ public class GUILevelButton : GUIBaseClass
 				}
 			}
 		}
-		else if(flag2)
+		else if(isMouseReleased)
 		{
 			if(isBeingAccessed)
 			{
 				GUIState.Accessing = false;
 				isBeingAccessed = false;
 			}
-			if(m_State == GUIButtonState.Pressed && m_TouchBounds.Contains(vector))
+			if(m_State == GUIButtonState.Pressed && m_TouchBounds.Contains(touchPositionInViewport))
 			{
 				m_ClickedInside = true;
 			}
