@@ -49,12 +49,12 @@ public class FoxfireShopMenu : GenericShopTemplate
 
 	private void UpdateIAPEntry(int i)
 	{
-		float num = -m_BGSize.x * 0.5f + m_BGSize.x * 0.125f + m_BGSize.x * 0.125f * 2f * (float)i;
-		num *= (float)Screen.width / GameManager.instance.ScreenSize.x * GameManager.instance.ScreenSize.y / (float)Screen.height;
+		float bundleX = -m_BGSize.x * 0.5f + m_BGSize.x * 0.125f + m_BGSize.x * 0.125f * 2f * i;
+		bundleX *= Screen.width / GameManager.instance.ScreenSize.x * GameManager.instance.ScreenSize.y / Screen.height;
 		if (StringDB.instance.IsEFIGS())
 		{
 			m_BundleTitleSTM[i] = ShadowedTextMesh.Create("Bundle Title #" + i, GlobalDefines.BIG_BIMBO_MESH, GameManager.instance.StoreData[i].LocalizedTitle, base.transform, 6f, Color.white, Color.black, TextAnchor.MiddleCenter);
-			m_BundleTitleSTM[i].Position = new Vector3(num, m_BGOffset.y + m_NormalFFBGData[1].y, m_BundleLabelOffsets[i].z);
+			m_BundleTitleSTM[i].Position = new Vector3(bundleX, m_BGOffset.y + m_NormalFFBGData[1].y, m_BundleLabelOffsets[i].z);
 			ShadowedTextMesh.SetTextToWidth(m_BundleTitleSTM[i], m_BundleTitleSTM[i].Text, m_BGSize.x * 0.25f - FlowerPanel.FrameThickness * 8f, null);
 		}
 		else if (ShopMenu.instance.ShopCutscene == null || !ShopMenu.instance.ShopCutscene.isPlaying)
@@ -66,7 +66,7 @@ public class FoxfireShopMenu : GenericShopTemplate
 		{
 			ffBundleDefaultEnabled[i] = true;
 			m_BundlePriceSTM[i] = ShadowedTextMesh.Create("Bundle Price #" + i, GlobalDefines.BIG_BIMBO_MESH, GameManager.instance.StoreData[i].LocalizedPrice, base.transform, 6f, Color.white, Color.black, TextAnchor.MiddleCenter);
-			m_BundlePriceSTM[i].Position = new Vector3(num, m_BGOffset.y - m_NormalFFBGData[1].y, m_BundleLabelOffsets[i].z);
+			m_BundlePriceSTM[i].Position = new Vector3(bundleX, m_BGOffset.y - m_NormalFFBGData[1].y, m_BundleLabelOffsets[i].z);
 			ShadowedTextMesh.SetTextToWidth(m_BundlePriceSTM[i], m_BundlePriceSTM[i].Text, m_BGSize.x * 0.25f - FlowerPanel.FrameThickness * 8f, null);
 			if (ShopMenu.instance.ShopCutscene == null || !ShopMenu.instance.ShopCutscene.isPlaying)
 			{
@@ -110,23 +110,23 @@ public class FoxfireShopMenu : GenericShopTemplate
 		if (ffBundleButtons == null)
 		{
 			ffBundleButtons = new List<GUIButton>();
-			Vector2 vector = Vector2.zero;
+			Vector2 buttonPosition = Vector2.zero;
 			for (int j = 0; j < 4; j++)
 			{
-				vector.x = -m_BGSize.x * 0.5f + m_BGSize.x * 0.125f + m_BGSize.x * 0.125f * 2f * (float)j;
-				vector.y = m_BGOffset.y;
-				m_BundleLabelOffsets[j] = new Vector3(vector.x, vector.y - m_NormalFFBGData[1].y * 0.75f, kDepth_Text);
-				vector = NNAIGUI.CenterOffsetToViewport(vector);
-				GUIButton gUIButton = NNAIGUI.AddTextLessButton(string.Format("Foxfire Button #{0}", j), base.gameObject, sm_main, GUIButton.LabelStyle.SPRITE, GUIButton.PressedStyle.TOUCHED_WITH_GLOW, Vector2.one, vector, kDepth_Button, m_NormalFFBGData, m_NormalFFBGData, m_FoxfireTexData[j], m_GlowFFBGData);
-				gUIButton.spriteLabelOffset = new Vector2(0f, -m_NormalFFBGData[1].y * 0.5f + (m_FoxfireTexData[j][1].y * 0.5f + 20f));
-				gUIButton.m_LabelSpriteManager = sm_shop;
-				gUIButton.TouchPadding = m_ButtonPadding[j];
-				gUIButton.SoundType = GUIButtonSoundType.Confirm;
+				buttonPosition.x = -m_BGSize.x * 0.5f + m_BGSize.x * 0.125f + m_BGSize.x * 0.125f * 2f * j;
+				buttonPosition.y = m_BGOffset.y;
+				m_BundleLabelOffsets[j] = new Vector3(buttonPosition.x, buttonPosition.y - m_NormalFFBGData[1].y * 0.75f, kDepth_Text);
+				buttonPosition = NNAIGUI.CenterOffsetToViewport(buttonPosition);
+				GUIButton bundleButton = NNAIGUI.AddTextLessButton(string.Format("Foxfire Button #{0}", j), base.gameObject, sm_main, GUIButton.LabelStyle.SPRITE, GUIButton.PressedStyle.TOUCHED_WITH_GLOW, Vector2.one, buttonPosition, kDepth_Button, m_NormalFFBGData, m_NormalFFBGData, m_FoxfireTexData[j], m_GlowFFBGData);
+				bundleButton.spriteLabelOffset = new Vector2(0f, -m_NormalFFBGData[1].y * 0.5f + (m_FoxfireTexData[j][1].y * 0.5f + 20f));
+				bundleButton.m_LabelSpriteManager = sm_shop;
+				bundleButton.TouchPadding = m_ButtonPadding[j];
+				bundleButton.SoundType = GUIButtonSoundType.Confirm;
 				if (ShopMenu.instance.GuiCam != null)
 				{
-					gUIButton.RefCam = ShopMenu.instance.GuiCam;
+					bundleButton.RefCam = ShopMenu.instance.GuiCam;
 				}
-				ffBundleButtons.Add(gUIButton);
+				ffBundleButtons.Add(bundleButton);
 			}
 		}
 		m_BundlePriceSTM = new ShadowedTextMesh[4];
@@ -138,12 +138,12 @@ public class FoxfireShopMenu : GenericShopTemplate
 
 	private void PopulatePurchaseList(string concatenated_description_list)
 	{
-		string[] array = concatenated_description_list.Split(';');
-		string bundle_title_1 = (array.Length < 1) ? string.Empty : array[0];
-		string bundle_title_2 = (array.Length < 2) ? string.Empty : array[1];
-		string bundle_title_3 = (array.Length < 3) ? string.Empty : array[2];
-		string bundle_title_4 = (array.Length < 4) ? string.Empty : array[3];
-		string bundle_title_5 = (array.Length < 5) ? string.Empty : array[4];
+		string[] descriptions = concatenated_description_list.Split(';');
+		string bundle_title_1 = (descriptions.Length < 1) ? string.Empty : descriptions[0];
+		string bundle_title_2 = (descriptions.Length < 2) ? string.Empty : descriptions[1];
+		string bundle_title_3 = (descriptions.Length < 3) ? string.Empty : descriptions[2];
+		string bundle_title_4 = (descriptions.Length < 4) ? string.Empty : descriptions[3];
+		string bundle_title_5 = (descriptions.Length < 5) ? string.Empty : descriptions[4];
 		Debug.Log("GameManager.SyncStoreData: concatenated_description_list=" + concatenated_description_list);
 		GameManager.SyncStoreData(bundle_title_1, bundle_title_2, bundle_title_3, bundle_title_4, bundle_title_5);
 	}
@@ -155,22 +155,22 @@ public class FoxfireShopMenu : GenericShopTemplate
 		{
 			for (int i = 0; i < m_BundlePriceSTM.Length; i++)
 			{
-				float num = -m_BGSize.x * 0.5f + m_BGSize.x * 0.125f + m_BGSize.x * 0.125f * 2f * (float)i;
-				num *= (float)Screen.width / GameManager.instance.ScreenSize.x * GameManager.instance.ScreenSize.y / (float)Screen.height;
+				float bundleX = -m_BGSize.x * 0.5f + m_BGSize.x * 0.125f + m_BGSize.x * 0.125f * 2f * i;
+				bundleX *= Screen.width / GameManager.instance.ScreenSize.x * GameManager.instance.ScreenSize.y / Screen.height;
 				if (m_BundlePriceSTM[i] != null)
 				{
 					if (StringDB.instance.IsEFIGS())
 					{
-						m_BundlePriceSTM[i].Position = new Vector3(num, m_BGOffset.y - m_NormalFFBGData[1].y, m_BundleLabelOffsets[i].z);
+						m_BundlePriceSTM[i].Position = new Vector3(bundleX, m_BGOffset.y - m_NormalFFBGData[1].y, m_BundleLabelOffsets[i].z);
 					}
 					else
 					{
-						m_BundlePriceSTM[i].Position = new Vector3(num, m_BGOffset.y - m_NormalFFBGData[1].y, m_BundleLabelOffsets[i].z);
+						m_BundlePriceSTM[i].Position = new Vector3(bundleX, m_BGOffset.y - m_NormalFFBGData[1].y, m_BundleLabelOffsets[i].z);
 					}
 				}
 				if (StringDB.instance.IsEFIGS() && m_BundleTitleSTM[i] != null)
 				{
-					m_BundleTitleSTM[i].Position = new Vector3(num, m_BGOffset.y + m_NormalFFBGData[1].y, m_BundleLabelOffsets[i].z);
+					m_BundleTitleSTM[i].Position = new Vector3(bundleX, m_BGOffset.y + m_NormalFFBGData[1].y, m_BundleLabelOffsets[i].z);
 				}
 			}
 		}
@@ -183,10 +183,10 @@ public class FoxfireShopMenu : GenericShopTemplate
 		{
 			return;
 		}
-		int purchaseAmount2 = Convert.ToInt32(purchaseAmount);
-		if (purchaseAmount2 > 0)
+		int amount = Convert.ToInt32(purchaseAmount);
+		if (amount > 0)
 		{
-			FoxfireShopMenu.PurchaseCompleted(purchaseAmount2);
+			FoxfireShopMenu.PurchaseCompleted(amount);
 		}
 		FoxfireShopMenu.purchasing = false;
 	}
@@ -194,8 +194,8 @@ public class FoxfireShopMenu : GenericShopTemplate
 	public static void PurchaseCompleted(int purchaseAmount)
 	{
 		Debug.Log("FoxfireShopMenu.PurchaseCompleted(" + purchaseAmount + ")");
-		int[] array = FoxfireShopMenu.bundleValues;
-		if (purchaseAmount >= array[0] && purchaseAmount <= array[array.Length - 1])
+		int[] values = FoxfireShopMenu.bundleValues;
+		if (purchaseAmount >= values[0] && purchaseAmount <= values[values.Length - 1])
 		{
 			ShopMenu.instance.ModAmount = purchaseAmount;
 			ShopMenu.instance.DoIncrementFoxfire = true;
