@@ -111,12 +111,12 @@ public class PauseMenu : MonoBehaviour
 		{
 			CGameStage.Hud.guiCam.enabled = false;
 		}
-		bool flag = false;
+		bool foundPauseCamera = false;
 		if (guiCam == null && GameObject.Find("GUI Camera (Pause Menu)") != null)
 		{
 			guiCam = GameObject.Find("GUI Camera (Pause Menu)").camera;
 			guiCam.enabled = true;
-			flag = true;
+			foundPauseCamera = true;
 		}
 		if (guiCam == null)
 		{
@@ -131,22 +131,22 @@ public class PauseMenu : MonoBehaviour
 		}
 		m_DimmedBlock = NNAIGUI.CreateDimmedBlock("GUI Dimmed Block", kDepth_BGDim, Layer.Gui, base.transform);
 		SetupFlowerPanel();
-		Vector2[] uvdata = UIData.instance.ShellTexData("pause_up_hud");
-		Vector2[] uvdata2 = UIData.instance.ShellTexData("pause_down_hud");
-		Vector2 pos = new Vector2((1f + uvdata[1].x / 2f) / GameManager.instance.ScreenSize.x, 1f - (1f + uvdata[1].y / 2f) / GameManager.instance.ScreenSize.y);
-		unpauseButton = NNAIGUI.AddTextLessButton("Button: Pause", base.gameObject, sm_main, GUIButton.LabelStyle.NONE, GUIButton.PressedStyle.DEFAULT_PRESSED, Vector2.one, pos, kDepth_Button, uvdata, uvdata2, null, null, GUIButtonSoundType.Confirm);
+		Vector2[] pauseUpData = UIData.instance.ShellTexData("pause_up_hud");
+		Vector2[] pauseDownData = UIData.instance.ShellTexData("pause_down_hud");
+		Vector2 pos = new Vector2((1f + pauseUpData[1].x / 2f) / GameManager.instance.ScreenSize.x, 1f - (1f + pauseUpData[1].y / 2f) / GameManager.instance.ScreenSize.y);
+		unpauseButton = NNAIGUI.AddTextLessButton("Button: Pause", base.gameObject, sm_main, GUIButton.LabelStyle.NONE, GUIButton.PressedStyle.DEFAULT_PRESSED, Vector2.one, pos, kDepth_Button, pauseUpData, pauseDownData, null, null, GUIButtonSoundType.Confirm);
 		optionsButton = NNAIGUI.AddTextLessButton("Button: Options", base.gameObject, sm_main, GUIButton.LabelStyle.NONE, GUIButton.PressedStyle.DEFAULT_PRESSED, Vector2.one, m_OptionsButtonPos, kDepth_Button, UIData.instance.ShellTexData("options_paw_up"), UIData.instance.ShellTexData("options_paw_down"), null, null, GUIButtonSoundType.Confirm);
 		retryButton = NNAIGUI.AddTextLessButton("Button: Retry", base.gameObject, sm_main, GUIButton.LabelStyle.NONE, GUIButton.PressedStyle.DEFAULT_PRESSED, Vector2.one, m_RetryButtonPos, kDepth_Button, UIData.instance.ShellTexData("retry_paw_up"), UIData.instance.ShellTexData("retry_paw_down"), null, null, GUIButtonSoundType.Confirm);
 		levelSelectButton = NNAIGUI.AddTextLessButton("Button: Level Select", base.gameObject, sm_main, GUIButton.LabelStyle.NONE, GUIButton.PressedStyle.DEFAULT_PRESSED, Vector2.one, m_LevelSelectButtonPos, kDepth_Button, UIData.instance.ShellTexData("levelselect_paw_up"), UIData.instance.ShellTexData("levelselect_paw_down"), null, null, GUIButtonSoundType.Confirm);
-		if (!flag)
+		if (!foundPauseCamera)
 		{
 			playerCamera = NNAIGUI.CreatePlayerModelCamera("PAUSE: Player Camera", guiCam.depth + 1f, guiCam.gameObject);
 			player_model = GameObject.Find("PAUSE: Player Camera");
 			playerCamera.transform.position = guiCam.transform.position;
 			playerCamera.orthographic = false;
 			playerCamera.fov = 60f;
-			GameObject gameObject = new GameObject("Player Character");
-			m_Player = gameObject.AddComponent<PlayerCharacter>();
+			GameObject playerObj = new GameObject("Player Character");
+			m_Player = playerObj.AddComponent<PlayerCharacter>();
 			m_Player.RenderSeparate = true;
 			m_Player.transform.parent = playerCamera.transform;
 			DontDestroyOnLoad(m_Player);
@@ -191,9 +191,9 @@ public class PauseMenu : MonoBehaviour
 		{
 			mogaMenu = new ControllerMenu(2, 3);
 			mogaMenu.SetObject(0, 0, unpauseButton);
-			GridItem obj = new GridItem(Direction.DOWN, Direction.LEFT, Direction.LEFT, Direction.LEFT);
-			mogaMenu.SetObject(0, 1, obj);
-			mogaMenu.SetObject(0, 2, obj);
+			GridItem fillerItem = new GridItem(Direction.DOWN, Direction.LEFT, Direction.LEFT, Direction.LEFT);
+			mogaMenu.SetObject(0, 1, fillerItem);
+			mogaMenu.SetObject(0, 2, fillerItem);
 			mogaMenu.SetObject(1, 0, retryButton);
 			mogaMenu.SetObject(1, 1, optionsButton);
 			mogaMenu.SetObject(1, 2, levelSelectButton);
@@ -238,7 +238,7 @@ public class PauseMenu : MonoBehaviour
 				if (optionsMenu && optionsMenu.inGame)
 				{
 					optionsMenu.controlsButton.SetHidden(true);
-					if ((bool)optionsMenu.m_ControlSchemeSTM)
+					if (optionsMenu.m_ControlSchemeSTM)
 					{
 						optionsMenu.m_ControlSchemeSTM.Hide();
 					}
@@ -258,7 +258,7 @@ public class PauseMenu : MonoBehaviour
 				if (optionsMenu && optionsMenu.inGame)
 				{
 					optionsMenu.controlsButton.SetHidden(false);
-					if ((bool)optionsMenu.m_ControlSchemeSTM)
+					if (optionsMenu.m_ControlSchemeSTM)
 					{
 						optionsMenu.m_ControlSchemeSTM.Show();
 					}
@@ -399,15 +399,15 @@ public class PauseMenu : MonoBehaviour
 			{
 				NativeExtern.UI_DetachView(3);
 			}
-			GameObject gameObject = GameObject.Find("Main Camera");
-			if (gameObject != null)
+			GameObject mainCameraObj = GameObject.Find("Main Camera");
+			if (mainCameraObj != null)
 			{
-				gameObject.camera.enabled = false;
+				mainCameraObj.camera.enabled = false;
 			}
-			GameObject gameObject2 = GameObject.Find("LandSky(Clone)");
-			if (gameObject2 != null)
+			GameObject landSkyObj = GameObject.Find("LandSky(Clone)");
+			if (landSkyObj != null)
 			{
-				Object.Destroy(gameObject2);
+				Object.Destroy(landSkyObj);
 			}
 			playerCamera.enabled = false;
 			guiCam.enabled = false;
