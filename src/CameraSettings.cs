@@ -27,14 +27,7 @@ public class CameraSettings
             foreach(Camera c in Camera.allCameras) {
                 if(c.isOrthoGraphic) {
                     CameraSettings.cameraHeight = c.orthographicSize * 2;
-                    if (Camera.mainCamera.aspect > 1)
-                    {
-                        CameraSettings.cameraWidth = CameraSettings.cameraHeight * c.aspect;
-                    }
-                    else
-                    {
-                        CameraSettings.cameraWidth = CameraSettings.cameraHeight * c.aspect;
-                    }
+                    CameraSettings.cameraWidth = CameraSettings.cameraHeight * c.aspect;
 
                     m_Init = true;
                     break;

@@ -171,7 +171,7 @@ public class GUIPageButton : MonoBehaviour
             this.touchedViewportPosition = this.viewportPosition;
         this.m_Transform = this.transform;
         float viewHeight = this.m_RefCam.orthographicSize * 2f;
-        float viewWidth = !(this.m_RefCam.aspect < 1.0) ? viewHeight * this.m_RefCam.aspect : viewHeight * this.m_RefCam.aspect;
+        float viewWidth = viewHeight * this.m_RefCam.aspect;
         if (this.matchTouchSizeToPixelSize && this.touchSize == Vector3.zero)
         {
             this.touchSize.x = (this.regularSpritePixelSize.x * this.worldScale.x + this.m_TouchPadding.x) / viewWidth;

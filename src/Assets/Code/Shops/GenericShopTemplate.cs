@@ -348,7 +348,7 @@ public abstract class GenericShopTemplate : MonoBehaviour
             Vector3 offsetVP = guiCam.ScreenToViewportPoint(offset);
 
             float height = m_PreviewCamera.isOrthoGraphic ? m_PreviewCamera.orthographicSize * 2.0f : m_CameraFactor * 2.0f;
-            float width = m_PreviewCamera.aspect < 1.0f ? height * m_PreviewCamera.aspect : height * m_PreviewCamera.aspect;
+            float width = height * m_PreviewCamera.aspect;
 
             Vector3 newPosition = new Vector3(m_CurrentCameraOffset.x + -(offsetVP.x * width),
                                               m_PreviewCamera.transform.position.y,

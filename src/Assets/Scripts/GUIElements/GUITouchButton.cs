@@ -205,14 +205,7 @@ public class GUITouchButton : MonoBehaviour
         float worldWidth = 0;
         float worldHeight = RefCam.orthographicSize * 2;
 
-        if (RefCam.aspect < 1.0f)
-        {
-            worldWidth = worldHeight * RefCam.aspect;
-        }
-        else
-        {
-            worldWidth = worldHeight * RefCam.aspect;
-        }
+        worldWidth = worldHeight * RefCam.aspect;
 
         // convert pixel sizes into fractional, whilst mixing in their padding also
         touchSize.x = ((touchSize.x * worldScale.x) + m_TouchPadding.x) / worldWidth;

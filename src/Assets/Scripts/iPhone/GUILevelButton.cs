@@ -611,14 +611,7 @@ public class GUILevelButton : GUIBaseClass
 		m_Transform = base.transform;
 		float vWidth = 0f;
 		float vHeight = RefCam.orthographicSize * 2f;
-		if(RefCam.aspect < 1f)
-		{
-			vWidth = vHeight * RefCam.aspect;
-		}
-		else
-		{
-			vWidth = vHeight * RefCam.aspect;
-		}
+		vWidth = vHeight * RefCam.aspect;
 		if(matchTouchSizeToPixelSize && touchSize == Vector3.zero)
 		{
 			touchSize.x = ((regularLockedSpritePixelSize.x * worldScale.x) + m_TouchPadding.x) / vWidth;

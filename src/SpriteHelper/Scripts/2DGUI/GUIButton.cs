@@ -685,16 +685,7 @@ public class GUIButton : GUIBaseClass
         m_Transform = transform;
         float vWidth = 0;
         float vHeight = RefCam.orthographicSize * 2;
-        if (RefCam.aspect < 1)
-        {
-            // Portrait
-            vWidth = vHeight * RefCam.aspect;
-        }
-        else
-        {
-            // Landscape
-            vWidth = vHeight * RefCam.aspect;
-        }
+        vWidth = vHeight * RefCam.aspect;
 
         if (matchTouchSizeToPixelSize && touchSize == Vector3.zero)
         {

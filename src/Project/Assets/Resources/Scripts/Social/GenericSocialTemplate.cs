@@ -1110,7 +1110,7 @@ public abstract class GenericSocialTemplate : MonoBehaviour
 		{
 			Vector3 vp = guiCam.ScreenToViewportPoint(offset);
 			float fovSpan = m_PreviewCamera.isOrthoGraphic ? m_PreviewCamera.orthographicSize * 2 : (m_CameraFactor * 2);
-			float fullWidthDist = (m_PreviewCamera.aspect < 1) ? fovSpan * m_PreviewCamera.aspect : fovSpan * m_PreviewCamera.aspect;
+			float fullWidthDist = fovSpan * m_PreviewCamera.aspect;
 			Vector3 pos = new Vector3(m_CurrentCameraOffset.x + (-vp.x*fullWidthDist), m_PreviewCamera.transform.position.y, m_PreviewCamera.transform.position.z);
 			m_PreviewCamera.transform.position = pos;
 		}
