@@ -138,7 +138,7 @@ public class MenusTests
 	{
 		Title3D title = Boot();
 		GUIButton comics = Child<GUIButton>(title, "Button: Localized Comics");
-		Vector2 at = new Vector2(comics.m_TouchBounds.center.x * Screen.width, comics.m_TouchBounds.center.y * Screen.height);
+		Vector2 at = Taps.Pixel(comics.m_TouchBounds.center);
 		Input.SetTouches(new Touch(0, at, TouchPhase.Began));
 		Engine.Step();
 		comics.SetHidden(true);

@@ -171,7 +171,7 @@ public class ShopSocialTests
 		Engine.Run(90);
 		AccessoriesShopMenu shop = Get<AccessoriesShopMenu>(ShopMenu.instance, "m_AccessoriesShop");
 		GUIButton fox = Get<GUIButton>(shop, "playerBtnArea");
-		Vector2 at = new Vector2(fox.m_TouchBounds.center.x * Screen.width, fox.m_TouchBounds.center.y * Screen.height);
+		Vector2 at = Taps.Pixel(fox.m_TouchBounds.center);
 		Input.SetTouches(new Touch(0, at, TouchPhase.Began));
 		Engine.Step();
 		Input.SetTouches(new Touch(0, at + new Vector2(40f, 0f), TouchPhase.Moved));

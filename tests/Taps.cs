@@ -5,7 +5,14 @@ public static class Taps
 {
 	public static void At(Vector2 viewport)
 	{
-		Program.Tap(viewport.x * Screen.width, viewport.y * Screen.height);
+		Vector2 pixel = Pixel(viewport);
+		Program.Tap(pixel.x, pixel.y);
+	}
+
+	// The screen pixel of a viewport point, for a touch that a test holds and moves itself.
+	public static Vector2 Pixel(Vector2 viewport)
+	{
+		return new Vector2(viewport.x * Screen.width, viewport.y * Screen.height);
 	}
 
 	public static void On(GUIButton button)
